@@ -1,0 +1,57 @@
+using System;
+
+using System.Runtime.Serialization.Formatters.Soap;
+using System.Xml.Serialization;
+
+using System.Windows.Forms;
+
+
+using Pelmemex.VelnoRia.Common;
+
+
+
+
+
+
+namespace Pelmemex.VelnoRia.DataModel
+{
+    [Serializable()]
+    public class MeltingCurveMDAnalysis : MeltingCurveAnalysis
+    {
+        public MeltingCurveMDAnalysis()
+        {
+            AnalysisType = MeltingCurveAnalysisType.MutantDetection;
+            int nNumCallTypes = 2;
+
+            CallSetup = new MeltingCurveCallSetup(AnalysisType, nNumCallTypes);
+            CallSetup.SetCallLabel(MeltingCurveCallDefinition.Type1, "Normal");
+            CallSetup.SetCallLabel(MeltingCurveCallDefinition.Type2, "Mutant");
+
+            CallSetup.UpdateCallBitmaps();
+
+
+        }
+
+        /// <summary>
+        /// Save the current settings so the same metling curve analysis will be default for next  .
+        /// </summary>
+        static new public bool SaveAsDefault(MeltingCurveAnalysis mcaAnalysis)
+        {
+            string strFileName = DATA_FILE_PATH.DefaultMeltingCurveAnalysisDirectory + "\\DefaultMeltingCurveMDAnalysis.dft";
+
+            return SaveAs(mcaAnalysis, strFileName);
+        }
+
+
+        /// <summary>
+        /// Loads the default settings file and deserializes the data model.
+        /// </summary>
+        static public new MeltingCurveAnalysis GetDefault()
+        {
+
+            string strFileName = DATA_FILE_PATH.DefaultMeltingCurveAnalysisDirectory + "\\DefaultMeltingCurveMDAnalysis.dft";
+
+            return Open(strFileName);
+        }
+    }
+}

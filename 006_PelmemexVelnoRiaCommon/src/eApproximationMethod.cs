@@ -1,0 +1,8 @@
+namespace Pelmemex.VelnoRia.Common
+{
+    public enum eApproximationMethod
+    {
+        Linear = 0,
+        NearestNeighbor
+    }
+}

@@ -1,0 +1,7 @@
+namespace Pelmemex.VelnoRia.Common
+{
+    public enum eErrorMsg
+    {
+        Cancelled_By_The_User = 0
+    }
+}

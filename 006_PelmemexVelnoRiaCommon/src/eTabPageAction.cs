@@ -1,0 +1,13 @@
+using System;
+
+namespace Pelmemex.VelnoRia.Common
+{
+    [Serializable]
+    public enum eTabPageAction
+    {
+        NEXT = 0,
+        BACK,
+        CANCEL,
+        BEGIN
+    }
+}
