@@ -89,9 +89,9 @@ namespace Pelmemex.Core.Utilities
         }
 
         /// <summary>
-        /// Null values are dropped, and the remaining values are numbered 1, 2, 3 and so on in
-        /// order. For example, values [3, null, 5] become numericalValues [3, 5] with unitIds [1,
-        /// 2]. The ids count only the kept values, not the record positions.
+        /// Values that are not numbers (null, text) are dropped, and the remaining values are
+        /// numbered 1, 2, 3 and so on in order. For example, values [3, null, 5] become
+        /// numericalValues [3, 5] with unitIds [1, 2]. The ids count only the kept values.
         /// </summary>
         public static Trendline CalculateTrendLine(string scriptName, string key)
         {
@@ -103,7 +103,7 @@ namespace Pelmemex.Core.Utilities
 
             for (var i = 0; i < values.Length; ++i)
             {
-                if (!values[i].IsNull)
+                if (values[i].IsNumber)
                 {
                     numericalValues.Add(values[i].AsDouble);
                     unitIds.Add(++index);

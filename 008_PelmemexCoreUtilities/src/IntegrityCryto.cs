@@ -94,7 +94,7 @@ namespace Pelmemex.Core.Utilities
         {
             try
             {
-                string inputFileTL = Path.Combine(rootFolder, inputFile);
+                string inputFileTL = Path.Combine(rootFolder, inputFile.Replace('\\', Path.DirectorySeparatorChar));
                 string output1FileTL = Path.Combine(rootFolder, outputFile);
                 if (File.Exists(inputFileTL))
                 {

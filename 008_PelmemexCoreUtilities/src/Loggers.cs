@@ -196,9 +196,17 @@ namespace Pelmemex.Core.Utilities
     /// calls on one instance only. Categories other than Error and Information are ignored, so
     /// nothing is written for them.
     /// </summary>
-    public abstract class Serilogger : ILogger
+    public abstract class Serilogger : ILogger, IDisposable
     {
         protected Serilog.Core.Logger logger { get; set; }
+
+        /// <summary>
+        /// Closes the sinks, releasing their files.
+        /// </summary>
+        public void Dispose()
+        {
+            logger?.Dispose();
+        }
 
         object lockObject = new object();
         /// <summary>
@@ -349,8 +357,8 @@ namespace Pelmemex.Core.Utilities
     /// </summary>
     public static class Logging
     {
-        public static ILogger General { get; private set; } = new FileLoggers(PelmemexDirectories.InstrumentLogs + @"\InstrumentLog.txt");
-        public static ILogger Install { get; private set; } = new FileLoggers(PelmemexDirectories.InstallLogs + @"\InstallLog.txt",true);
+        public static ILogger General { get; private set; } = new FileLoggers(Path.Combine(PelmemexDirectories.InstrumentLogs, "InstrumentLog.txt"));
+        public static ILogger Install { get; private set; } = new FileLoggers(Path.Combine(PelmemexDirectories.InstallLogs, "InstallLog.txt"),true);
 
         public static string LogFile = PelmemexDirectories.Log + "logs.db";
         public static string SystemFile = PelmemexDirectories.Log + "system.db";
@@ -367,7 +375,7 @@ namespace Pelmemex.Core.Utilities
         public static LogListener ScriptLogListener = new LogListener();
         public static ILogger Script { get; private set; } = new MultiLoggers(new List<ILogger>()
         {
-             new FileLoggers(PelmemexDirectories.ScriptLogs + @"\ScriptLog.txt"),
+             new FileLoggers(Path.Combine(PelmemexDirectories.ScriptLogs, "ScriptLog.txt")),
               ScriptLogListener
         });
   
@@ -388,6 +396,8 @@ namespace Pelmemex.Core.Utilities
         public static string RunScriptPath { get { return runscriptpath; } set 
             {
                 runscriptpath = value;
+                // The previous run file is closed first, so setting the same path again reopens it.
+                (RunLogger as IDisposable)?.Dispose();
 
                 if (!string.IsNullOrEmpty(value))
                 {

@@ -2,8 +2,8 @@
  * Builds the standard folder paths under RegistrySettings.DataDrive and makes sure they exist on
  * disk. The static constructor runs before the first read of any member, so touching any path
  * property creates the whole folder tree once per process. Each property rebuilds its string on
- * every read, and every path ends in a backslash so a file name can be appended directly. For
- * example, a DataDrive of "D:" gives "D:\Data\" for Data and "D:\Data\Logs\OldLogs\" for OldLogs.
+ * every read, and every path ends in a separator so a file name can be appended directly. For
+ * example, a DataDrive of "D:\" gives "D:\Data\" for Data and "D:\Data\Logs\OldLogs\" for OldLogs.
  * The class also provides a cache purge and a recursive folder copy.
  */
 using System;
@@ -96,102 +96,102 @@ namespace Pelmemex.Core.Utilities
         /// </summary>
         public static string Data
         {
-            get { return RegistrySettings.DataDrive + @"\Data\"; }
+            get { return Path.Combine(RegistrySettings.DataDrive, "Data") + Path.DirectorySeparatorChar; }
         }
 
         public static string Scripts
         {
-            get { return RegistrySettings.DataDrive + @"\Data\Scripts\"; }
+            get { return Path.Combine(RegistrySettings.DataDrive, "Data", "Scripts") + Path.DirectorySeparatorChar; }
         }
 
         public static string Workloads
         {
-            get { return Data + @"Workloads\"; }
+            get { return Path.Combine(Data, "Workloads") + Path.DirectorySeparatorChar; }
         }
 
         public static string User
         {
-            get { return Data + @"User\"; }
+            get { return Path.Combine(Data, "User") + Path.DirectorySeparatorChar; }
         }
 
         public static string UserWorkloads
         {
-            get { return User + @"Workloads\"; }
+            get { return Path.Combine(User, "Workloads") + Path.DirectorySeparatorChar; }
         }
         
         public static string UserTemp
         {
-            get { return User + @"Temp\"; }
+            get { return Path.Combine(User, "Temp") + Path.DirectorySeparatorChar; }
         }
 
         public static string Settings
         {
-            get { return RegistrySettings.DataDrive + @"\Data\Settings\"; }
+            get { return Path.Combine(RegistrySettings.DataDrive, "Data", "Settings") + Path.DirectorySeparatorChar; }
         }
 
         public static string Monitor
         {
-            get { return Telemetry + @"Monitor\"; }
+            get { return Path.Combine(Telemetry, "Monitor") + Path.DirectorySeparatorChar; }
         }
 
         public static string Cache
         {
-            get { return RegistrySettings.DataDrive + @"\Data\Cache\"; }
+            get { return Path.Combine(RegistrySettings.DataDrive, "Data", "Cache") + Path.DirectorySeparatorChar; }
         }
 
         public static string Log
         {
-            get { return RegistrySettings.DataDrive + @"\Data\Logs\"; }
+            get { return Path.Combine(RegistrySettings.DataDrive, "Data", "Logs") + Path.DirectorySeparatorChar; }
         }
 
         public static string OldLogs
         {
-            get { return Log + @"OldLogs\"; }
+            get { return Path.Combine(Log, "OldLogs") + Path.DirectorySeparatorChar; }
         }
 
         public static string ScriptLogs
         {
-            get { return Log + @"ScriptLogs\"; }
+            get { return Path.Combine(Log, "ScriptLogs") + Path.DirectorySeparatorChar; }
         }
         
         public static string InstrumentLogs
         {
-            get { return Log + @"InstrumentLogs\"; }
+            get { return Path.Combine(Log, "InstrumentLogs") + Path.DirectorySeparatorChar; }
         }
 
         public static string SettingLogs
         {
-            get { return Log + @"SettingLogs\"; }
+            get { return Path.Combine(Log, "SettingLogs") + Path.DirectorySeparatorChar; }
         }
 
         public static string InstallLogs
         {
-            get { return Log + @"InstallLogs\"; }
+            get { return Path.Combine(Log, "InstallLogs") + Path.DirectorySeparatorChar; }
         }
 
         public static string HardwareExportLogs
         {
-            get { return Log + @"HardwareExportLogs\"; }
+            get { return Path.Combine(Log, "HardwareExportLogs") + Path.DirectorySeparatorChar; }
         }
 
         public static string Runs
         {
-            get { return RegistrySettings.DataDrive + @"\Data\Runs\"; }
+            get { return Path.Combine(RegistrySettings.DataDrive, "Data", "Runs") + Path.DirectorySeparatorChar; }
         }
 
         public static string Telemetry
         {
-            get { return RegistrySettings.DataDrive + @"\Data\Telemetry\"; }
+            get { return Path.Combine(RegistrySettings.DataDrive, "Data", "Telemetry") + Path.DirectorySeparatorChar; }
         }
 
         public static string BarcodeImages
         {
-            get { return RegistrySettings.DataDrive + @"\Data\BarcodeImages\"; }
+            get { return Path.Combine(RegistrySettings.DataDrive, "Data", "BarcodeImages") + Path.DirectorySeparatorChar; }
         }
 
         public static string NetworkExport
         {
-            get { return RegistrySettings.DataDrive + @"\Data\NetworkExport\"; }
+            get { return Path.Combine(RegistrySettings.DataDrive, "Data", "NetworkExport") + Path.DirectorySeparatorChar; }
         }
 
         /// <summary>
