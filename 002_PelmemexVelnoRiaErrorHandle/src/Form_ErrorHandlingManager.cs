@@ -434,6 +434,12 @@ namespace Pelmemex.VelnoRia.ErrorHandle
 
         private void Form_ErrorHandlingManager_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
         {
+            // The window is shared through GetSingleton, so closing it by the user only hides it.
+            if (e.CloseReason == CloseReason.UserClosing)
+            {
+                e.Cancel = true;
+                this.Hide();
+            }
         }
         #endregion
 
@@ -630,6 +636,8 @@ namespace Pelmemex.VelnoRia.ErrorHandle
         PROTOCOL_EMPTY_SCRIPTS							= -5000,
         PROTOCOL_RUN_COMMAND_DISPATCH_ERROR				= -5001,
         PROTOCOL_READING_ERROR							= -5002,
+        ERROR_PARSING_PROTOCOL							= PROTOCOL_READING_ERROR,
+        ERROR_FILE_PARSE								= -5003,
         
         OASIS4I_HW_MODE_ERROR                           = -10001,
         OASIS4I_HW_INIT_ERROR                           = -10002,
@@ -675,6 +683,7 @@ namespace Pelmemex.VelnoRia.ErrorHandle
 		Functional_Motion_Control_GetMotorInfo_ERROR	= -12000,
 
 		SYSTEM_CONFIG_READ_XML_FILE_ERROR				= -13000,
+		eFAILTOOPENCFGFILE_BASE							= SYSTEM_CONFIG_READ_XML_FILE_ERROR,
 		SYSTEM_CONFIG_READ_ATTRIBUTE_ERROR				= -13001,
 		
 		BARCODE_SERIAL_PORT_OPEN_ERROR					= -14000,
@@ -686,6 +695,8 @@ namespace Pelmemex.VelnoRia.ErrorHandle
         
 		CHIP_DEFINITION_LOAD_ERROR						= -15000,
 		CHIP_DEFINITION_READ_ATTRIBUTE_ERROR			= -15001,
+		Chip_NotFound_CHIPDEFINITION					= CHIP_DEFINITION_LOAD_ERROR,
+		Chip_Incorrect_CHIPDEFINITION					= CHIP_DEFINITION_READ_ATTRIBUTE_ERROR,
         
 		AUTOFOCUS_POSITION_OVER_UPPER_LIMIT				= -16000,
 		AUTOFOCUS_POSITION_BELOW_VACUUM_ON				= -16001,

@@ -21,6 +21,9 @@ namespace Pelmemex.VelnoRia.ErrorHandle
         /// Zero means no error; every failure code below is positive.
         /// </summary>
         NO_ERROR = 0,
+        NONE = NO_ERROR,
+        SUCCEED = NO_ERROR,
+        eER_OK = NO_ERROR,
 
         /// <summary>
         /// Each area owns a numeric block: data input starts at 10000, data output at 10010, and
@@ -35,7 +38,7 @@ namespace Pelmemex.VelnoRia.ErrorHandle
 
         DATA_OUTPUT_MEMORY_ERROR							= 10010,
         DATA_OUTPUT_DATA_ERROR								= 10011,
-        DATA_OUTPUT_NAME_ERROR								= 10013,
+        DATA_OUTPUT_NAME_ERROR								= 10012,
         DATA_OUTPUT_DATATYPE_ERROR							= 10013,
         DATA_NONE_EXIST										= 10014,
         DATA_IMAGE_NOEXIST									= 10015,
@@ -45,6 +48,9 @@ namespace Pelmemex.VelnoRia.ErrorHandle
         DATA_NULL_POINTER                                   = 10018,
         DATA_APPLICATION_NULL                               = 10019,
         DATA_TYPE_ERROR                                     = 10020,
+        INCORRECT_DATA_FORMAT                               = DATA_TYPE_ERROR,
+        DATA_INI_ERROR                                      = 10021,
+        eER_NOTINITIALIZED                                  = 10022,
 
         /// <summary>
         /// Parameter checks start at 10120, and algorithm errors follow from 11000.
@@ -69,6 +75,9 @@ namespace Pelmemex.VelnoRia.ErrorHandle
         DATATYPE_NONE_EXIST									= 12000,
         CHOICE_NONE_EXIST									= 13000,
         DATA_MEMORY_ERROR                                   = 14000,
+        OUT_OF_MEMORY                                       = DATA_MEMORY_ERROR,
+        MEM_OUT                                             = DATA_MEMORY_ERROR,
+        eER_CANNOTALLOCATER                                 = DATA_MEMORY_ERROR,
         
         /// <summary>
         /// File errors form their own block from 15000, covering missing files, log reading and
@@ -78,6 +87,9 @@ namespace Pelmemex.VelnoRia.ErrorHandle
         FILE_LOGFILE_READING_ERROR                           = 15001,
         FILE_FRAMEWORKDUMP_READ_ERROR                        = 15002,
         FILE_FRAMEWORKDUMP_WRITE_ERROR                       = 15003,
+        DATA_SERIALIZATION_FAILED                            = 15004,
+        DATA_DESERIALIZATION_FAILED                          = 15005,
+        DATA_WRITE_FILE_ERROR                                = 15006,
     }
 
     /// <summary>

@@ -44,6 +44,9 @@ namespace Pelmemex.VelnoRia.Common
         ExcludeBackgroundEdges,
         EdgeBackgroundBoxHangingPixels,
         SubpixelInterpolationType,
-        DisableAssayDatabaseSystemFilter
+        DisableAssayDatabaseSystemFilter,
+        ComponentQuantity,
+        Dye,
+        ProbeType
     }
 }

@@ -178,7 +178,7 @@ namespace Pelmemex.VelnoRia.Common
 							string szCell = "";
 							if (szLine != String.Empty)
 								szCell = cSeperator.ToString();
-							szCell += header[row,col];
+							szCell += Utilities.DelimitForCSV(header[row,col],cSeperator.ToString());
 
 							szLine += szCell;
 						}
@@ -187,7 +187,7 @@ namespace Pelmemex.VelnoRia.Common
 							string szCell = "";
 							if (szLine != String.Empty)
 								szCell = cSeperator.ToString();
-							szCell += data[row,col];
+							szCell += Utilities.DelimitForCSV(data[row,col],cSeperator.ToString());
 
 							szLine += szCell;
 						}
@@ -589,6 +589,7 @@ namespace Pelmemex.VelnoRia.Common
 					header = new string[numberOfHeaders,numberColumns];
 					data = new string[numberRows,numberColumns];
 				}
+				InitDataGrid();
 				for (int line = 0; line < rawData.Count;++line)
 				{
 					string[] arValues = (string[])rawData[line];
@@ -622,12 +623,18 @@ namespace Pelmemex.VelnoRia.Common
 		{
 			eRows,
 			eColumns,
+			HORZ = eRows,
+			Horizontal = eRows,
+			VERT = eColumns,
+			Vertical = eColumns,
 		};
 
 		public enum Confidence
 		{
 			eNoFit,
-			eFit
+			eFit,
+			CERTAIN = eFit,
+			Sure = eFit
 		};
 
 		#endregion

@@ -232,7 +232,7 @@ namespace Pelmemex.VelnoRia.Common
             {
                 while ((m_Xtr.Read() && ((m_Xtr.NodeType != XmlNodeType.EndElement) || (name != m_Xtr.Name))))
                 {
-                    if (m_Xtr.NodeType != XmlNodeType.Whitespace)
+                    if (m_Xtr.NodeType != XmlNodeType.Whitespace && m_Xtr.NodeType != XmlNodeType.Comment)
                     {
                         if (m_Xtr.Value.Trim(strtrim.ToCharArray()).Length > 0)
                         {
@@ -515,7 +515,7 @@ namespace Pelmemex.VelnoRia.Common
             {
                 return false;
             }
-
+            RetData = (X)Convert.ChangeType(strFound, typeCode, CultureInfo.InvariantCulture);
             return true;
         }
 

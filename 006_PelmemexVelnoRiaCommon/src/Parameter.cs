@@ -244,7 +244,7 @@ namespace Pelmemex.VelnoRia.Common
                 // Apply our ranges.
 				if (range != null && maxvalue != null)
 				{
-                    if (value != null)
+                    if (this.value != null)
 					{
 						maxvalue = range.ConstrainMaxValue(MaxDoubleValue, DoubleValue);
 					}
@@ -858,11 +858,11 @@ namespace Pelmemex.VelnoRia.Common
 				{
 					try
 					{
-						att.Value = ((double)value).ToString();
+						att.Value = Convert.ToDouble(value).ToString();
 					}
 					catch
 					{
-						att.Value = ((double)value).ToString(CultureInfo.GetCultureInfo("en-US"));
+						att.Value = Convert.ToDouble(value).ToString(CultureInfo.GetCultureInfo("en-US"));
 					}
 				}
 				else
@@ -879,11 +879,11 @@ namespace Pelmemex.VelnoRia.Common
 				{
 					try
 					{
-						att.Value = ((double)defaultValue).ToString();
+						att.Value = Convert.ToDouble(defaultValue).ToString();
 					}
 					catch
 					{
-						att.Value = ((double)defaultValue).ToString(CultureInfo.GetCultureInfo("en-US"));
+						att.Value = Convert.ToDouble(defaultValue).ToString(CultureInfo.GetCultureInfo("en-US"));
 					}
 				}
 				else
@@ -907,11 +907,11 @@ namespace Pelmemex.VelnoRia.Common
 				{
 					try
 					{
-						att.Value = ((double)maxvalue).ToString();
+						att.Value = Convert.ToDouble(maxvalue).ToString();
 					}
 					catch
 					{
-						att.Value = ((double)maxvalue).ToString(CultureInfo.GetCultureInfo("en-US"));
+						att.Value = Convert.ToDouble(maxvalue).ToString(CultureInfo.GetCultureInfo("en-US"));
 					}
 				}
 				else
@@ -928,11 +928,11 @@ namespace Pelmemex.VelnoRia.Common
 				{
 					try
 					{
-						att.Value = ((double)this.defaultMaxValue).ToString();
+						att.Value = Convert.ToDouble(this.defaultMaxValue).ToString();
 					}
 					catch
 					{
-						att.Value = ((double)this.defaultMaxValue).ToString(CultureInfo.GetCultureInfo("en-US"));
+						att.Value = Convert.ToDouble(this.defaultMaxValue).ToString(CultureInfo.GetCultureInfo("en-US"));
 					}
 				}
 				else
@@ -949,11 +949,11 @@ namespace Pelmemex.VelnoRia.Common
 				{
 					try
 					{
-						att.Value = ((double)this.dividevalue).ToString();
+						att.Value = Convert.ToDouble(this.dividevalue).ToString();
 					}
 					catch
 					{
-						att.Value = ((double)this.dividevalue).ToString(CultureInfo.GetCultureInfo("en-US"));
+						att.Value = Convert.ToDouble(this.dividevalue).ToString(CultureInfo.GetCultureInfo("en-US"));
 					}
 				}
 				else
@@ -1069,7 +1069,7 @@ namespace Pelmemex.VelnoRia.Common
 					xParameter.DataType = typeof(string);
 				else if (dataTypeDescriptor.ToUpper().Contains("DOUBLE"))
 					xParameter.DataType = typeof(Double);
-				else if (dataTypeDescriptor.ToUpper().Contains("FLOAT"))
+				else if (dataTypeDescriptor.ToUpper().Contains("FLOAT") || dataTypeDescriptor.ToUpper().Contains("SINGLE"))
 					xParameter.DataType = typeof(float);
 				else if (dataTypeDescriptor.ToUpper().Contains("INT"))
 					xParameter.DataType = typeof(int);

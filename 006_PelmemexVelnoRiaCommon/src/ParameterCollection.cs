@@ -1,6 +1,5 @@
 using System;
 using System.Xml;
-using Pelmemex.VelnoRia.Common.Utilities;
 using System.Collections;
 
 namespace Pelmemex.VelnoRia.Common
@@ -202,7 +201,7 @@ namespace Pelmemex.VelnoRia.Common
 
                     if (System.IO.Path.GetExtension(filename.ToLower()) == ".xmx")
                     {
-                        Pelmemex.VelnoRia.Common.Utilities.Cipher.WriteEncodedFile(doc.InnerXml, filename, Cipher.Scheme.VelnoriaScheme);
+                        Cipher.WriteEncodedFile(doc.InnerXml, filename, Cipher.Scheme.VelnoriaScheme);
                     }
                     else
                     {
@@ -255,7 +254,7 @@ namespace Pelmemex.VelnoRia.Common
                     if (System.IO.Path.GetExtension(filenameToOpen).ToUpper() == ".XMX")
                     {
                         // decrypt the file and load into the document
-                        string xmlString = Pelmemex.VelnoRia.Common.Utilities.Cipher.ReadEncodedFile(filenameToOpen, Cipher.Scheme.VelnoriaScheme);
+                        string xmlString = Cipher.ReadEncodedFile(filenameToOpen, Cipher.Scheme.VelnoriaScheme);
                         doc.LoadXml(xmlString);
                     }
                     else

@@ -41,7 +41,7 @@ namespace Pelmemex.VelnoRia.Common
         /**
          * Kind of Plate Definition File being read.
          */
-        public enum ePlateType { eSample, eDetector, eDID, eSNP, eImmuno };
+        public enum ePlateType { eSample, eDetector, eDID, eSNP, eImmuno, None = eSample, DetectorCSV = eDetector, ImmunoCSV = eImmuno };
         /**
          * Simple list of strings that have to be found on a Link generated Plate Defintion File.
          */
@@ -325,11 +325,11 @@ namespace Pelmemex.VelnoRia.Common
                             else
                             {
                                 if (szResult.Length == 1)
-                                    m_listWells2.Add(new WellInfo(szResult[0], "", "", ""));
+                                    (m_nProbeCount > 2 ? m_listWells3 : m_listWells2).Add(new WellInfo(szResult[0], "", "", ""));
                                 else if (szResult.Length == 2)
-                                    m_listWells2.Add(new WellInfo(szResult[0], szResult[1], "", ""));
+                                    (m_nProbeCount > 2 ? m_listWells3 : m_listWells2).Add(new WellInfo(szResult[0], szResult[1], "", ""));
                                 else
-                                    m_listWells2.Add(new WellInfo(szResult[0], szResult[1], "", szResult[2]));
+                                    (m_nProbeCount > 2 ? m_listWells3 : m_listWells2).Add(new WellInfo(szResult[0], szResult[1], "", szResult[2]));
                             }
                         }
                     }
@@ -422,15 +422,15 @@ namespace Pelmemex.VelnoRia.Common
                             else
                             {
                                 if (szResult.Length == 1)
-                                    m_listWells2.Add(new WellInfo(szResult[0], "", "", ""));
+                                    (m_nProbeCount > 2 ? m_listWells3 : m_listWells2).Add(new WellInfo(szResult[0], "", "", ""));
                                 else if (szResult.Length == 2)
-                                    m_listWells2.Add(new WellInfo(szResult[0], szResult[1], "", ""));
+                                    (m_nProbeCount > 2 ? m_listWells3 : m_listWells2).Add(new WellInfo(szResult[0], szResult[1], "", ""));
                                 else if (szResult.Length == 3)
-                                    m_listWells2.Add(new WellInfo(szResult[0], szResult[1], szResult[2], ""));
+                                    (m_nProbeCount > 2 ? m_listWells3 : m_listWells2).Add(new WellInfo(szResult[0], szResult[1], szResult[2], ""));
                                 else if (szResult.Length == 4)
-                                    m_listWells2.Add(new WellInfo(szResult[0], szResult[1], szResult[2], szResult[3]));
+                                    (m_nProbeCount > 2 ? m_listWells3 : m_listWells2).Add(new WellInfo(szResult[0], szResult[1], szResult[2], szResult[3]));
                                 else
-                                    m_listWells2.Add(new WellInfo(szResult[0], szResult[1], szResult[2], szResult[3], szResult[4]));
+                                    (m_nProbeCount > 2 ? m_listWells3 : m_listWells2).Add(new WellInfo(szResult[0], szResult[1], szResult[2], szResult[3], szResult[4]));
                             }
                         }
                     }
@@ -808,6 +808,7 @@ namespace Pelmemex.VelnoRia.Common
         {
             m_listWells.Clear();
             m_listWells2.Clear();
+            m_listWells3.Clear();
             m_listProbeNames.Clear();
             m_listWellsForImmuno.Clear();
             m_plateInfo.Barcode = "";

@@ -252,7 +252,7 @@ namespace Pelmemex.VelnoRia.Common
 
             // find the ramp rate configuration file that was installed based on the model name
             string rampRateConfigFileName =
-                string.Format("{0}\\{1}_RampRates.xml", XML_FILE_PATH.ConfigPrefixPath, ModelName);
+                Path.Combine(XML_FILE_PATH.ConfigPrefixPath, ModelName + "_RampRates.xml");
             if (File.Exists(rampRateConfigFileName))
             {
                 rampRatesDoc.Load(rampRateConfigFileName);
@@ -274,6 +274,7 @@ namespace Pelmemex.VelnoRia.Common
             if (ratesNode == null)
                 throw new Exception("Could not locate Rates element in thermocycler configuration xml file.");
 
+            RampRates.Clear();
             foreach (XmlNode rateNode in ratesNode.ChildNodes)
             {
                 // create new rate definition

@@ -16,7 +16,7 @@ namespace Pelmemex.VelnoRia.Common
             SoapFormatter soapFormatter = new SoapFormatter();
             try
             {
-                return (PelmemexXmlHeaderInfo)soapFormatter.Deserialize(fileStreamHeader);
+                return soapFormatter.Deserialize(fileStreamHeader);
             }
             catch (SerializationException ex)
             {

@@ -24,7 +24,7 @@ namespace Pelmemex.VelnoRia.Common
    if (this.last < this.lowest) this.lowest = this.last;
    if (this.last > this.highest) this.highest = this.last;
    
-   this.average = this.totalTime / this.totalCount;
+   this.average = (float)this.totalTime / this.totalCount;
   }
   
   public override string ToString()

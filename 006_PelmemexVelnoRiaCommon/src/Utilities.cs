@@ -14,7 +14,8 @@ namespace Pelmemex.VelnoRia.Common
 			STAMP_TIME		= 0,
 			STAMP_DATE		= 1,
 			STAMP_DATETIME	= 2,
-			STAMP_NONE		= 3
+			STAMP_NONE		= 3,
+			DAY				= STAMP_DATE
 		}
 		public static string ConvertToTimeString(int iSeconds)
 		{
@@ -485,7 +486,7 @@ namespace Pelmemex.VelnoRia.Common
 			if( string.IsNullOrEmpty(szFileName) ) return "";
 			string szParentDir = System.IO.Directory.GetParent(szFileName).FullName;
 			string szTopParentDir = System.IO.Directory.GetParent(szParentDir).FullName; 
-			return szParentDir.Substring(szTopParentDir.Length).Replace("\\","");
+			return szParentDir.Substring(szTopParentDir.Length).Replace(System.IO.Path.DirectorySeparatorChar.ToString(),"");
 		}
 		#region CSV Handling
 
@@ -500,7 +501,7 @@ namespace Pelmemex.VelnoRia.Common
 			//Extract quoted items and replace their contents with a guid 
 			//by using regular Expression library pulling back all matches from the  
 			//original string
-			System.Text.RegularExpressions.Regex test = new System.Text.RegularExpressions.Regex("\"(.*)\"");
+			System.Text.RegularExpressions.Regex test = new System.Text.RegularExpressions.Regex("\"((?:[^\"]|\"\")*)\"");
 			System.Text.RegularExpressions.MatchCollection matches = test.Matches(newline,0);
 
 			for(int j=0; j< matches.Count;j++)

@@ -3,6 +3,8 @@ namespace Pelmemex.VelnoRia.Common
     public enum eApproximationMethod
     {
         Linear = 0,
-        NearestNeighbor
+        NearestNeighbor,
+        LINEAR_INTERPOLATION = Linear,
+        TABLE = NearestNeighbor
     }
 }

@@ -1220,7 +1220,7 @@ namespace Logger
 					if (tag.Contains(":"))
 					{
 						// Split the format from the tag
-						string[]	splittedTag	= tag.Split( new char[] { ':' });
+						string[]	splittedTag	= tag.Split( new char[] { ':' }, 2);
 						
 						// Get the tag and the format
 						tg			= splittedTag[0];
