@@ -16,7 +16,6 @@ using System.Windows.Forms;
 using System.Runtime.Serialization.Formatters.Soap;
 using System.Runtime.Serialization;
 
-using MexWrapper;
 
 namespace Pelmemex.VelnoRia.DataModel
 {

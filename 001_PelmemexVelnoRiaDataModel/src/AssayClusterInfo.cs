@@ -1,4 +1,3 @@
-using Pelmemex.VelnoRia.Common.ImagingProcessing.Clustering;
 using System;
 using System.Runtime.Serialization;
 

@@ -209,9 +209,9 @@ namespace Pelmemex.VelnoRia.DataModel
         private double N11 { get { return 27 * ((float)1.0 / 3 - zai) * (1 - zai_2) * (1 + eta) * (9 * eta_2 - 1) / 256; } }
         private double N12 { get { return 27 * (1 - zai) * (9 * zai_2 - 1) * ((float)1.0 / 3 - eta) * (1 - eta_2) / 256; } }
 
-        private double N13 { get { return 729.9f * ((float)1.0 / 3 - zai) * (1 - zai_2) * ((float)1.0 / 3 - eta) * (1 - eta_2) / 256; } }
-        private double N14 { get { return 729.9f * ((float)1.0 / 3 + zai) * (1 - zai_2) * ((float)1.0 / 3 - eta) * (1 - eta_2) / 256; } }
-        private double N15 { get { return 729.9f * ((float)1.0 / 3 + zai) * (1 - zai_2) * ((float)1.0 / 3 + eta) * (1 - eta_2) / 256; } }
-        private double N16 { get { return 729.9f * ((float)1.0 / 3 - zai) * (1 - zai_2) * ((float)1.0 / 3 + eta) * (1 - eta_2) / 256; } }
+        private double N13 { get { return 729f * ((float)1.0 / 3 - zai) * (1 - zai_2) * ((float)1.0 / 3 - eta) * (1 - eta_2) / 256; } }
+        private double N14 { get { return 729f * ((float)1.0 / 3 + zai) * (1 - zai_2) * ((float)1.0 / 3 - eta) * (1 - eta_2) / 256; } }
+        private double N15 { get { return 729f * ((float)1.0 / 3 + zai) * (1 - zai_2) * ((float)1.0 / 3 + eta) * (1 - eta_2) / 256; } }
+        private double N16 { get { return 729f * ((float)1.0 / 3 - zai) * (1 - zai_2) * ((float)1.0 / 3 + eta) * (1 - eta_2) / 256; } }
     }
 }

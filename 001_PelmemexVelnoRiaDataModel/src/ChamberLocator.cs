@@ -195,7 +195,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 }
             }
 
-            return block;
+            return null;
         }
 
         public Tuple<int, int, int, int> ImageToBlock(int x, int y)

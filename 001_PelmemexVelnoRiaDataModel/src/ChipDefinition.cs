@@ -27,7 +27,8 @@ namespace Pelmemex.VelnoRia.DataModel
 		[Serializable] public enum eMixMethod 
 		{   
 			PostMixing = 0,
-			PreMixing	 = 1
+			PreMixing	 = 1,
+			AnyPair		 = 2
 		};
 		public eMixMethod	Sample_Reagent_MixMethod = eMixMethod.PostMixing;		// Default is using Post-Mixing before FICC
 
@@ -103,8 +104,8 @@ namespace Pelmemex.VelnoRia.DataModel
 			[Serializable] public struct Size {public double dX; public double dY;}
 			[Serializable] public struct Space {public double dX; public double dY;}
 			
-			[Serializable] public enum eMappingMethod { MatrixRow, MatrixColumn, Single, Unknown }
-			public enum eBlockUsage { NotUsed, Used, Active, Reuse }
+			[Serializable] public enum eMappingMethod { MatrixRow, MatrixColumn, Single, Unknown, HorizontalLine }
+			public enum eBlockUsage { NotUsed, Used, Active, Reuse, Available = NotUsed, AVAILABLE = NotUsed, DISABLED = Used, LOADED = Active, ActiveRerun = Reuse, RUNNING = Reuse }
 			
 			[Serializable] public struct BlockInfo
 			{
@@ -342,7 +343,7 @@ namespace Pelmemex.VelnoRia.DataModel
 		// These two classes were added by modifying chip definition XML
 		[Serializable] public class ChamberAnalysisDescription
 		{
-			[Serializable] public enum eMatchingMethod {Line}
+			[Serializable] public enum eMatchingMethod {Line, ObservedRectangles}
 			public eMatchingMethod MatchingMethod;
 
 			public ArrayList MatchingCoordinates;  //These are necessary to draw onto image for visualization
@@ -566,7 +567,7 @@ namespace Pelmemex.VelnoRia.DataModel
 							string row			= Convert.ToString((char)(r + row_begin));
 							
 							ChipUIRenderingDefinitionWell well = new ChipUIRenderingDefinitionWell();
-							if (reagentContainer.IndexedMethod == eContainerIndexdMethod.Column)
+							if (reagentContainer.IndexedMethod == ContainerBase.eIndexedMethod.RowByRow)
 								well.index = r * reagentContainer.iNumberOfColumns + c + 1;
 							else
 								well.index = c * rows + r + 1;
@@ -633,7 +634,7 @@ namespace Pelmemex.VelnoRia.DataModel
 							string row			= Convert.ToString((char)(r + row_begin));
 							
 							ChipUIRenderingDefinitionWell well = new ChipUIRenderingDefinitionWell();							
-							if (sampleContainer.IndexedMethod == eContainerIndexdMethod.Column)
+							if (sampleContainer.IndexedMethod == ContainerBase.eIndexedMethod.RowByRow)
 								well.index = r * sampleContainer.iNumberOfColumns + c + 1;
 							else
 								well.index = c * rows + r + 1;

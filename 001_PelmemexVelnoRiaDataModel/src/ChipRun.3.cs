@@ -2,7 +2,6 @@ using System;
 using Pelmemex.VelnoRia.DataModel.Images;
 using System.Xml.Serialization;
 using System.Runtime.Serialization.Formatters.Soap;
-using SerializationBinders;
 using System.Drawing;
 
 namespace Pelmemex.VelnoRia.DataModel
@@ -672,7 +671,7 @@ namespace Pelmemex.VelnoRia.DataModel
 
                     if (useRawIntensityOnly)
                     {
-                        doseMeterReading = combinedChipRunData.DoseMeterReadings[0][imageIndex];
+                        doseMeterReading = subCombinedChipRunData.DoseMeterReadings[chipRunNameIndex][imageIndex];
                     }
 
                     combinedChipRunData.DoseMeterReadings[flattenedChipRunsCount][imageIndex] = doseMeterReading;
@@ -747,7 +746,7 @@ namespace Pelmemex.VelnoRia.DataModel
 
             for (int chipRunIndex = 0; chipRunIndex < combinedChipRunData.ChipRunBarcodes.Length; chipRunIndex++)
             {
-                if (chipRunIndex != numberOfChipRuns - 1)
+                if (chipRunIndex != combinedChipRunData.ChipRunBarcodes.Length - 1)
                 {
                     combinedChipRun.Description += " " + combinedChipRunData.ChipRunBarcodes[chipRunIndex] + ",";
                 }

@@ -1,9 +1,6 @@
 using Pelmemex.VelnoRia.Common;
 using Pelmemex.VelnoRia.DataModel.Dispensing;
-using Pelmemex.VelnoRia.DataModel.ImageInfoContainer.Common;
 using Pelmemex.VelnoRia.DataModel.Images;
-using Pelmemex.VelnoRia.DataModel.ModelConverters;
-using Pelmemex.VelnoRia.DataModel.ModelConverters.IndexConverter;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -1339,7 +1336,7 @@ namespace Pelmemex.VelnoRia.DataModel
             }
 
             string szFormat = "00";
-            if (chipDefinition.sampleContainer.iNumberOfWells >= 100)
+            if (chipDefinition.reagentContainer.iNumberOfWells >= 100)
             {
                 szFormat = "000";
             }

@@ -1,7 +1,5 @@
-using Pelmemex.VelnoRia.AnalysisReport;
 using Pelmemex.VelnoRia.Common;
 using Pelmemex.VelnoRia.DataModel.Images;
-using Pelmemex.VelnoRia.Utilities;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -528,7 +526,7 @@ namespace Pelmemex.VelnoRia.DataModel
 
 		private void InitializeSampleIndexByChamberIndices()
 		{
-			if (numberOfXWells == -1 && numberOfYWells == -1)
+			if (numberOfXWells < 1 && numberOfYWells < 1)
 			{
 				SetChamberDimensions();
 			}
@@ -696,7 +694,7 @@ namespace Pelmemex.VelnoRia.DataModel
 			{
 				return null;
 			}
-			Container reagentContainter = GetReagentContainter();
+			ContainerBase reagentContainter = GetReagentContainter();
 			DetectorContainer detectorContainer = reagentContainter as DetectorContainer;
 			if (detectorContainer == null)
 			{
@@ -789,7 +787,7 @@ namespace Pelmemex.VelnoRia.DataModel
 				string value2 = "";
 				string value3 = "";
 				string value4 = "";
-				if (!block.GetDataItem("Well Location", i, ref value))
+				if (!block.GetDataItem("Well Location", i, out value))
 				{
 					continue;
 				}
@@ -804,9 +802,9 @@ namespace Pelmemex.VelnoRia.DataModel
 				}
 				if (importSamples)
 				{
-					block.GetDataItem("Sample Name", i, ref value2);
-					block.GetDataItem("Sample Concentration", i, ref value3);
-					block.GetDataItem("Sample Type", i, ref value4);
+					block.GetDataItem("Sample Name", i, out value2);
+					block.GetDataItem("Sample Concentration", i, out value3);
+					block.GetDataItem("Sample Type", i, out value4);
 					double relConcentration = 0.0;
 					try
 					{
@@ -830,10 +828,10 @@ namespace Pelmemex.VelnoRia.DataModel
 				for (int j = num; j < numberDataColumns; j++)
 				{
 					string value5 = "";
-					if (block.GetHeaderItem(0, j, ref value5))
+					if (block.GetHeaderItem(0, j, out value5))
 					{
 						string value6 = "";
-						if (block.GetDataItem(value5, i, ref value6))
+						if (block.GetDataItem(value5, i, out value6))
 						{
 							ReagentMix reagentMixByInlet = GetReagentMixByInlet(num2);
 							if (reagentMixByInlet != null)
@@ -843,7 +841,7 @@ namespace Pelmemex.VelnoRia.DataModel
 								{
 									detector.Name = value6;
 									string value7 = "";
-									if (block.GetDataItem(value5 + " Type", i, ref value7))
+									if (block.GetDataItem(value5 + " Type", i, out value7))
 									{
 										detector.SetTypeByName(value7);
 									}
@@ -894,27 +892,27 @@ namespace Pelmemex.VelnoRia.DataModel
 					cSVReaderBlock.DataLayout = Layout.VERT;
 					cSVReaderBlock.NumberOfHeaders = 1;
 					string value = string.Empty;
-					if (!cSVReaderBlock.GetDataItem("File Format", 0, ref value))
+					if (!cSVReaderBlock.GetDataItem("File Format", 0, out value))
 					{
 						throw new Exception("File format field is missing");
 					}
 					string value2 = string.Empty;
-					if (!cSVReaderBlock.GetDataItem("DA Plate Name", 0, ref value2))
+					if (!cSVReaderBlock.GetDataItem("DA Plate Name", 0, out value2))
 					{
 						throw new Exception("DA Plate Name field is missing");
 					}
 					string value3 = string.Empty;
-					if (!cSVReaderBlock.GetDataItem("Barcode ID", 0, ref value3))
+					if (!cSVReaderBlock.GetDataItem("Barcode ID", 0, out value3))
 					{
 						throw new Exception("Barcode ID field is missing");
 					}
 					string value4 = string.Empty;
-					if (!cSVReaderBlock.GetDataItem("File Format", 0, ref value4))
+					if (!cSVReaderBlock.GetDataItem("File Format", 0, out value4))
 					{
 						throw new Exception("File format field is missing");
 					}
 					string value5 = string.Empty;
-					if (!cSVReaderBlock.GetDataItem("Plate Type", 0, ref value5))
+					if (!cSVReaderBlock.GetDataItem("Plate Type", 0, out value5))
 					{
 						throw new Exception("Plate Type field is missing");
 					}

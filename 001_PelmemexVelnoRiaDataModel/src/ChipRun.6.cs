@@ -43,7 +43,7 @@ namespace Pelmemex.VelnoRia.DataModel
 				string allele1Name = "";
 				string allele2Name = "";
 
-				if (block.GetDataItem("Well Location", nRow, ref strTemp))
+				if (block.GetDataItem("Well Location", nRow, out strTemp))
 				{
 					int nWell = 0;
 					int nRowNumber = 0;
@@ -61,13 +61,13 @@ namespace Pelmemex.VelnoRia.DataModel
 					}
 					else
 					{
-						if (!Utilities.ParsePlatePosition(strTemp, ref nRowNumber, ref nColumn))
+						if (!Utilities.ParsePlatePosition(strTemp, out nRowNumber, out nColumn))
 							continue;
 					}
 
-					block.GetDataItem("Assay Name", nRow, ref assayName);
-					block.GetDataItem(allele1Header, nRow, ref allele1Name);
-					block.GetDataItem(allele2Header, nRow, ref allele2Name);
+					block.GetDataItem("Assay Name", nRow, out assayName);
+					block.GetDataItem(allele1Header, nRow, out allele1Name);
+					block.GetDataItem(allele2Header, nRow, out allele2Name);
 
 					ReagentMix reagentMix;
 					try
@@ -169,7 +169,7 @@ namespace Pelmemex.VelnoRia.DataModel
 			allele2Header = pGenotypeAppData.LabelSetup.GetAlleleLabelFromProbeType(this.probeTypeArray[1].Name) + " Name";
 
 			string[] plateHeader = { "File Format", "Assay Plate Name", "Barcode ID", "Description", "Plate Type" };
-			string[] assayHeader = { "Well Location", "Assay Name", allele2Header, allele2Header };
+			string[] assayHeader = { "Well Location", "Assay Name", allele1Header, allele2Header };
 			String strFormat = "GenoType Format V1.0";
 
 			String strName = "", strBarcode = "", strName1 = "", strBarcode1 = "";
@@ -198,22 +198,22 @@ namespace Pelmemex.VelnoRia.DataModel
 							pBlock.NumberOfHeaders = 1;
 
 							String strValue = "";
-							if (!pBlock.GetDataItem("File Format", 0, ref strValue))
+							if (!pBlock.GetDataItem("File Format", 0, out strValue))
 								return false;
 
 							if (!strValue.ToUpper().Contains(strFormat.ToUpper()))
 								return false;
 
-							if (!pBlock.GetDataItem("Plate Type", 0, ref strPlateType))
+							if (!pBlock.GetDataItem("Plate Type", 0, out strPlateType))
 								return false;
 
 							if (strPlateType == "Inlets")
 								bIsInletType = true;
 
-							pBlock.GetDataItem("Assay Plate Name", 0, ref strName);
-							pBlock.GetDataItem("Barcode ID", 0, ref strBarcode);
-							pBlock.GetDataItem("Assay Plate Name", 1, ref strName1);
-							pBlock.GetDataItem("Barcode ID", 1, ref strBarcode1);
+							pBlock.GetDataItem("Assay Plate Name", 0, out strName);
+							pBlock.GetDataItem("Barcode ID", 0, out strBarcode);
+							pBlock.GetDataItem("Assay Plate Name", 1, out strName1);
+							pBlock.GetDataItem("Barcode ID", 1, out strBarcode1);
 						}
 						else if (pBlock.TestBlockHeaders(0, Layout.Horizontal, assayHeader) == Confidence.Sure)
 						{
@@ -297,7 +297,7 @@ namespace Pelmemex.VelnoRia.DataModel
 
 					foreach (ImmunoWellInfo aWell in immunoWells)
 					{
-						if (Utilities.ParsePlatePosition(aWell.Location, ref row, ref column))
+						if (Utilities.ParsePlatePosition(aWell.Location, out row, out column))
 						{
 							ImmunoComponentSolutionMix immunoCSolMix = this.ImmunoColumnsContainer.GetImmunoComponentSolutionMix(column, row);
 							if (immunoCSolMix == null)
@@ -395,7 +395,7 @@ namespace Pelmemex.VelnoRia.DataModel
 
 					foreach (ImmunoWellInfo aWell in immunoWells)
 					{
-						if (Utilities.ParsePlatePosition(aWell.Location, ref row, ref column))
+						if (Utilities.ParsePlatePosition(aWell.Location, out row, out column))
 						{
 							ImmunoComponentSolutionMix immunoCSolMix = this.ImmunoRowsContainer.GetImmunoComponentSolutionMix(column, row);
 							if (immunoCSolMix == null)
@@ -524,7 +524,7 @@ namespace Pelmemex.VelnoRia.DataModel
 
 						foreach (WellInfo well in listWellInfo)
 						{
-							if (Utilities.ParsePlatePosition(well.Location, ref row, ref column))
+							if (Utilities.ParsePlatePosition(well.Location, out row, out column))
 							{
 								Sample sample = sampleContainer.GetSample(column, row);
 								if (sample == null)
@@ -866,7 +866,7 @@ namespace Pelmemex.VelnoRia.DataModel
 					if (plateType == eContainerType.SBSPlate)
 					{
 						int row = 0, column = 0;
-						if (Utilities.ParsePlatePosition(well.Location, ref row, ref column))
+						if (Utilities.ParsePlatePosition(well.Location, out row, out column))
 							reagent = reagentContainerTemp.GetReagent(column, row, ProbeTypeName);
 					}
 					else

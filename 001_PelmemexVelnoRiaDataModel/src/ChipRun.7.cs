@@ -6,7 +6,6 @@ using System.Collections;
 using System.Runtime.Serialization;
 using Pelmemex.VelnoRia.DataModel.Images;
 using System.IO;
-using Pelmemex.VelnoRia.DataModel.ImmunoMatrix;
 using System.Collections.Generic;
 
 namespace Pelmemex.VelnoRia.DataModel
@@ -91,8 +90,8 @@ namespace Pelmemex.VelnoRia.DataModel
                 {
                     if ((ReagentContainer.ContainerType == eContainerType.FICC))
                     {
-                        if (ReagentContainer.iNumberOfColumns != chipDefinition.sampleContainer.iNumberOfColumns
-                            || ReagentContainer.iNumberOfRows != chipDefinition.sampleContainer.iNumberOfRows)
+                        if (ReagentContainer.iNumberOfColumns != chipDefinition.reagentContainer.iNumberOfColumns
+                            || ReagentContainer.iNumberOfRows != chipDefinition.reagentContainer.iNumberOfRows)
                             blRet = false;
                     }
                 }
@@ -111,7 +110,7 @@ namespace Pelmemex.VelnoRia.DataModel
             if (blRet)
             {
                 this.ImmunoColumnsContainer = ReagentContainer;
-                IsSampleContentModifiedForAnalysis = true;
+                IsReagentContentModifiedForAnalysis = true;
                 IsModified = true;
             }
             return blRet;
@@ -512,7 +511,7 @@ namespace Pelmemex.VelnoRia.DataModel
                     else
                     {
                         src_container.ToChipContainerMapping = SampleMapping;
-                        IsSampleContentModifiedForAnalysis = true;
+                        IsReagentContentModifiedForAnalysis = true;
                         IsModified = true;
                     }
                 }

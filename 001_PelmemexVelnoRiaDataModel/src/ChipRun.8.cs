@@ -4,13 +4,8 @@ using System.IO;
 using Pelmemex.VelnoRia.Common;
 using Pelmemex.VelnoRia.DataModel.Dispensing;
 using Pelmemex.VelnoRia.DataModel.Images;
-using Pelmemex.VelnoRia.DataModel.PrimerDB;
-using Pelmemex.VelnoRia.DataModel.PSI.NewGeneration;
 using Pelmemex.VelnoRia.DataModel.Protocol.Templates;
-using Pelmemex.VelnoRia.DataModel.Security;
 using System.Collections.Generic;
-using Pelmemex.VelnoRia.DataModel.SNP;
-using Pelmemex.VelnoRia.DataModel.GeneExpression;
 
 namespace Pelmemex.VelnoRia.DataModel
 {
@@ -412,13 +407,13 @@ namespace Pelmemex.VelnoRia.DataModel
 			}
 
 			// Test output directory's state
-			string szTempFullPathDirectory = szOutputDirectory + "\\ChipRun.bml";
+			string szTempFullPathDirectory = Path.Combine(szOutputDirectory, "ChipRun.bml");
 			if (bSecondaryAnalysisSucceeded && System.IO.File.Exists(szTempFullPathDirectory) == true)
 			{
 				szError = "Error: " + szTempFullPathDirectory + " already exists.\n";
 				bSecondaryAnalysisSucceeded = false;
 			}
-			string szTempDataDirectory = szOutputDirectory + "\\Data";
+			string szTempDataDirectory = Path.Combine(szOutputDirectory, "Data");
 
 			if (bSecondaryAnalysisSucceeded)
 			{
@@ -436,13 +431,13 @@ namespace Pelmemex.VelnoRia.DataModel
 			if (bSecondaryAnalysisSucceeded)
 			{
 				// Copy the retained image data into the new directory structure.
-				string szTempSrcImagePath = System.IO.Path.GetDirectoryName(Filename) + "\\Data";
+				string szTempSrcImagePath = Path.Combine(System.IO.Path.GetDirectoryName(Filename), "Data");
 				string szTempDstImagePath = szTempDataDirectory;
 				for (int i = 0; i < iExpectedProbeArrayLength; ++i)
 				{
 					BMImage image = (BMImage)this.ImageDataArrayList[i];
-					string szTempSrcImageFullPathFilename = szTempSrcImagePath + "\\" + image.FileName;
-					string szTempDstImageFullPathFilename = szTempDstImagePath + "\\" + image.FileName;
+					string szTempSrcImageFullPathFilename = Path.Combine(szTempSrcImagePath, image.FileName);
+					string szTempDstImageFullPathFilename = Path.Combine(szTempDstImagePath, image.FileName);
 
                     System.IO.File.Copy(szTempSrcImageFullPathFilename, szTempDstImageFullPathFilename);
 				}
@@ -998,13 +993,13 @@ namespace Pelmemex.VelnoRia.DataModel
 					}
 					Directory.Delete(outputDataDirectory);
 				}
-				string szTempFileFullPath = szOutputDirectory + "\\" + "ChipRun.bml";
+				string szTempFileFullPath = Path.Combine(szOutputDirectory, "ChipRun.bml");
 				if (File.Exists(szTempFileFullPath) == true)
 				{
 					File.Delete(szTempFileFullPath);
 				}
 
-				string szTempFileFullPathNoExt = szOutputDirectory + "\\" + Path.GetFileNameWithoutExtension(szTempFileFullPath);
+				string szTempFileFullPathNoExt = Path.Combine(szOutputDirectory, Path.GetFileNameWithoutExtension(szTempFileFullPath));
 				string szTempProcessedBinFilename = szTempFileFullPathNoExt + ".Processed.bin";
 				if(File.Exists(szTempProcessedBinFilename) == true)
                 {
@@ -1114,9 +1109,9 @@ namespace Pelmemex.VelnoRia.DataModel
 			// Create array list of new BMImages
 			newChipRun.iNumOfImageData			= dyeNames.Length * numCycles;
 			newChipRun.ImageDataArrayList		= new ArrayList();
-			for (int i = 0; i < dyeNames.Length; ++i)
+			for (int j = 0; j < numCycles; ++j)
             {
-				for (int j = 0; j < numCycles; ++j)
+				for (int i = 0; i < dyeNames.Length; ++i)
                 {					
 					BMImage img					= new BMImage();
 					if (i == 0)

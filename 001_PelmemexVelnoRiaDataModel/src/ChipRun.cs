@@ -523,8 +523,8 @@ namespace Pelmemex.VelnoRia.DataModel
 
             //check partial annotation of inputChipRuns[i]
             //for 2D consistency later
-            allReagentsAnnotated = AreAllReagentsAnnotated(chipRun);
-            allSamplesAnnotated = AreAllSamplesAnnotated(chipRun);
+            allReagentsAnnotated &= AreAllReagentsAnnotated(chipRun);
+            allSamplesAnnotated &= AreAllSamplesAnnotated(chipRun);
 
             if ((!allSamplesAnnotated) && (!allReagentsAnnotated))
             {

@@ -212,7 +212,7 @@ namespace Pelmemex.VelnoRia.DataModel
             {
                 return (false);
             }
-            bool bAppTypeSelected = VelnoRiaApplications.NONE != m_ObjCurrentChipRun.ApplicationType;
+            bool bAppTypeSelected = VelnoRiaApplications.None != m_ObjCurrentChipRun.ApplicationType;
             bRet = m_ObjCurrentChipRun.InitChipRunApplicationType();
             if (!bAppTypeSelected)
             {
@@ -371,7 +371,6 @@ namespace Pelmemex.VelnoRia.DataModel
             lock (syncLock)
             {
                 instance = null;
-                syncLock = null;
             }
         }
 

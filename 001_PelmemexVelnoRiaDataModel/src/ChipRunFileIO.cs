@@ -136,6 +136,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 SoapFormatter objSOAPF = new SoapFormatter();
 
                 objSOAPF.Binder = new ChipRunSerializationBinder();
+                objSOAPF.SurrogateSelector = SoapDateTimeSurrogate.CreateSelector();
                 objChipRun = objSOAPF.Deserialize(objStream) as ChipRun;
                 if (objChipRun != null)
                 {
@@ -176,6 +177,7 @@ namespace Pelmemex.VelnoRia.DataModel
                     SoapFormatter objSOAPF = new SoapFormatter();
                     
                     objSOAPF.Binder = new ChipRunSerializationBinder();
+                    objSOAPF.SurrogateSelector = SoapDateTimeSurrogate.CreateSelector();
                     objChipRun = objSOAPF.Deserialize(objStream) as ChipRun;
                     if (objChipRun != null)
                     {

@@ -154,7 +154,7 @@ namespace Pelmemex.VelnoRia.DataModel
         {
             string filename = null;
             if (RegistryAccess.GetValue(RegistryAccess.FlexArrayUsageTrackingFileName,
-                ref filename))
+                out filename))
                 if (File.Exists(filename))
                     return true;
             return false;
@@ -164,7 +164,7 @@ namespace Pelmemex.VelnoRia.DataModel
         {
             string filename = null;
             if (RegistryAccess.GetValue(RegistryAccess.FlexArrayUsageTrackingFileName,
-                ref filename))
+                out filename))
             {
                 ChipUsageDB db = ChipUsageDB.Open(filename);
                 if (db != null)
@@ -178,7 +178,7 @@ namespace Pelmemex.VelnoRia.DataModel
         {
             string filename = null;
             if (RegistryAccess.GetValue(RegistryAccess.FlexArrayUsageTrackingFileName,
-                ref filename))
+                out filename))
             {
                 ChipUsageDB db = ChipUsageDB.Open(filename);
                 if (db != null)
@@ -194,7 +194,7 @@ namespace Pelmemex.VelnoRia.DataModel
             string filename = null;
             int RemainDays = 0;
             if (RegistryAccess.GetValue(RegistryAccess.FlexArrayUsageTrackingFileName,
-                ref filename))
+                out filename))
             {
                 ChipUsageDB db = ChipUsageDB.Open(filename);
                 if (db != null)
@@ -215,7 +215,7 @@ namespace Pelmemex.VelnoRia.DataModel
         {
             string filename = null;
             if (RegistryAccess.GetValue(RegistryAccess.FlexArrayUsageTrackingFileName,
-                ref filename))
+                out filename))
             {
                 ChipUsageDB db = ChipUsageDB.Open(filename);
                 if (db != null)

@@ -619,7 +619,7 @@ namespace Pelmemex.VelnoRia.DataModel
 
             if (var2 == null)
             {
-                return nVar1NDX;
+                return (nVar1NDX * MAXVARIABLES);
             }
 
             if (strValue2 == null)

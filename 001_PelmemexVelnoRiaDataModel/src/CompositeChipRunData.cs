@@ -1,10 +1,8 @@
 using System;
-using Utilities.Math;
 using System.Drawing;
 using System.Runtime.Serialization;
 using Pelmemex.VelnoRia.DataModel;
 using Pelmemex.VelnoRia.Common;
-using Pelmemex.VelnoRia.DataModel.Plate;
 
 namespace Pelmemex.VelnoRia.DataModel
 {
@@ -358,8 +356,8 @@ namespace Pelmemex.VelnoRia.DataModel
             if (!System.IO.Directory.Exists(DATA_FILE_PATH.DefaultChipRunCommentsAcceleratorKeysDirector))
                 System.IO.Directory.CreateDirectory(DATA_FILE_PATH.DefaultChipRunCommentsAcceleratorKeysDirector);
 
-            string fileName = DATA_FILE_PATH.DefaultChipRunCommentsAcceleratorKeysDirector +
-                "\\DefaultChipRunCommentsAcceleratorKeys.dft";
+            string fileName = System.IO.Path.Combine(DATA_FILE_PATH.DefaultChipRunCommentsAcceleratorKeysDirector,
+                "DefaultChipRunCommentsAcceleratorKeys.dft");
             return SaveAs(chipRunCommentsAcceleratorKeys, fileName);
         }
         public static bool SaveAs(ChipRunCommentsAcceleratorKeys chipRunCommentsAcceleratorKeys, string fileName)
@@ -396,8 +394,8 @@ namespace Pelmemex.VelnoRia.DataModel
             if (!System.IO.Directory.Exists(DATA_FILE_PATH.DefaultChipRunCommentsAcceleratorKeysDirector))
                 System.IO.Directory.CreateDirectory(DATA_FILE_PATH.DefaultChipRunCommentsAcceleratorKeysDirector);
 
-            string fileName = DATA_FILE_PATH.DefaultChipRunCommentsAcceleratorKeysDirector +
-                "\\DefaultChipRunCommentsAcceleratorKeys.dft";
+            string fileName = System.IO.Path.Combine(DATA_FILE_PATH.DefaultChipRunCommentsAcceleratorKeysDirector,
+                "DefaultChipRunCommentsAcceleratorKeys.dft");
 
             if (System.IO.File.Exists(fileName))
                 return Open(fileName);

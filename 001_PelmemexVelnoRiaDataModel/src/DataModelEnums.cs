@@ -8,7 +8,12 @@ namespace Pelmemex.VelnoRia.DataModel
     public enum eContainerType
     {
         SBSPlate = 0,
-        FICC = 1
+        FICC = 1,
+        SBS96MicroLitreVolume = 2,
+        Plate = SBSPlate,
+        Plate384 = SBSPlate,
+        PlateFormat = SBSPlate,
+        ChipDefinition = FICC
     }
     #endregion
 
@@ -19,7 +24,11 @@ namespace Pelmemex.VelnoRia.DataModel
         SBS96 = 0,
         SBS384 = 1,
         SBS1536 = 2,
-        SBS384Mod = 3
+        SBS384Mod = 3,
+        DID96 = 4,
+        D48 = 5,
+        Undefined = 6,
+        Unknown = Undefined
     }
     #endregion
 
@@ -56,7 +65,9 @@ namespace Pelmemex.VelnoRia.DataModel
         [Description("Antigen")]
         Antigen,
         [Description("Unknown")]
-        Unknown
+        Unknown,
+        [Description("MBA Mix")]
+        MBA_MIX
     }
     #endregion
 
@@ -152,7 +163,8 @@ namespace Pelmemex.VelnoRia.DataModel
 		Allele22,
 		NTC,
 		NoCall,
-		Invalid			
+		Invalid,
+		CallNum
 	}
 #endregion
 	
@@ -161,7 +173,8 @@ namespace Pelmemex.VelnoRia.DataModel
 	{
 		Blank = -3,
 		NoCall,
-		Invalid
+		Invalid,
+		Resolve = Blank
 	}
 	#endregion	
 	

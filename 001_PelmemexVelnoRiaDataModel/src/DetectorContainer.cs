@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Runtime.Serialization.Formatters.Soap;
-using Pelmemex.VelnoRia.DataModel.IFC;
 
 namespace Pelmemex.VelnoRia.DataModel
 {
@@ -10,7 +9,7 @@ namespace Pelmemex.VelnoRia.DataModel
     {
         virtual public string GetTypeName()
         {
-            return this.TestName;
+            return TestName;
         }
         virtual public bool SetTypeByName(string typeName)
         {

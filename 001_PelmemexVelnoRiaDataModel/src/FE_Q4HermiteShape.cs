@@ -36,8 +36,8 @@ namespace Pelmemex.VelnoRia.DataModel
                 var values = new double[] { N(i), dN(i).Item1, dN(i).Item2, d2N(i).Item3 };
                 for (int j = 0; j < dof; j++)
                 {
-                    double value = shapeMatrix.GetElement(rowIndex, columnIndex + j) + values[j];
-                    shapeMatrix.SetElement(rowIndex, columnIndex + j, value * factor);
+                    double value = shapeMatrix.GetElement(rowIndex, columnIndex + j) + values[j] * factor;
+                    shapeMatrix.SetElement(rowIndex, columnIndex + j, value);
                 }
             }
         }

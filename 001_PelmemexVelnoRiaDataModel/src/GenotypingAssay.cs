@@ -12,13 +12,10 @@
  */
 using System;
 using Pelmemex.VelnoRia.DataModel;
-using ClusteringNew;
 using Microsoft.Win32;
 using System.Collections;
 using System.IO;
 using System.Runtime.Serialization;
-using Pelmemex.VelnoRia.Common.ImagingProcessing.Cluster;
-using Pelmemex.VelnoRia.Common.ImagingProcessing.ClusterApplyNormalization;
 
 namespace Pelmemex.VelnoRia.DataModel
 {
@@ -68,8 +65,8 @@ namespace Pelmemex.VelnoRia.DataModel
 
         [NonSerialized]
         [System.Xml.Serialization.XmlIgnore]
-        public Pelmemex.VelnoRia.Common.ImagingProcessing.Cluster.AssayClusterInfo FinalClusterInfo =
-            new Pelmemex.VelnoRia.Common.ImagingProcessing.Cluster.AssayClusterInfo();
+        public AssayClusterInfo FinalClusterInfo =
+            new AssayClusterInfo();
 
         #region ICloneable Members
 
@@ -495,12 +492,12 @@ namespace Pelmemex.VelnoRia.DataModel
         /// InletIndex is one-based, so inlet 1 reads slot 0; any failure, such as an index out of
         /// range, yields null instead of an exception.
         /// </summary>
-        public Pelmemex.VelnoRia.Common.ImagingProcessing.Cluster.AssayClusterInfo GetAssayClusterInfor(int InletIndex)
+        public AssayClusterInfo GetAssayClusterInfor(int InletIndex)
         {
-            Pelmemex.VelnoRia.Common.ImagingProcessing.Cluster.AssayClusterInfo classifier = null;
+            AssayClusterInfo classifier = null;
             try
             {
-                classifier = Classifiers[InletIndex - 1] as Pelmemex.VelnoRia.Common.ImagingProcessing.Cluster.AssayClusterInfo;
+                classifier = Classifiers[InletIndex - 1] as AssayClusterInfo;
             }
             catch (Exception)
             {
@@ -636,7 +633,7 @@ namespace Pelmemex.VelnoRia.DataModel
                     {
                         // The classifier is a clone of the assay's merged clusters, so normalizing
                         // it for this run works on the clone instead of the database's own object.
-                        Pelmemex.VelnoRia.Common.ImagingProcessing.Cluster.AssayClusterInfo newACI = ga.FinalClusterInfo.Clone();
+                        AssayClusterInfo newACI = ga.FinalClusterInfo.Clone();
                         // The first assay with the inlet's name decides the result: if none of its
                         // three genotype clusters has points, the search stops and the inlet gets
                         // a null slot.

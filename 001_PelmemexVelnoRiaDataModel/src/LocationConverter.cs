@@ -117,7 +117,7 @@ namespace Pelmemex.VelnoRia.DataModel
             double retVal = 0;
             if (center != null)
             {  
-                if (gtlabel == null || gtlabel.Allele1Axis == GenoTypeLabelingSetup.eAlleleAxis.X)
+                if (gtlabel == null || gtlabel.Allele1Axis == AlleleAxis.X)
                 {
                     retVal = center[0];	
                 }
@@ -133,7 +133,7 @@ namespace Pelmemex.VelnoRia.DataModel
             double retVal = 0;
             if (center != null)
             {  
-                if (gtlabel == null || gtlabel.Allele1Axis == GenoTypeLabelingSetup.eAlleleAxis.X)
+                if (gtlabel == null || gtlabel.Allele1Axis == AlleleAxis.X)
                 {
                     retVal = center[1];	
                 }
@@ -151,7 +151,7 @@ namespace Pelmemex.VelnoRia.DataModel
             double[] retCenter = null;
             if (center != null)
             {
-                if (gtlabel == null || gtlabel.Allele1Axis == GenoTypeLabelingSetup.eAlleleAxis.X)
+                if (gtlabel == null || gtlabel.Allele1Axis == AlleleAxis.X)
                 {
                     retCenter = center;
                 }
@@ -170,7 +170,7 @@ namespace Pelmemex.VelnoRia.DataModel
             double[] retAxis = null;
             if (majorAxis != null)
             {
-                if (gtlabel == null || gtlabel.Allele1Axis == GenoTypeLabelingSetup.eAlleleAxis.X)
+                if (gtlabel == null || gtlabel.Allele1Axis == AlleleAxis.X)
                 {
                     retAxis = majorAxis;
                 }
@@ -188,7 +188,7 @@ namespace Pelmemex.VelnoRia.DataModel
             double[] retAxis = null;
             if (minorAxis != null)
             {
-                if (gtlabel == null || gtlabel.Allele1Axis == GenoTypeLabelingSetup.eAlleleAxis.X)
+                if (gtlabel == null || gtlabel.Allele1Axis == AlleleAxis.X)
                 {
                     retAxis = minorAxis;
                 }

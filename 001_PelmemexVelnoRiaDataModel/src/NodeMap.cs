@@ -101,12 +101,12 @@ namespace Pelmemex.VelnoRia.DataModel
             //   0 ----2---- 4----6
 
             int globalElementItr = 0;
-            // Element (i, j) starts at (n + 1) * i + j, and corners 3 and 2 lie one stride of n +
+            // Element (i, j) starts at (m + 1) * i + j, and corners 3 and 2 lie one stride of m +
             // 1 after corners 0 and 1.
             for (int i = 0; i < this.n; i++)
             {
                 // Index to the beginning of the local element.
-                int elementStartIndex = (this.n + 1) * i;
+                int elementStartIndex = (this.m + 1) * i;
                 for (int j = 0; j < this.m; j++)
                 {
                     // Keep track of where the start of the element is.
@@ -114,8 +114,8 @@ namespace Pelmemex.VelnoRia.DataModel
                     int localElementStartIndex = elementStartIndex + j;
                     localToGlobal[globalElementItr, 0] = localElementStartIndex;
                     localToGlobal[globalElementItr, 1] = localElementStartIndex + 1;
-                    localToGlobal[globalElementItr, 2] = localElementStartIndex + (this.n + 1) + 1;
-                    localToGlobal[globalElementItr, 3] = localElementStartIndex + (this.n + 1);
+                    localToGlobal[globalElementItr, 2] = localElementStartIndex + (this.m + 1) + 1;
+                    localToGlobal[globalElementItr, 3] = localElementStartIndex + (this.m + 1);
 
                     globalElementItr++;
                 }

@@ -9,7 +9,6 @@ using System;
 using System.Drawing;
 
 using DotNetMatrix;
-using MexWrapper;
 
 namespace Pelmemex.VelnoRia.DataModel
 {
@@ -234,7 +233,7 @@ namespace Pelmemex.VelnoRia.DataModel
             get
             {
 
-                return 729.9f * (1f / 3 - zai) * (1 - zai_2) * (1f / 3 - eta) * (1 - eta_2) / 256;
+                return 729f * (1f / 3 - zai) * (1 - zai_2) * (1f / 3 - eta) * (1 - eta_2) / 256;
             }
         }
 
@@ -243,7 +242,7 @@ namespace Pelmemex.VelnoRia.DataModel
             get
             {
 
-                return 729.9f * (1f / 3 + zai) * (1 - zai_2) * (1f / 3 - eta) * (1 - eta_2) / 256;
+                return 729f * (1f / 3 + zai) * (1 - zai_2) * (1f / 3 - eta) * (1 - eta_2) / 256;
             }
         }
 
@@ -252,7 +251,7 @@ namespace Pelmemex.VelnoRia.DataModel
             get
             {
 
-                return 729.9f * (1f / 3 + zai) * (1 - zai_2) * (1f / 3 + eta) * (1 - eta_2) / 256;
+                return 729f * (1f / 3 + zai) * (1 - zai_2) * (1f / 3 + eta) * (1 - eta_2) / 256;
             }
         }
 
@@ -261,7 +260,7 @@ namespace Pelmemex.VelnoRia.DataModel
             get
             {
 
-                return 729.9f * (1f / 3 - zai) * (1 - zai_2) * (1f / 3 + eta) * (1 - eta_2) / 256;
+                return 729f * (1f / 3 - zai) * (1 - zai_2) * (1f / 3 + eta) * (1 - eta_2) / 256;
             }
         }
 

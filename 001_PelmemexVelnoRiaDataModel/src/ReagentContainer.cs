@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using Pelmemex.VelnoRia.Common;
 using Pelmemex.VelnoRia.DataModel.Dispensing;
-using Pelmemex.VelnoRia.DataModel.IFC;
-using Pelmemex.VelnoRia.DataModel.PID;
 
 namespace Pelmemex.VelnoRia.DataModel
 {
@@ -90,7 +88,7 @@ namespace Pelmemex.VelnoRia.DataModel
 
             if (this.ContainerType == Pelmemex.VelnoRia.DataModel.eContainerType.FICC)
             {
-                if (this.IndexedMethod == eWellIndexedMethod.AcrossThenDown)
+                if (this.IndexedMethod == ContainerBase.eIndexedMethod.RowByRow)
                 {
                     iVal = (rowOrder - 1) * this.iNumberOfColumns + (columnOrder - 1);
                 }
@@ -123,7 +121,7 @@ namespace Pelmemex.VelnoRia.DataModel
             }
 
             int reagMixIdx = -1;
-            if (IndexedMethod == eWellIndexedMethod.AcrossThenDown)
+            if (IndexedMethod == ContainerBase.eIndexedMethod.RowByRow)
             {
                 reagMixIdx = (row_index - 1) * iNumberOfColumns + (col_index - 1);
             }
@@ -161,7 +159,7 @@ namespace Pelmemex.VelnoRia.DataModel
             }
 
             int reagMixIdx = -1;
-            if (IndexedMethod == eWellIndexedMethod.AcrossThenDown)
+            if (IndexedMethod == ContainerBase.eIndexedMethod.RowByRow)
             {
                 reagMixIdx = (row_index - 1) * iNumberOfColumns + (col_index - 1);
             }

@@ -454,6 +454,7 @@ namespace Pelmemex.VelnoRia.DataModel
 
             try
             {
+                this.fileStream.SetLength(0);
                 this.Serialize<GenotypingAssayDatabase>(this.fileStream, callback, backgroundWorker);
             }
             catch (System.IO.IOException)
@@ -475,7 +476,7 @@ namespace Pelmemex.VelnoRia.DataModel
 
             try
             {
-
+                fileStream.SetLength(0);
                 BinaryFormatter formatter = new BinaryFormatter();
                 formatter.Serialize(fileStream, this);
             }

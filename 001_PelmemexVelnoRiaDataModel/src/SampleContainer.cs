@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Pelmemex.VelnoRia.DataModel.Dispensing;
-using Pelmemex.VelnoRia.DataModel.Variables;
 
 namespace Pelmemex.VelnoRia.DataModel
 {
@@ -206,7 +205,7 @@ namespace Pelmemex.VelnoRia.DataModel
             if (this.ContainerType == eContainerType.FICC)
             {
 
-                if (this.IndexedMethod == eIndexMethod.ByRow)
+                if (this.IndexedMethod == ContainerBase.eIndexedMethod.RowByRow)
                 {
                     // index by row
                     useOrder = (rowOrder - 1) * iNumberOfColumns + (columnOrder - 1);
@@ -248,7 +247,7 @@ namespace Pelmemex.VelnoRia.DataModel
             int useOrder = -1;
 
             // Index starts with 1.
-            if (IndexedMethod == eIndexMethod.ByRow)
+            if (IndexedMethod == ContainerBase.eIndexedMethod.RowByRow)
             {
                 // index by row
                 useOrder = (row_index - 1) * iNumberOfColumns + (col_index - 1);

@@ -16,5 +16,18 @@ namespace Pelmemex.VelnoRia.Common
 		public static readonly string DefaultChipRunCommentsAcceleratorKeysDirector = Path.Combine(DefaultsPrefixPath, "ChipRunComments");
 		public static readonly string DefaultGenoTypeLabelDirectory = Path.Combine(DefaultsPrefixPath, "GenoTypeLabels");
 		public static readonly string DefaultMeltingCurveAnalysisDirectory = Path.Combine(DefaultsPrefixPath, "MeltingCurveAnalysis");
+		public static readonly string DefaultReagentMappingDirectory = Path.Combine(DefaultsPrefixPath, "ReagentMappings");
+		public static readonly string DefaultSampleMappingDirectory = Path.Combine(DefaultsPrefixPath, "SampleMappings");
+		public static readonly string DefaultPlateMappingDirectory = Path.Combine(DefaultsPrefixPath, "PlateMappings");
+
+		/// <summary>
+		/// Creates the folders that files are saved into, where missing.
+		/// </summary>
+		public static void InitAppDirectories()
+		{
+			Directory.CreateDirectory(DefaultReagentMappingDirectory);
+			Directory.CreateDirectory(DefaultSampleMappingDirectory);
+			Directory.CreateDirectory(DefaultPlateMappingDirectory);
+		}
 	}
 }

@@ -1,7 +1,6 @@
 using System.Xml.Serialization;
 
 using Pelmemex.VelnoRia.ErrorHandle;
-using Pelmemex.VelnoRia.Security;
 using System.Windows.Forms;
 
 

@@ -1,8 +1,6 @@
 using System;
 using Pelmemex.VelnoRia.ErrorHandle;
 using Pelmemex.VelnoRia.Common.ImagingProcessing.ClusteringMixtureModel;
-using Pelmemex.VelnoRia.DataModel.AnalysisResults;
-using Pelmemex.VelnoRia.ArrayCoordinate;
 
 
 

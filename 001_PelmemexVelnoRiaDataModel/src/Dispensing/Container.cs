@@ -15,6 +15,9 @@ namespace Pelmemex.VelnoRia.DataModel.Dispensing
 			Reagent
 			,Sample
 			,Any
+			,SampleInlet
+			,SampleWell = Sample
+			,SampleAndReagent = Any
 		};
 
 		private int			nColumnIndex;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.IO;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using DataModel;
 using System.Runtime.Serialization.Formatters.Soap;
 
 namespace Pelmemex.VelnoRia.DataModel.Dispensing
@@ -21,6 +20,8 @@ namespace Pelmemex.VelnoRia.DataModel.Dispensing
 			Any,	//just a placeholder
 			Samples,
 			Reagents,
+			Reagent = Reagents,
+			SampleInlet = Samples,
 		}
 	
 	    private string name			         = string.Empty;
@@ -396,6 +397,7 @@ namespace Pelmemex.VelnoRia.DataModel.Dispensing
 	        {
 	            fs             = new FileStream(strXMLFile, FileMode.Open, FileAccess.Read);
                 SoapFormatter format = new SoapFormatter();
+                format.SurrogateSelector = SoapDateTimeSurrogate.CreateSelector();
                 recording = format.Deserialize(fs) as DispenseRecording;
 	        }
 	        catch (Exception ex)

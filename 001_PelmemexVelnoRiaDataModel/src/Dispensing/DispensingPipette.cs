@@ -9,6 +9,8 @@ namespace Pelmemex.VelnoRia.DataModel.Dispensing
     {
         Rows, // filling sample/reagent row by row 
         Columns, // filling sample/reagent Column by Column 
+        Horizontal = Rows,
+        Vertical = Columns
     }
     #endregion
 
@@ -22,7 +24,9 @@ namespace Pelmemex.VelnoRia.DataModel.Dispensing
         Tips4 = 2,     // 4 pipette tips nanofilling adapter (Flexible Dilution)
         Tips3 = 3,     // 3 pipette tips nanofilling adapter
         Tips2 = 4,     // 2 pipette tips nanofilling adapter
-        Tips1 = 5      // 1 pipette tips nanofilling adapter
+        Tips1 = 5,     // 1 pipette tips nanofilling adapter
+        Standard16 = Tips16, Standard8 = Tips8, Standard6 = Tips6, Standard4 = Tips4, Standard3 = Tips3, Standard2 = Tips2,
+        Eight = Tips8, Six = Tips6, Four = Tips4, Three = Tips3, Two = Tips2, One = Tips1, Any = Tips16
     }
     #endregion
 }

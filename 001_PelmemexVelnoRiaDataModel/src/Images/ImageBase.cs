@@ -395,11 +395,11 @@ namespace Pelmemex.VelnoRia.DataModel.Images
 				{
 					return false;
 				}
-				if (x0+width >= m_size.Width)
+				if (x0+width > m_size.Width)
 				{
 					return false;
 				}
-				if (y0+height >= m_size.Height)
+				if (y0+height > m_size.Height)
 				{
 					return false;
 				}

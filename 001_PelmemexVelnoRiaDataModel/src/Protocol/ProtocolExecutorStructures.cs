@@ -61,8 +61,10 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol
         SMART_TIME = 2,
         #endregion
         #region CAPTURE_MODE_NONE = -1
-        CAPTURE_MODE_NONE = -1
+        CAPTURE_MODE_NONE = -1,
         #endregion
+        onComplete = 3
+
     }
     #endregion
 

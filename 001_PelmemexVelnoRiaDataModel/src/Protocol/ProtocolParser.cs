@@ -122,7 +122,6 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol
             lock(syncLock)
             {
                 instance = null;
-                syncLock = null;
             }
         }
         #endregion
@@ -307,6 +306,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol
         private bool TranslateToScripts_Modified()
         {
             Scripts = string.Empty;
+            ScriptsMappingList.Clear();
             int totalNumOfStep = 0;
             for(int iSegIndex = 0; iSegIndex < NumOfSegments; iSegIndex++)
             {

@@ -81,16 +81,16 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol
 
         public string AutoExportAnalysisFormat { get; set; }
 
-        [JsonIgnore()]
+        [JsonIgnore(), XmlIgnore()]
         public ChipDefinitionFile ChipDefinitionFile { get; set; }
         
-        [JsonIgnore()]
+        [JsonIgnore(), XmlIgnore()]
         public DetectorContainer DetectorContainer { get; set; }
 
-        [JsonIgnore()]
+        [JsonIgnore(), XmlIgnore()]
         public SampleContainer SampleContainer { get; set; }
 
-        [JsonIgnore()]
+        [JsonIgnore(), XmlIgnore()]
         public IParameterStore AnalysisParameterStore { get; set; }
 
         public void SaveToFileStream(StreamWriter sw)
@@ -151,16 +151,16 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol
 
         public string AutoExportAnalysisFormat { get; set; }
 
-        [JsonIgnore()]
+        [JsonIgnore(), XmlIgnore()]
         public ChipDefinitionFile ChipDefinitionFile { get; set; }
 
-        [JsonIgnore()]
+        [JsonIgnore(), XmlIgnore()]
         public DetectorContainer DetectorContainer { get; set; }
 
-        [JsonIgnore()]
+        [JsonIgnore(), XmlIgnore()]
         public SampleContainer SampleContainer { get; set; }
 
-        [JsonIgnore()]
+        [JsonIgnore(), XmlIgnore()]
         public IParameterStore AnalysisParameterStore { get; set; }
     }
     

@@ -781,7 +781,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
                 {   //count cycles
                     for (int j = 0; j < segment.Slices.Count; j++)
                     {
-                        if (i >= startSegmentIndex && r >= startRepeatIndex && j >= startSliceIndex)
+                        if (i > startSegmentIndex || (i == startSegmentIndex && (r > startRepeatIndex || (r == startRepeatIndex && j >= startSliceIndex))))
                         {
                             ProtocolSliceTemplate slice = (ProtocolSliceTemplate)segment.Slices[j];
                             dTime += slice.Duration;

@@ -203,7 +203,8 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
 			{
 				string element = XMLElements.Model.ToString() + i.ToString();
 				ProtocolModelTemplate model = new ProtocolModelTemplate();
-				model.CopyRampRates(arDefaultRampRates);
+				if (arDefaultRampRates != null)
+					model.CopyRampRates(arDefaultRampRates);
 				if (model.ParseModel(XmlParser, element))
 				{
 					arModels.Add(model);

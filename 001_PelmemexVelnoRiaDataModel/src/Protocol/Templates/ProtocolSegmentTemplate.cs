@@ -32,7 +32,10 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
             EndPoint,
             PCR,
             MeltingCurve,
-            Unspecified
+            Unspecified,
+            hotCycling,
+            touchdown,
+            MCA = MeltingCurve
         }
 
         public enum TemplateIncludeEnum
@@ -48,7 +51,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
 
         public enum AddSliceType
         {
-            Before, After, First
+            Before, After, First, insertBefore = Before, insertAfter = After
         }
         #endregion
         #region fields

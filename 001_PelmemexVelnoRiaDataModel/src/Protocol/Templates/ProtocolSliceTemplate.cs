@@ -76,7 +76,9 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
         public enum CaptureImageInterval
         {
             EndOfSlice,
-            EndOfSegment
+            EndOfSegment,
+            imageEveryN,
+            All = EndOfSlice
         }
         #endregion
 
