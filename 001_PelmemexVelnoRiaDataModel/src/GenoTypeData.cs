@@ -674,13 +674,13 @@ namespace Pelmemex.VelnoRia.DataModel
                 Directory.CreateDirectory(DATA_FILE_PATH.DefaultGenoTypeLabelDirectory);
             }
 
-            string strFileName = DATA_FILE_PATH.DefaultGenoTypeLabelDirectory + "\\DefaultLabelSetup.dft";
+            string strFileName = System.IO.Path.Combine(DATA_FILE_PATH.DefaultGenoTypeLabelDirectory, "DefaultLabelSetup.dft");
             return SaveAs(objLabelSetup, strFileName);
         }
 
         public static GenoTypeLabelingSetup GetDefault()
         {
-            return GenoTypeLabelingSetup.Open(DATA_FILE_PATH.DefaultGenoTypeLabelDirectory + "\\DefaultLabelSetup.dft");
+            return GenoTypeLabelingSetup.Open(System.IO.Path.Combine(DATA_FILE_PATH.DefaultGenoTypeLabelDirectory, "DefaultLabelSetup.dft"));
         }
 
         public static GenoTypeLabelingSetup Open(string strFileName)

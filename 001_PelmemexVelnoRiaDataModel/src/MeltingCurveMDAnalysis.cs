@@ -37,7 +37,7 @@ namespace Pelmemex.VelnoRia.DataModel
         /// </summary>
         static new public bool SaveAsDefault(MeltingCurveAnalysis mcaAnalysis)
         {
-            string strFileName = DATA_FILE_PATH.DefaultMeltingCurveAnalysisDirectory + "\\DefaultMeltingCurveMDAnalysis.dft";
+            string strFileName = System.IO.Path.Combine(DATA_FILE_PATH.DefaultMeltingCurveAnalysisDirectory, "DefaultMeltingCurveMDAnalysis.dft");
 
             return SaveAs(mcaAnalysis, strFileName);
         }
@@ -49,7 +49,7 @@ namespace Pelmemex.VelnoRia.DataModel
         static public new MeltingCurveAnalysis GetDefault()
         {
 
-            string strFileName = DATA_FILE_PATH.DefaultMeltingCurveAnalysisDirectory + "\\DefaultMeltingCurveMDAnalysis.dft";
+            string strFileName = System.IO.Path.Combine(DATA_FILE_PATH.DefaultMeltingCurveAnalysisDirectory, "DefaultMeltingCurveMDAnalysis.dft");
 
             return Open(strFileName);
         }

@@ -42,7 +42,7 @@ namespace Pelmemex.VelnoRia.DataModel
         /// </summary>
         static new public bool SaveAsDefault(MeltingCurveAnalysis mcaAnalysis)
         {          
-            string strFileName = DATA_FILE_PATH.DefaultMeltingCurveAnalysisDirectory + "\\DefaultMeltingCurveTMAnalysis.dft";
+            string strFileName = System.IO.Path.Combine(DATA_FILE_PATH.DefaultMeltingCurveAnalysisDirectory, "DefaultMeltingCurveTMAnalysis.dft");
 
             return SaveAs(mcaAnalysis, strFileName);
         }
@@ -54,7 +54,7 @@ namespace Pelmemex.VelnoRia.DataModel
         static public new MeltingCurveAnalysis GetDefault()
         {
 
-            string strFileName = DATA_FILE_PATH.DefaultMeltingCurveAnalysisDirectory + "\\DefaultMeltingCurveTMAnalysis.dft";
+            string strFileName = System.IO.Path.Combine(DATA_FILE_PATH.DefaultMeltingCurveAnalysisDirectory, "DefaultMeltingCurveTMAnalysis.dft");
 
             return Open(strFileName);
         }

@@ -16,7 +16,6 @@ using System.Drawing.Drawing2D;
 using System.ComponentModel;
 using Pelmemex.VelnoRia.DataModel;
 using Pelmemex.VelnoRia.DataModel.Dispensing;
-using Pelmemex.VelnoRia.Widgets;
 
 namespace Pelmemex.VelnoRia.UIControls
 {
@@ -86,7 +85,8 @@ namespace Pelmemex.VelnoRia.UIControls
         public enum ControlState
         {
             Editing,
-            Viewing
+            Viewing,
+            Recording = Editing
         }
        
         /// <summary>
@@ -150,7 +150,7 @@ namespace Pelmemex.VelnoRia.UIControls
             {
                 splitContainer6.Panel1Collapsed = true;
             }
-            if (recording == null)
+            if (hashWellMapping == null)
             {
                 New();
             }
@@ -329,7 +329,7 @@ namespace Pelmemex.VelnoRia.UIControls
                     case eContainerFormat.DID96:
                         microPlateTop.PlateFormat = MicroplateFormatTypes.DID96;
                         break;
-                    case eContainerFormat.D96:
+                    case eContainerFormat.SBS96:
                         microPlateTop.PlateFormat = MicroplateFormatTypes.D96;
                         break;
                     case eContainerFormat.D48:
@@ -359,7 +359,7 @@ namespace Pelmemex.VelnoRia.UIControls
                     case eContainerFormat.DID96:
                         microPlateBottom.PlateFormat = MicroplateFormatTypes.DID96;
                         break;
-                    case eContainerFormat.D96:
+                    case eContainerFormat.SBS96:
                         microPlateBottom.PlateFormat = MicroplateFormatTypes.D96;
                         break;
                     case eContainerFormat.D48:
@@ -1788,8 +1788,8 @@ namespace Pelmemex.VelnoRia.UIControls
             this.buttonLast = new System.Windows.Forms.Button();
             this.buttonNext = new System.Windows.Forms.Button();
             this.buttonPlay = new System.Windows.Forms.Button();
-            this.microPlateTop = new Pelmemex.VelnoRia.Widgets.MicroplateWidget();
-            this.microPlateBottom = new Pelmemex.VelnoRia.Widgets.MicroplateWidget();
+            this.microPlateTop = new Pelmemex.VelnoRia.UIControls.MicroplateWidget();
+            this.microPlateBottom = new Pelmemex.VelnoRia.UIControls.MicroplateWidget();
             this.tableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
             this.timer1 = new System.Windows.Forms.Timer(this.components);
             this.splitContainer6.Panel1.SuspendLayout();
@@ -1955,7 +1955,7 @@ namespace Pelmemex.VelnoRia.UIControls
             // 
             // imageList1
             // 
-            this.imageList1.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList1.ImageStream")));
+            for (int i = 0; i < 11; i++) this.imageList1.Images.Add((System.Drawing.Image)(resources.GetObject("imageList1.Image" + i)));
             this.imageList1.TransparentColor = System.Drawing.Color.Transparent;
             this.imageList1.Images.SetKeyName(0, "media_beginning.png");
             this.imageList1.Images.SetKeyName(1, "media_end.png");
@@ -2031,12 +2031,12 @@ namespace Pelmemex.VelnoRia.UIControls
             this.microPlateTop.HotTrackEnabled = false;
             this.microPlateTop.Location = new System.Drawing.Point(3, 16);
             this.microPlateTop.Name = "microPlateTop";
-            this.microPlateTop.PlateFormat = Pelmemex.VelnoRia.Widgets.MicroplateFormatTypes.Unknown;
+            this.microPlateTop.PlateFormat = Pelmemex.VelnoRia.UIControls.MicroplateFormatTypes.Unknown;
             this.microPlateTop.Size = new System.Drawing.Size(344, 219);
             this.microPlateTop.TabIndex = 0;
             this.microPlateTop.Zoom = 2.562603F;
             this.microPlateTop.ZoomToFit = true;
-            this.microPlateTop.WellClicked += new Pelmemex.VelnoRia.Widgets.MicroplateWidget.WellClickedEventHandler(this.microPlateTop_WellClicked);
+            this.microPlateTop.WellClicked += new Pelmemex.VelnoRia.UIControls.MicroplateWidget.WellClickedEventHandler(this.microPlateTop_WellClicked);
             // 
             // microPlateBottom
             // 
@@ -2045,12 +2045,12 @@ namespace Pelmemex.VelnoRia.UIControls
             this.microPlateBottom.HotTrackEnabled = false;
             this.microPlateBottom.Location = new System.Drawing.Point(3, 254);
             this.microPlateBottom.Name = "microPlateBottom";
-            this.microPlateBottom.PlateFormat = Pelmemex.VelnoRia.Widgets.MicroplateFormatTypes.Unknown;
+            this.microPlateBottom.PlateFormat = Pelmemex.VelnoRia.UIControls.MicroplateFormatTypes.Unknown;
             this.microPlateBottom.Size = new System.Drawing.Size(344, 219);
             this.microPlateBottom.TabIndex = 1;
             this.microPlateBottom.Zoom = 2.562603F;
             this.microPlateBottom.ZoomToFit = true;
-            this.microPlateBottom.WellClicked += new Pelmemex.VelnoRia.Widgets.MicroplateWidget.WellClickedEventHandler(this.microPlateBottom_WellClicked);
+            this.microPlateBottom.WellClicked += new Pelmemex.VelnoRia.UIControls.MicroplateWidget.WellClickedEventHandler(this.microPlateBottom_WellClicked);
             // 
             // tableLayoutPanel1
             // 

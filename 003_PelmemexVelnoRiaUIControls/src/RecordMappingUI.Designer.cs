@@ -171,7 +171,7 @@ namespace Pelmemex.VelnoRia.UIControls
             // 
             // imageList1
             // 
-            this.imageList1.ImageStream = ( (System.Windows.Forms.ImageListStreamer)( resources.GetObject( "imageList1.ImageStream" ) ) );
+            for ( int i = 0; i < 11; i++ ) this.imageList1.Images.Add( (System.Drawing.Image)( resources.GetObject( "imageList1.Image" + i ) ) );
             this.imageList1.TransparentColor = System.Drawing.Color.Transparent;
             this.imageList1.Images.SetKeyName( 0, "media_beginning.png" );
             this.imageList1.Images.SetKeyName( 1, "media_end.png" );

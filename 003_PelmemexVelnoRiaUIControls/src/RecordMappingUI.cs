@@ -154,8 +154,8 @@ namespace Pelmemex.VelnoRia.UIControls
         private void LoadComboBoxWithSBSPlates( System.Windows.Forms.ComboBox box )
         {
             box.Items.Clear();
-            box.Items.Add( eContainerFormat.Format96_200 );
-            box.Items.Add( eContainerFormat.Format384_70 );
+            box.Items.Add( eContainerFormat.SBS96 );
+            box.Items.Add( eContainerFormat.SBS384 );
         }
 
         /// <summary>
@@ -408,22 +408,34 @@ namespace Pelmemex.VelnoRia.UIControls
             if ( loading )
                 return;
             if ( cbSourcePlate.SelectedItem == null ) return;
-            eContainerFormat c = (eContainerFormat)cbSourcePlate.SelectedItem;
+            object c = cbSourcePlate.SelectedItem;
             if ( chipMappingUI.Recording.Steps.Count > 0 )
             {
                 if ( MessageBox.Show( "Changing the plate type will clear all recorded data, do you wish to continue?", "Warning", MessageBoxButtons.YesNo, MessageBoxIcon.Question ) == DialogResult.Yes )
                 {
-                    chipMappingUI.SetSourcePlateType( c );
+                    SetSourcePlateType( c );
                     chipMappingUI.Reset();
                 }
             }
             else
             {
-                chipMappingUI.SetSourcePlateType( c );
+                SetSourcePlateType( c );
                 chipMappingUI.Reset();
             }
             LoadTips();
             isModified = true;
+        }
+
+        /// <summary>
+        /// The source list holds SBS formats, or chip definitions when a loaded recording's source
+        /// is a chip.
+        /// </summary>
+        private void SetSourcePlateType( object item )
+        {
+            if ( item is DataModel.ChipDefinition )
+                chipMappingUI.SetSourcePlateType( (DataModel.ChipDefinition)item );
+            else
+                chipMappingUI.SetSourcePlateType( (eContainerFormat)item );
         }
 
         /// <summary>
@@ -461,7 +473,7 @@ namespace Pelmemex.VelnoRia.UIControls
             cbTips.Items.Add( DispensingPipette.Three );
             cbTips.Items.Add( DispensingPipette.Two );
             cbTips.Items.Add( DispensingPipette.One );
-            if ( cbSourcePlate.SelectedItem != null && (eContainerFormat)cbSourcePlate.SelectedItem == eContainerFormat.Format384_70 )
+            if ( cbSourcePlate.SelectedItem is eContainerFormat && (eContainerFormat)cbSourcePlate.SelectedItem == eContainerFormat.SBS384 )
                 cbTips.Items.Add( DispensingPipette.Any );
             if ( item != null && cbTips.Items.Contains( item ) )
                 cbTips.SelectedItem = item;
@@ -589,9 +601,7 @@ namespace Pelmemex.VelnoRia.UIControls
             if ( loading )
                 return;
             if ( cbMappingType.SelectedItem == null ) return;
-            DispenseRecording.DispensingType type = DispenseRecording.DispensingType.SampleInlet;
-            if ( cbMappingType.SelectedItem == ReagentsAlias )
-                type = DispenseRecording.DispensingType.Reagent;
+            DispenseRecording.DispensingType type = ( (DispensingTypeAlias)cbMappingType.SelectedItem ).type;
             if ( chipMappingUI.DispensingType != type )
             {
                 if ( chipMappingUI.Recording.Steps.Count > 0 )

@@ -37,7 +37,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
             // 
             // imageList1
             // 
-            this.imageList1.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList1.ImageStream")));
+            for (int i = 0; i < 14; i++) this.imageList1.Images.Add((System.Drawing.Image)(resources.GetObject("imageList1.Image" + i)));
             this.imageList1.TransparentColor = System.Drawing.Color.Transparent;
             this.imageList1.Images.SetKeyName(0, "camera");
             this.imageList1.Images.SetKeyName(1, "camerad");

@@ -172,7 +172,8 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                 else if (Zoom == FitTypeEnum.StaticSegment)
                 {
                     seg.UseStaticSliceWidth = true;
-                    seg.StaticSliceWidth = staticsegmentsize / seg.arSlices.Count;
+                    if (seg.arSlices.Count > 0)
+                        seg.StaticSliceWidth = staticsegmentsize / seg.arSlices.Count;
                 }
                 else
                 {
@@ -238,6 +239,9 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                 case FitTypeEnum.Zoom200:
                     fZoomFactor = 2.0f;
                     break;
+                case FitTypeEnum.Zoom300:
+                    fZoomFactor = 3.0f;
+                    break;
                 case FitTypeEnum.Zoom50:
                     fZoomFactor = 0.5f;
                     break;
@@ -245,6 +249,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                     fZoomFactor = 1.0f;
                     break;
                 case FitTypeEnum.StaticSlice:
+                case FitTypeEnum.StaticSegment:
                     fZoomFactor = 1.0f;
                     break;
             }
@@ -388,8 +393,11 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                 this.Refresh();
             }
 
-            labelMouseOver.Hide();
-            labelMouseOver.Text = "";
+            if (sliceHit == null)
+            {
+                labelMouseOver.Hide();
+                labelMouseOver.Text = "";
+            }
             
 
 

@@ -4,11 +4,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
     using System.ComponentModel;
     using System.Drawing;
     using System.Windows.Forms;
-    using Pelmemex.VelnoRia.DataModel.Protocol.Models;
     using Pelmemex.VelnoRia.DataModel.Protocol.Templates;
-    using Pelmemex.VelnoRia.Infrastructure;
-    using Pelmemex.VelnoRia.Infrastructure.CloningProperties.Utilities;
-    using Pelmemex.VelnoRia.UIControls.Utilities;
 
     partial class ProtocolViewer
     {
@@ -197,13 +193,13 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
             // 
             // imageList1
             // 
-            this.imageList1.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList1.ImageStream")));
+            for (int i = 0; i < 1; i++) this.imageList1.Images.Add((System.Drawing.Image)(resources.GetObject("imageList1.Image" + i)));
             this.imageList1.TransparentColor = System.Drawing.Color.Transparent;
             this.imageList1.Images.SetKeyName(0, "edit");
             // 
             // imageList2
             // 
-            this.imageList2.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList2.ImageStream")));
+            for (int i = 0; i < 6; i++) this.imageList2.Images.Add((System.Drawing.Image)(resources.GetObject("imageList2.Image" + i)));
             this.imageList2.TransparentColor = System.Drawing.Color.Magenta;
             this.imageList2.Images.SetKeyName(0, "RampRate.bmp");
             this.imageList2.Images.SetKeyName(1, "RampRateHot.bmp");

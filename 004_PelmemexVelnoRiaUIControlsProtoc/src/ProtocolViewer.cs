@@ -5,10 +5,8 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
     using System.Drawing.Drawing2D;
     using System.Linq;
     using System.Windows.Forms;
-    using Pelmemex.VelnoRia.DataModel.Protocol.Models;
     using Pelmemex.VelnoRia.DataModel.Protocol.Templates;
 
-    using Pelmemex.VelnoRia.Infrastructure.CloningProperties.Utilities;
 
     /// <summary>
     /// View for a  control to capture and display protocol information

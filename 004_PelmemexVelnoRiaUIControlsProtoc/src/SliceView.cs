@@ -7,7 +7,6 @@ using System.Windows.Forms;
 
 using Pelmemex.VelnoRia.DataModel.Protocol;
 using Pelmemex.VelnoRia.DataModel.Protocol.Templates;
-using Pelmemex.VelnoRia.DataModel.Utilities;
 
 namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
 {
@@ -259,7 +258,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                 {
                     return 0.0f;
                 }
-                float deltaDegrees = Math.Abs(slice.Temperature - previousSlice.Temperature);
+                float deltaDegrees = (float)Math.Abs(slice.Temperature - previousSlice.Temperature);
 
                 try
                 {
@@ -668,7 +667,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
             sf.LineAlignment = StringAlignment.Center;
             sf.FormatFlags = StringFormatFlags.NoWrap;
 
-            string strDuration = slice.Duration.ToString("##.#");
+            string strDuration = slice.Duration.ToString("0.#");
 
             durationrect = new RectangleF(shiftedBorderRect.X, shiftedBorderRect.Bottom, shiftedBorderRect.Width, durationHeight);
             gc.FillRectangle(brushSliceLabel, durationrect);
@@ -691,7 +690,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                 sf.LineAlignment = StringAlignment.Far;
             }
 
-            gc.DrawString(slice.Temperature.ToString("##.#"), fontNumeric, brushAnnotation, rect5, sf);
+            gc.DrawString(slice.Temperature.ToString("0.#"), fontNumeric, brushAnnotation, rect5, sf);
         }
 
         private void DrawCamera(Graphics gc)
@@ -728,7 +727,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
 
                 if (slice.TempIncrementEndSlice != null)
                 {
-                    string strText2 = string.Format("{0}", slice.TempIncrementEndSlice.Temperature.ToString("##.#"));
+                    string strText2 = string.Format("{0}", slice.TempIncrementEndSlice.Temperature.ToString("0.#"));
 
                     s = TextRenderer.MeasureText(strText2, fontNumeric);
                     RectangleF lblDuration2 = new RectangleF(rcLastTempLineRendered.Left - s.Width, rcLastTempLineRendered.Top - s.Height, s.Width, s.Height);

@@ -143,13 +143,14 @@ namespace Pelmemex.VelnoRia.UIControls
         }
 
         /// <summary>
-        /// Removing each container handler before adding it keeps a second call to Initialize from
-        /// attaching those two handlers twice.
+        /// Removing each handler before adding it keeps a second call to Initialize from attaching
+        /// them twice.
         /// </summary>
         private void RegisterWidgetEvents()
         {
             flexMicroPlateWidget1.FlexWellContainerClicked -= new FlexMicroPlateWidget.FlexWellContainerClickedEventHandler(flexMicroPlateWidget1_FlexWellContainerClicked);
             flexMicroPlateWidget1.FlexWellContainerHotTrack -= new FlexMicroPlateWidget.FlexWellContainerHotTrackEventHandler(flexMicroPlateWidget1_FlexWellContainerHotTrack);
+            flexMicroPlateWidget1.ReuseCheckBoxClicked -= new EventHandler(flexMicroPlateWidget1_ReuseCheckBoxClicked);
 
             flexMicroPlateWidget1.FlexWellContainerClicked += new FlexMicroPlateWidget.FlexWellContainerClickedEventHandler(flexMicroPlateWidget1_FlexWellContainerClicked);
             flexMicroPlateWidget1.FlexWellContainerHotTrack += new FlexMicroPlateWidget.FlexWellContainerHotTrackEventHandler(flexMicroPlateWidget1_FlexWellContainerHotTrack);

@@ -12,7 +12,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using Pelmemex.VelnoRia.DataModel.ChipDefinition;
+using static Pelmemex.VelnoRia.DataModel.ChipDefinition;
 
 namespace Pelmemex.VelnoRia.UIControls
 {
@@ -31,7 +31,7 @@ namespace Pelmemex.VelnoRia.UIControls
         /// Default text font; DrawDateTime and DrawLabel replace it through the Font property on
         /// every pass, so a font set by a caller does not survive a date or label draw.
         /// </summary>
-        private Font font = new Font("Ariel", 20, FontStyle.Bold);
+        private Font font = new Font("Arial", 20, FontStyle.Bold);
         private Color foreColor = Color.DimGray;
         /// <summary>
         /// Starts non-empty, so a block drawn without the default policy is filled with this color
@@ -387,7 +387,7 @@ namespace Pelmemex.VelnoRia.UIControls
                 format.LineAlignment = StringAlignment.Center;
                 // Restarts from 20 pt for every region, so a font shrunk for a small region does
                 // not carry over; the fitted font stays in Font.
-                Font = new Font("Ariel", 20, FontStyle.Regular);
+                Font = new Font("Arial", 20, FontStyle.Regular);
                 Font = FindBestFitFont(graphics, value, Font, layoutRect.Size);
                 float s = Font.Size;
 
@@ -442,7 +442,7 @@ namespace Pelmemex.VelnoRia.UIControls
                 StringFormat format = new StringFormat();
                 format.Alignment = StringAlignment.Center;
                 format.LineAlignment = StringAlignment.Center;
-                Font = new Font("Ariel", 20, FontStyle.Regular);
+                Font = new Font("Arial", 20, FontStyle.Regular);
                 Font = FindBestFitFont(graphics, value, Font, layoutRect.Size);
 
                 float s = Font.Size;

@@ -16,7 +16,7 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
 using Pelmemex.VelnoRia.DataModel.Dispensing;
-using Pelmemex.VelnoRia.DataModel.ChipDefinition;
+using static Pelmemex.VelnoRia.DataModel.ChipDefinition;
 
 namespace Pelmemex.VelnoRia.UIControls
 {
@@ -432,8 +432,8 @@ namespace Pelmemex.VelnoRia.UIControls
                     // Save color for restore
                     Color oldColor = gizmoOverlay.Color;
 
-                    // With no reagent blocks every overlay keeps its color.
-                    if (reagentConts.Count > 0)
+                    // An overlay without a reagent block of its own keeps its color.
+                    if (i - 1 < reagentConts.Count)
                     {
                         int j = i - 1;
                         FlexWellContainer flexCont = reagentConts[j];
@@ -492,7 +492,7 @@ namespace Pelmemex.VelnoRia.UIControls
         /// </summary>
         private Font FindBestFitWidthFont(Graphics g, string text, SizeF proposedSize)
         {
-            Font font = new Font("Ariel", 30, FontStyle.Regular);
+            Font font = new Font("Arial", 30, FontStyle.Regular);
             SizeF size = g.MeasureString(text, font);
 
             // Example: text 200 wide at 30 pt in a 100-wide box gives 100/200*1.25 = 0.625, so an
@@ -567,8 +567,8 @@ namespace Pelmemex.VelnoRia.UIControls
             for (int i = 0; i < NumberRows(); i++)
             {
                 // Row i is labelled with the character for code 65 + i, so row 0 is "A" and row 7
-                // is "H".
-                string strRow = System.Convert.ToString((char)(i + 65));
+                // is "H"; rows past Z continue AA, AB, and so on.
+                string strRow = (i < 26 ? "" : "A") + System.Convert.ToString((char)(i % 26 + 65));
                 arRowContainers[i] = new WellContainer("Row(" + strRow +")");
                 arRowContainers[i].Label = strRow;
                 arRowContainers[i].AnchorLabel = AnchorPosition.Point.Right;
@@ -601,7 +601,7 @@ namespace Pelmemex.VelnoRia.UIControls
             // Create each Wells
             for (int i=0; i<NumberRows(); i++)
             {
-                string strRow = System.Convert.ToString((char)(i+65));
+                string strRow = (i < 26 ? "" : "A") + System.Convert.ToString((char)(i % 26 + 65));
                 UIWell anchor = null;
 
                 for(int j=0; j<NumberCols(); j++)

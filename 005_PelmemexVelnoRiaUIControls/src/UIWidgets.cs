@@ -190,8 +190,8 @@ namespace Pelmemex.VelnoRia.UIControls
 
 
                             // Wells are looked up on the whole plate by row and column number.
-                            // Grid positions the plate has no well for return null and are
-                            // skipped.
+                            // Grid positions the plate has no well for, and wells outside the
+                            // active group, are skipped.
                             for (int i = minRow; i <= maxRow; i++)
                             {
                                 for (int j = minCol; j <= maxCol; j++)
@@ -199,7 +199,7 @@ namespace Pelmemex.VelnoRia.UIControls
                                     // The private overload appends without invalidating, so one
                                     // Refresh after the loop repaints the whole range.
                                     UIWell inbetweenWell = microplateWidget1.Plate.GetWell(i, j);
-                                    if (inbetweenWell != null)
+                                    if (inbetweenWell != null && wellcontainer.Wells.Contains(inbetweenWell))
                                         SelectWell(inbetweenWell, true);
                                 }
                             }
@@ -558,8 +558,8 @@ namespace Pelmemex.VelnoRia.UIControls
 
                 UIWell prev = null;
 
-                // Neighbours come from the plate grid, not the active group. At the plate's edge
-                // GetWell finds no well and the selection stays as it is.
+                // Neighbours come from the plate grid. At the plate's edge, or outside the active
+                // group, the selection stays as it is.
                 if (e.KeyCode == System.Windows.Forms.Keys.Left)
                 {
                     prev = microplateWidget1.Plate.GetWell(current.RowNumericIndex,
@@ -586,9 +586,8 @@ namespace Pelmemex.VelnoRia.UIControls
                         0);
                 }
 
-                // The private overload is used, so the target is not checked against the active
-                // group.
-                if (prev != null)
+                // The private overload skips the group check, so it is made here.
+                if (prev != null && wellcontainer.Wells.Contains(prev))
                 {
                     SelectWell(prev, Control.ModifierKeys == Keys.Control);
 
@@ -663,7 +662,7 @@ namespace Pelmemex.VelnoRia.UIControls
             this.microplateWidget1.HotTrackEnabled = false;
             this.microplateWidget1.Location = new System.Drawing.Point(0, 0);
             this.microplateWidget1.Name = "microplateWidget1";
-            this.microplateWidget1.PlateFormat = Pelmemex.VelnoRia.DataModel.MicroplateFormatTypes.Undefined;
+            this.microplateWidget1.PlateFormat = MicroplateFormatTypes.Undefined;
             this.microplateWidget1.Size = new System.Drawing.Size(268, 179);
             this.microplateWidget1.TabIndex = 0;
             this.microplateWidget1.Zoom = 2.094547F;
@@ -755,7 +754,7 @@ namespace Pelmemex.VelnoRia.UIControls
         /// Point on the anchor object that this well's centre is placed on, before the offset is
         /// added.
         /// </summary>
-        private Pelmemex.VelnoRia.DataModel.AnchorPosition.Point anchorTo = Pelmemex.VelnoRia.DataModel.AnchorPosition.Point.Center;
+        private AnchorPosition.Point anchorTo = AnchorPosition.Point.Center;
         private System.Drawing.SizeF szOffset = new SizeF(0, 0);
 
         /// <summary>
@@ -926,7 +925,7 @@ namespace Pelmemex.VelnoRia.UIControls
         /// immediately. Setting Radius does not, so the radius should be set before these for the
         /// frame to match it.
         /// </summary>
-        public Pelmemex.VelnoRia.DataModel.IChipControlAnchor Anchor
+        public IChipControlAnchor Anchor
         {
             get { return anchor; }
             set
@@ -936,7 +935,7 @@ namespace Pelmemex.VelnoRia.UIControls
             }
         }
 
-        public Pelmemex.VelnoRia.DataModel.AnchorPosition.Point AnchorTo
+        public AnchorPosition.Point AnchorTo
         {
             get { return anchorTo; }
             set
@@ -1148,11 +1147,11 @@ namespace Pelmemex.VelnoRia.UIControls
                 // 6 so the text better fits the well.
                 if ((Radius * zoom) < 4f)
                 {
-                    fnt = new Font("Veranda", 2);
+                    fnt = new Font("Verdana", 2);
                 }
                 else
                 {
-                    fnt = new Font("Veranda", 6);
+                    fnt = new Font("Verdana", 6);
                 }
                 gc.DrawString(txt, fnt, Brushes.Black, DrawRect, sF);
                 fnt.Dispose();
@@ -1231,13 +1230,13 @@ namespace Pelmemex.VelnoRia.UIControls
             set { labelcolor = value; }
         }
 
-        public Pelmemex.VelnoRia.DataModel.AnchorPosition.Point AnchorLabel
+        public AnchorPosition.Point AnchorLabel
         {
             get { return anchorLabel; }
             set { anchorLabel = value; }
         }
 
-        public Pelmemex.VelnoRia.DataModel.AnchorPosition.Point AnchorLabelTo
+        public AnchorPosition.Point AnchorLabelTo
         {
             get { return anchorLabelTo; }
             set { anchorLabelTo = value; }
@@ -1416,7 +1415,7 @@ namespace Pelmemex.VelnoRia.UIControls
                     fontSize = 1;
                 Font f = new System.Drawing.Font(FontFamily.GenericSansSerif, fontSize);
                 SizeF sz = (SizeF)TextRenderer.MeasureText(Label, f);
-                PointF labelDisplace = Pelmemex.VelnoRia.DataModel.AnchorPosition.GetAnchorPointF(
+                PointF labelDisplace = AnchorPosition.GetAnchorPointF(
                     new System.Drawing.RectangleF(0, 0, sz.Width, sz.Height), AnchorLabel);
                 anchorPt.X -= labelDisplace.X;
                 anchorPt.Y -= labelDisplace.Y;

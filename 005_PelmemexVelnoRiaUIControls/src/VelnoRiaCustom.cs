@@ -83,22 +83,22 @@ namespace Pelmemex.VelnoRia.UIControls
 
             switch (chipDef.format)
             {
-                case eContainerFormat.Format96:
+                case eContainerFormat.SBS96:
                     {
                         SBS96Format.SetWellFormats(this);
                         break;
                     }
-                case eContainerFormat.Format384:
+                case eContainerFormat.SBS384:
                     {
                         SBS384Format.SetWellFormats(this);
                         break;
                     }
-                case eContainerFormat.Format1536:
+                case eContainerFormat.SBS1536:
                     {
                         SBS1536Format.SetWellFormats(this);
                         break;
                     }
-                case eContainerFormat.Format384Modified:
+                case eContainerFormat.SBS384Mod:
                     {
                         SBS384FormatModified.SetWellFormats(this);
                         break;
@@ -142,7 +142,7 @@ namespace Pelmemex.VelnoRia.UIControls
             sampleWells.Visible = true;
 
             // For modified 384 chips, clear the container labels
-            if (chipDef.format == eContainerFormat.Format384Modified)
+            if (chipDef.format == eContainerFormat.SBS384Mod)
             {
                 reagentWells.Label = String.Empty;
                 sampleWells.Label = String.Empty;
@@ -192,7 +192,7 @@ namespace Pelmemex.VelnoRia.UIControls
                         }
                         else if (wellDef.type == ChipUIRenderingDefinitionWell.WellType.Sample)
                         {
-                            well.Type = ContainerWell.WellType.SampleInlet;
+                            well.Type = ContainerWell.WellType.SampleWell;
                             sampleWells.Wells.Add(well);
 
                             if (wellDef.blockIndex != -1 && this.FlexMode == FlexMode.Block)
@@ -305,12 +305,12 @@ namespace Pelmemex.VelnoRia.UIControls
                 {
                     if (flex.Name == blockTitle)
                     {
-                        break;
+                        return flex;
                     }
                 }
             }
 
-            return flex;
+            return null;
         }
 
         private Color GetBlockColor(ChipUIRenderingDefinition chipUIRenderingDefinition, int blockIndex)
