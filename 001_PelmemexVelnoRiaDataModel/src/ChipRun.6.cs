@@ -326,7 +326,7 @@ namespace Pelmemex.VelnoRia.DataModel
 							index = -1;
 						}
 
-						if (index >= 1 && index <= this.chipDefinition.sampleContainer.iNumberOfWells)
+						if (index >= 1 && index <= this.chipDefinition.reagentContainer.iNumberOfWells)
 						{
 							ImmunoComponentSolutionMix immunoCSolMix = this.ImmunoColumnsContainer[index - 1];
 							if (immunoCSolMix == null)

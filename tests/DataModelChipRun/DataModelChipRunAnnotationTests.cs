@@ -164,6 +164,23 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.False(run.IsSampleContentModifiedForAnalysis);
         }
 
+        // Job 5: an immuno assay plate over the chip's assay inlets; its inlets are checked against
+        // the assay inlets, so a chip with fewer sample inlets takes every assay inlet.
+        [Fact]
+        public void ImmunoAssayPlateImportedOverAssayInlets()
+        {
+            string dir = DataModelChipRunSupport.NewTempDir();
+            ChipRun run = DataModelChipRunSupport.NewRun(VelnoRiaApplications.GeneExpression, "FAM-MGB");
+            run.chipDefinition.sampleContainer.iNumberOfWells = 1;
+            string head = "File Format,Immuno Format V1.0\nPlate Name,IA\nBarcode ID,IAB\nDescription,d\nPlate Type,Inlets\n\nWell Location,Name,Comment\n";
+            Assert.True(run.LoadImmunoReagentContainerFromCSV(DataModelChipRunSupport.WriteFile(dir, "ia.csv", head + "1,Anti-A,c1\n2,Anti-B,c2\n")));
+            Assert.Equal("IA", run.ImmunoColumnsContainer.Name);
+            Assert.Equal("Anti-B", run.GetImmunoColumnName(1, 0, "FAM-MGB", ""));
+            Assert.Equal("Anti-A", run.GetImmunoColumnName(0, 2, "FAM-MGB", ""));
+            Assert.Throws<PlateReaderException>(() =>
+                run.LoadImmunoReagentContainerFromCSV(DataModelChipRunSupport.WriteFile(dir, "ia3.csv", head + "3,Anti-C,c3\n")));
+        }
+
         // Job 7: record a dispense mapping, save and open it, load it into a run from one file
         // and from a combined index file.
         [Fact]

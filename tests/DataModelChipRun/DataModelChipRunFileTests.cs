@@ -171,6 +171,25 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Equal(Path.Combine(dataDir, "FAM-MGB_0.tif"), set[1]);
         }
 
+        // Job 10: each image's dose-meter reading is divided by the average reading of its dye.
+        [Fact]
+        public void DoseMeterReadingsNormalisedPerDye()
+        {
+            ChipRun run = DataModelChipRunSupport.NewRun(VelnoRiaApplications.GeneExpression, "FAM-MGB");
+            DataModelChipRunSupport.AddImages(run, 2);
+            double[] readings = { 1.0, 4.0, 3.0, 12.0 };
+            for (int i = 0; i < readings.Length; i++)
+            {
+                ((BMImage)run.ImageDataArrayList[i]).DoseMeterReading = readings[i];
+            }
+            run.CalculateNormalizedDoseMeterValues();
+            double[] expected = { 0.5, 0.5, 1.5, 1.5 };
+            for (int i = 0; i < expected.Length; i++)
+            {
+                Assert.Equal(expected[i], ((BMImage)run.ImageDataArrayList[i]).NormalizedDoseMeterReading, 12);
+            }
+        }
+
         // Job 13: per-chamber comments, the heat-map order and the default accelerator keys
         // travel with the run file; the defaults file sits in its defaults folder.
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.IO;
+using System.Windows.Forms;
 using Pelmemex.VelnoRia.Common;
 using Pelmemex.VelnoRia.DataModel;
 using Pelmemex.VelnoRia.DataModel.AcquisitionDataType;
@@ -64,6 +65,40 @@ namespace Pelmemex.Tests.DataModelChipRun
             appData.LoadFilterDefinitions();
             Assert.NotEmpty(appData.EmissionFilters);
             Assert.NotEmpty(appData.ExcitationFilters);
+        }
+
+        // Job 11: a GXD element tree with attributes, a comment and element text is written, read
+        // back and shown in a tree view.
+        [Fact]
+        public void GxdTreeWrittenReadAndShown()
+        {
+            GXDFile gxd = new GXDFile();
+            GXDElement root = gxd.GetElement("System_XML", true);
+            root.SetAttribute("Version", "2", true);
+            root.AddComment(new Comment("filters"));
+            GXDElement filter = root.GetElement("Filter1", true);
+            filter.SetAttribute("Name", "FAM", true);
+            filter.Data = "blue";
+            string file = Path.Combine(DataModelChipRunSupport.NewTempDir(), "system.xml");
+            gxd.WriteFile(file);
+
+            GXDFile read = new GXDFile();
+            read.ReadFile(file);
+            GXDElement readRoot = read.GetElement("System_XML", false);
+            Assert.Equal(2, readRoot.GetAttributeValueAsInt("Version"));
+            Assert.Equal("filters", readRoot.Comments[0].Value);
+            Assert.Equal("FAM", readRoot.GetElement("Filter1", false).GetAttributeValueAsString("Name"));
+            Assert.Equal("blue", readRoot.GetElement("Filter1", false).Data);
+
+            using (TreeView tree = new TreeView())
+            {
+                read.BuildTree(tree);
+                TreeNode node = tree.Nodes[0];
+                Assert.Equal("System_XML", node.Text);
+                Assert.Equal(new[] { "A : Version = 2", "C : filters", "Filter1 = blue" },
+                    new[] { node.Nodes[0].Text, node.Nodes[1].Text, node.Nodes[2].Text });
+                Assert.Equal("A : Name = FAM", node.Nodes[2].Nodes[0].Text);
+            }
         }
 
         // Job 11: the process-wide chemistry registry; a dye of the same name but another setup is
