@@ -89,8 +89,8 @@ namespace Pelmemex.Tests.UIControlsProtoc
         }
 
         // Answers the next modal form of type T (a dialog or a message box) as a user would.
-        public static void WhenShown<T>(Action<T> answer) where T : Form { WhenShown(f => f is T, f => answer((T)f)); }
-        public static void WhenShown(Func<Form, bool> match, Action<Form> answer)
+        public static System.Windows.Forms.Timer WhenShown<T>(Action<T> answer) where T : Form { return WhenShown(f => f is T, f => answer((T)f)); }
+        public static System.Windows.Forms.Timer WhenShown(Func<Form, bool> match, Action<Form> answer)
         {
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (s, e) =>
@@ -105,6 +105,7 @@ namespace Pelmemex.Tests.UIControlsProtoc
                 answer(shown);
             };
             timer.Start();
+            return timer;
         }
 
         public static T Find<T>(Control parent, string name) where T : Control

@@ -77,13 +77,14 @@ namespace Pelmemex.Tests.UIControlsProtoc
             bool ok = false;
             RunOnUiThread(() =>
             {
-                WhenShown(f => f.Text == "Validation error", f =>
+                System.Windows.Forms.Timer answerer = WhenShown(f => f.Text == "Validation error", f =>
                 {
                     FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
                     shown = text != null ? (string)text.GetValue(f) : f.Text;
                     f.DialogResult = DialogResult.OK;
                 });
                 ok = new ProtocolValidator(pm).ValidateProtocol();
+                answerer.Dispose();                 // no box shown: Mono would fire the timer on a later thread
             });
             message = shown;
             return ok;
