@@ -1231,11 +1231,20 @@ namespace Pelmemex.VelnoRia.DataModel
         /// ChipDefinition.ChamberInfo.eMappingMethod.MatrixRow</returns>
         public ChipDefinition.ChamberInfo.eMappingMethod GetReagentMappingMethod()
         {
+            return GetImageMappingMethod(false);
+        }
+
+        /// <summary>
+        /// The chip's sample (ofSamples) or reagent mapping method as seen on the captured image.
+        /// </summary>
+        private ChipDefinition.ChamberInfo.eMappingMethod GetImageMappingMethod(bool ofSamples)
+        {
             ChipDefinition.ChamberInfo.eMappingMethod mappingMethod = ChipDefinition.ChamberInfo.eMappingMethod.MatrixRow;
 
             if(this.chipDefinition != null && CCDCamera != null)
             {
-                mappingMethod = chipDefinition.CamberInformation.BlockInfoArray[0].ReagentToChamberMappingMethod;
+                ChipDefinition.ChamberInfo.BlockInfo blockInfo = chipDefinition.CamberInformation.BlockInfoArray[0];
+                mappingMethod = ofSamples ? blockInfo.SampleToChamberMappingMethod : blockInfo.ReagentToChamberMappingMethod;
                 if (CCDCamera.IsDirectionRotatedBy90Degrees)
                 {
                     if (mappingMethod == ChipDefinition.ChamberInfo.eMappingMethod.MatrixColumn)

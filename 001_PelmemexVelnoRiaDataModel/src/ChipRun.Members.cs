@@ -394,24 +394,7 @@ namespace Pelmemex.VelnoRia.DataModel
         /// ChipDefinition.ChamberInfo.eMappingMethod.MatrixRow</returns>
         public ChipDefinition.ChamberInfo.eMappingMethod GetSampleMappingMethod()
         {
-            ChipDefinition.ChamberInfo.eMappingMethod mappingMethod = ChipDefinition.ChamberInfo.eMappingMethod.MatrixRow;
-
-            if (this.chipDefinition != null && CCDCamera != null)
-            {
-                mappingMethod = chipDefinition.CamberInformation.BlockInfoArray[0].SampleToChamberMappingMethod;
-                if (CCDCamera.IsDirectionRotatedBy90Degrees)
-                {
-                    if (mappingMethod == ChipDefinition.ChamberInfo.eMappingMethod.MatrixColumn)
-                    {
-                        mappingMethod = ChipDefinition.ChamberInfo.eMappingMethod.MatrixRow;
-                    }
-                    else if (mappingMethod == ChipDefinition.ChamberInfo.eMappingMethod.MatrixRow)
-                    {
-                        mappingMethod = ChipDefinition.ChamberInfo.eMappingMethod.MatrixColumn;
-                    }
-                }
-            }
-            return mappingMethod;
+            return GetImageMappingMethod(true);
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 
 using Pelmemex.VelnoRia.Common;
@@ -19,11 +18,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
         public RampRateEditor(ProtocolModelTemplate model)
         {
             this.model = model;
-            Text = "Ramp Rate";
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = MinimizeBox = ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
-            ClientSize = new Size(300, 80);
+            TableLayoutPanel table = SlicePropEditorFOrm.SetUpDialog(this, "Ramp Rate", 80, new EventHandler(buttonOK_Click));
 
             comboBoxRampRate.Name = "comboBoxRampRate";
             comboBoxRampRate.DropDownStyle = ComboBoxStyle.DropDownList;
@@ -39,29 +34,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                 }
             }
 
-            TableLayoutPanel table = new TableLayoutPanel();
-            table.Dock = DockStyle.Fill;
-            table.ColumnCount = 2;
             SlicePropEditorFOrm.AddRow(table, "Ramp rate", comboBoxRampRate);
-
-            Button buttonOK = new Button();
-            buttonOK.Name = "buttonOK";
-            buttonOK.Text = "OK";
-            buttonOK.Click += new EventHandler(buttonOK_Click);
-            Button buttonCancel = new Button();
-            buttonCancel.Text = "Cancel";
-            buttonCancel.DialogResult = DialogResult.Cancel;
-            FlowLayoutPanel buttons = new FlowLayoutPanel();
-            buttons.FlowDirection = FlowDirection.RightToLeft;
-            buttons.Dock = DockStyle.Bottom;
-            buttons.Height = 34;
-            buttons.Controls.Add(buttonCancel);
-            buttons.Controls.Add(buttonOK);
-
-            Controls.Add(table);
-            Controls.Add(buttons);
-            AcceptButton = buttonOK;
-            CancelButton = buttonCancel;
         }
 
         void buttonOK_Click(object sender, EventArgs e)

@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 
 using Pelmemex.VelnoRia.DataModel.Protocol.Templates;
@@ -20,41 +19,16 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
         public SegmentPropEditorForm(ProtocolSegmentTemplate segment, ProtocolModelTemplate model)
         {
             this.segment = segment;
-            Text = (model != null ? model.Name + " - " : "") + segment.Name;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = MinimizeBox = ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
-            ClientSize = new Size(300, 110);
+            TableLayoutPanel table = SlicePropEditorFOrm.SetUpDialog(this, (model != null ? model.Name + " - " : "") + segment.Name, 110,
+                new EventHandler(buttonOK_Click));
 
             textBoxName.Name = "textBoxName";
             numericRepeat.Name = "numericRepeat";
             textBoxName.Text = segment.Name;
             SlicePropEditorFOrm.SetRange(numericRepeat, segment.MinRepeats, segment.MaxRepeats, segment.Repeat, 0);
 
-            TableLayoutPanel table = new TableLayoutPanel();
-            table.Dock = DockStyle.Fill;
-            table.ColumnCount = 2;
             SlicePropEditorFOrm.AddRow(table, "Name", textBoxName);
             SlicePropEditorFOrm.AddRow(table, "Repeat", numericRepeat);
-
-            Button buttonOK = new Button();
-            buttonOK.Name = "buttonOK";
-            buttonOK.Text = "OK";
-            buttonOK.Click += new EventHandler(buttonOK_Click);
-            Button buttonCancel = new Button();
-            buttonCancel.Text = "Cancel";
-            buttonCancel.DialogResult = DialogResult.Cancel;
-            FlowLayoutPanel buttons = new FlowLayoutPanel();
-            buttons.FlowDirection = FlowDirection.RightToLeft;
-            buttons.Dock = DockStyle.Bottom;
-            buttons.Height = 34;
-            buttons.Controls.Add(buttonCancel);
-            buttons.Controls.Add(buttonOK);
-
-            Controls.Add(table);
-            Controls.Add(buttons);
-            AcceptButton = buttonOK;
-            CancelButton = buttonCancel;
         }
 
         void buttonOK_Click(object sender, EventArgs e)

@@ -25,11 +25,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
         public SlicePropEditorFOrm(ProtocolSegmentTemplate segment, ProtocolSliceTemplate slice, ProtocolModelTemplate model)
         {
             this.slice = slice;
-            Text = segment.Name + " - " + slice.Name;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = MinimizeBox = ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
-            ClientSize = new Size(300, 230);
+            TableLayoutPanel table = SetUpDialog(this, segment.Name + " - " + slice.Name, 230, new EventHandler(buttonOK_Click));
 
             double tMin = slice.LowerTemp, tMax = slice.UpperTemp;
             if (model != null && model.SystemConfiguration != null)
@@ -52,20 +48,34 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
             checkBoxCapture.Text = "Capture image";
             checkBoxCapture.Checked = slice.CaptureImage;
 
-            TableLayoutPanel table = new TableLayoutPanel();
-            table.Dock = DockStyle.Fill;
-            table.ColumnCount = 2;
             AddRow(table, "Name", textBoxName);
             AddRow(table, "Temperature (C)", numericTemperature);
             AddRow(table, "Duration (s)", numericDuration);
             AddRow(table, "Ramp rate", numericRampRate);
             AddRow(table, "", checkBoxWait);
             AddRow(table, "", checkBoxCapture);
+        }
+
+        /// <summary>
+        /// Makes the form a fixed 300-pixel-wide dialog with OK (okClick) and Cancel buttons at the bottom;
+        /// returns the two-column table that fills the rest, for AddRow.
+        /// </summary>
+        internal static TableLayoutPanel SetUpDialog(Form dialog, string text, int height, EventHandler okClick)
+        {
+            dialog.Text = text;
+            dialog.FormBorderStyle = FormBorderStyle.FixedDialog;
+            dialog.MaximizeBox = dialog.MinimizeBox = dialog.ShowInTaskbar = false;
+            dialog.StartPosition = FormStartPosition.CenterParent;
+            dialog.ClientSize = new Size(300, height);
+
+            TableLayoutPanel table = new TableLayoutPanel();
+            table.Dock = DockStyle.Fill;
+            table.ColumnCount = 2;
 
             Button buttonOK = new Button();
             buttonOK.Name = "buttonOK";
             buttonOK.Text = "OK";
-            buttonOK.Click += new EventHandler(buttonOK_Click);
+            buttonOK.Click += okClick;
             Button buttonCancel = new Button();
             buttonCancel.Text = "Cancel";
             buttonCancel.DialogResult = DialogResult.Cancel;
@@ -76,10 +86,11 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
             buttons.Controls.Add(buttonCancel);
             buttons.Controls.Add(buttonOK);
 
-            Controls.Add(table);
-            Controls.Add(buttons);
-            AcceptButton = buttonOK;
-            CancelButton = buttonCancel;
+            dialog.Controls.Add(table);
+            dialog.Controls.Add(buttons);
+            dialog.AcceptButton = buttonOK;
+            dialog.CancelButton = buttonCancel;
+            return table;
         }
 
         internal static void SetRange(NumericUpDown num, double min, double max, double value, int decimals)
