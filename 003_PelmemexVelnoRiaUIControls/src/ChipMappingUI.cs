@@ -332,6 +332,9 @@ namespace Pelmemex.VelnoRia.UIControls
                     case eContainerFormat.SBS96:
                         microPlateTop.PlateFormat = MicroplateFormatTypes.D96;
                         break;
+                    case eContainerFormat.SBS384:
+                        microPlateTop.PlateFormat = MicroplateFormatTypes.SBS384;
+                        break;
                     case eContainerFormat.D48:
                         microPlateTop.PlateFormat = MicroplateFormatTypes.D48;
                         break;
@@ -361,6 +364,9 @@ namespace Pelmemex.VelnoRia.UIControls
                         break;
                     case eContainerFormat.SBS96:
                         microPlateBottom.PlateFormat = MicroplateFormatTypes.D96;
+                        break;
+                    case eContainerFormat.SBS384:
+                        microPlateBottom.PlateFormat = MicroplateFormatTypes.SBS384;
                         break;
                     case eContainerFormat.D48:
                         microPlateBottom.PlateFormat = MicroplateFormatTypes.D48;
