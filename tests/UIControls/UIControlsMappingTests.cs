@@ -220,7 +220,9 @@ namespace Pelmemex.Tests.UIControls
                     }
                 };
                 answer.Start();
-                Assert.True(ui.CreateNew());
+                bool created = ui.CreateNew();
+                answer.Dispose();                   // no dialog shown: Mono would fire the timer in a later test
+                Assert.True(created);
                 ChipMappingUI c = Field<ChipMappingUI>(ui, "chipMappingUI");
                 Assert.Equal("Fresh", c.Recording.Name);
                 Assert.Equal(DispensingPipette.Four, c.Pipette);

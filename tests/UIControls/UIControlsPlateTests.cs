@@ -82,8 +82,8 @@ namespace Pelmemex.Tests.UIControls
             w.Dispose();
         }
 
-        // U2: pick wells of the reagent group by click, the row menu and the arrow keys; the
-        // arrow keys stay inside the group.
+        // U2: pick wells of the reagent group by click, the row menu, the arrow keys, Ctrl-click
+        // and Shift-range; arrow keys and ranges stay inside the group.
         [Fact]
         public void PlateDialogPicksWellsOfOneGroup()
         {
@@ -117,6 +117,20 @@ namespace Pelmemex.Tests.UIControls
                 Assert.Equal(3, sel.Count);
                 KeyUp(map, Keys.Left);
                 Assert.Equal(new object[] { map.Plate.GetWell("F", 5) }, sel.ToArray());
+
+                using (HoldKey(map, Keys.ControlKey))
+                    Click(map, Center(map.Plate.GetWell("E", 6).DrawRect));
+                Assert.Equal(new[] { "F5", "E6" }, Array.ConvertAll(sel.ToArray(), o => ((UIWell)o).Label));
+                using (HoldKey(map, Keys.ShiftKey))
+                    Click(map, Center(map.Plate.GetWell("G", 4).DrawRect));
+                Assert.Equal(new[] { "E4", "E5", "E6", "F4", "F5", "F6", "G4", "G5", "G6" }, Array.ConvertAll(sel.ToArray(), o => ((UIWell)o).Label));
+
+                d.SetPlateType(NewChip());          // reagent wells A1, A2, A5, A6
+                d.SetWellContainer(MicroPlateWidgetDlg.ContainerType.ReagentWells);
+                Click(map, Center(map.Plate.GetWell("A1").DrawRect));
+                using (HoldKey(map, Keys.ShiftKey))
+                    Click(map, Center(map.Plate.GetWell("A5").DrawRect));
+                Assert.Equal(new[] { "A1", "A2", "A5" }, Array.ConvertAll(sel.ToArray(), o => ((UIWell)o).Label));
             }
             finally
             {
@@ -170,7 +184,8 @@ namespace Pelmemex.Tests.UIControls
                 w.DrawToBitmap(bmp, new Rectangle(0, 0, 520, 404));
         }
 
-        // U4: choose the blocks to run; the choice is written into the chip definition.
+        // U4: choose the blocks to run, or the used blocks to re-scan; the choice is written into
+        // the chip definition.
         [Fact]
         public void FlexControlWritesBlockChoice()
         {
@@ -193,6 +208,13 @@ namespace Pelmemex.Tests.UIControls
                 Assert.Equal(ChipDefinition.ChamberInfo.eBlockUsage.Active, def.CamberInformation.BlockInfoArray[0].Usage);
                 Click(w, Center(block.GetRectanglesOfConnectedRegions(w.Zoom)[0]));
                 Assert.Equal(ChipDefinition.ChamberInfo.eBlockUsage.Available, def.CamberInformation.BlockInfoArray[0].Usage);
+
+                def.CamberInformation.BlockInfoArray[0].Usage = ChipDefinition.ChamberInfo.eBlockUsage.Used;
+                ctl.Initialize(def);                // every block used: re-scan is on
+                Assert.True(Field<CheckBox>(w, "checkBox1").Checked);
+                w.Refresh();
+                Click(w, at);
+                Assert.Equal(ChipDefinition.ChamberInfo.eBlockUsage.ActiveRerun, def.CamberInformation.BlockInfoArray[0].Usage);
             }
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Pelmemex.VelnoRia.DataModel;
 using Pelmemex.VelnoRia.UIControls;
@@ -45,6 +46,54 @@ namespace Pelmemex.Tests.UIControls
         {
             Invoke(control, "OnKeyUp", new KeyEventArgs(key));
             Pump();
+        }
+
+        // Holds Keys.ControlKey or Keys.ShiftKey down on the display's keyboard, with the pointer
+        // over the control, until disposed: the widgets read it through Control.ModifierKeys.
+        public static IDisposable HoldKey(Control over, Keys key)
+        {
+            Cursor.Position = over.PointToScreen(new Point(over.Width / 2, over.Height / 2));
+            return new HeldKey(key == Keys.ShiftKey ? 0xffe1 : 0xffe3, key == Keys.ShiftKey ? Keys.Shift : Keys.Control);
+        }
+
+        sealed class HeldKey : IDisposable
+        {
+            [DllImport("libX11")] static extern IntPtr XOpenDisplay(IntPtr name);
+            [DllImport("libX11")] static extern int XCloseDisplay(IntPtr display);
+            [DllImport("libX11")] static extern byte XKeysymToKeycode(IntPtr display, IntPtr keysym);
+            [DllImport("libX11")] static extern int XSetInputFocus(IntPtr display, IntPtr focus, int revertTo, IntPtr time);
+            [DllImport("libX11")] static extern int XSync(IntPtr display, bool discard);
+            [DllImport("libXtst.so.6")] static extern int XTestFakeKeyEvent(IntPtr display, uint keycode, bool press, IntPtr delay);
+
+            readonly IntPtr display = XOpenDisplay(IntPtr.Zero);
+            readonly uint keycode;
+            readonly Keys modifier;
+
+            public HeldKey(int keysym, Keys modifier)
+            {
+                this.modifier = modifier;
+                keycode = XKeysymToKeycode(display, (IntPtr)keysym);
+                XSetInputFocus(display, (IntPtr)1, 1, IntPtr.Zero);    // PointerRoot: keys go to the window under the pointer
+                Send(true);
+            }
+
+            public void Dispose()
+            {
+                Send(false);
+                XCloseDisplay(display);
+            }
+
+            // Until the key's state reaches WinForms (at most a second).
+            void Send(bool press)
+            {
+                XTestFakeKeyEvent(display, keycode, press, IntPtr.Zero);
+                XSync(display, false);
+                for (int i = 0; i < 200 && ((Control.ModifierKeys & modifier) != 0) != press; i++)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(5);
+                }
+            }
         }
 
         public static void Invoke(object target, string method, params object[] args)
