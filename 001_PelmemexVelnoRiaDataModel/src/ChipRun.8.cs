@@ -797,12 +797,12 @@ namespace Pelmemex.VelnoRia.DataModel
 
 			if (assaysAsImageColumns)
 			{
-				this.chipDefinition.CamberInformation.NumOfChambersPerBlock.Y = numChambersPerBlock;
+				this.chipDefinition.CamberInformation.NumOfChambersPerBlock.X = numChambersPerBlock;
 				this.chipDefinition.CamberInformation.NumOfBlocks.Y = 1;
 			}
             else
             {
-				this.chipDefinition.CamberInformation.NumOfChambersPerBlock.X = numChambersPerBlock;
+				this.chipDefinition.CamberInformation.NumOfChambersPerBlock.Y = numChambersPerBlock;
 				this.chipDefinition.CamberInformation.NumOfBlocks.X = 1;
 			}
 
@@ -906,11 +906,11 @@ namespace Pelmemex.VelnoRia.DataModel
 
 			if (assaysAsImageColumns)
 			{
-				chipDefinition.CamberInformation.NumOfChambersPerBlock.X = numAssays;
+				chipDefinition.CamberInformation.NumOfChambersPerBlock.Y = numAssays;
 			}
 			else
 			{
-				chipDefinition.CamberInformation.NumOfChambersPerBlock.Y = numAssays;
+				chipDefinition.CamberInformation.NumOfChambersPerBlock.X = numAssays;
 			}
 
 			this.chipDefinition.CamberInformation.BlockInfoArray[0].ReagentToChamberMapping = new int[numAssays];

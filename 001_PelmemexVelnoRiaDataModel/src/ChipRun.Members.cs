@@ -574,8 +574,8 @@ namespace Pelmemex.VelnoRia.DataModel
         /// <summary>
         /// The sample and reagent inlets (from 1) feeding the image chamber (x, y), both from 0.
         /// </summary>
-        /// <param name="inletInfo">The inlet type or detector asked about; every chamber has one sample
-        /// and one reagent inlet, so it does not change the result.</param>
+        /// <param name="inletInfo">The inlet type or detector asked about: the "Primary" reagent inlets of a
+        /// chamber column are numbered as GetImmunoColumn numbers them; anything else takes the block mapping.</param>
         /// <returns>false when the chamber is outside the chip's blocks.</returns>
         public bool ChamberImageIndexToInletIndex(int x, int y, object inletInfo, out int si_index, out int ri_index)
         {
@@ -588,6 +588,10 @@ namespace Pelmemex.VelnoRia.DataModel
             ChipDefinition.ChamberInfo.BlockInfo block = chipDefinition.CamberInformation.BlockInfoArray[blockIndex];
             si_index = block.SampeToChamberMapping[sampleChipIndex];
             ri_index = block.ReagentToChamberMapping[reagentChipIndex];
+            if ("Primary".Equals(inletInfo) && reagentChipIndex < 18)
+            {
+                ri_index = reagentChipIndex + 43 - 6 * (reagentChipIndex / 3);
+            }
             return true;
         }
 

@@ -1,5 +1,5 @@
 // A stand-in for the outside native image wrapper FreeImageAPIs, with only the members the data
-// model calls. It reads and writes 8- and 16-bit grayscale TIFF files through LibTiff.NET and keeps
+// model calls. It reads and writes 8- and 16-bit grayscale TIFF files through LibTiff.NET and reads
 // the two named marks (EP1, median filter) as custom ASCII TIFF tags. JPEG 2000 is not handled:
 // every call on a .j2k file fails (returns false).
 using System;
@@ -48,8 +48,8 @@ namespace Pelmemex.VelnoRia.Wrappers
             return Tiff.Open(fileName, "r");
         }
 
-        /// <summary>Writes width*height pixels of bpp (8 or 16) bits as a grayscale TIFF; tags names the marks to set.</summary>
-        public static bool SaveToImageFile(sbyte* pData, int width, int height, int bpp, string fileName, params string[] tags)
+        /// <summary>Writes width*height pixels of bpp (8 or 16) bits as a grayscale TIFF.</summary>
+        public static bool SaveToImageFile(sbyte* pData, int width, int height, int bpp, string fileName)
         {
             if (pData == null || width <= 0 || height <= 0 || (bpp != 8 && bpp != 16) || !IsTiff(fileName))
                 return false;
@@ -66,13 +66,6 @@ namespace Pelmemex.VelnoRia.Wrappers
                 tif.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
                 tif.SetField(TiffTag.COMPRESSION, Compression.NONE);
                 tif.SetField(TiffTag.ROWSPERSTRIP, height);
-                foreach (string tag in tags ?? new string[0])
-                {
-                    if (tag == TagEP1)
-                        tif.SetField(TIFFTAG_EP1, TagEP1);
-                    else if (tag == TagMedianFilter)
-                        tif.SetField(TIFFTAG_MEDIANFILTER, TagMedianFilter);
-                }
                 byte[] row = new byte[rowBytes];
                 for (int y = 0; y < height; y++)
                 {

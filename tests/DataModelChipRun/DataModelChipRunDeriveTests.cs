@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using Pelmemex.VelnoRia.Common;
 using Pelmemex.VelnoRia.DataModel;
+using Pelmemex.VelnoRia.DataModel.Images;
+using Pelmemex.VelnoRia.DataModel.Protocol;
+using Pelmemex.VelnoRia.DataModel.Protocol.Templates;
 using Xunit;
 
 namespace Pelmemex.Tests.DataModelChipRun
@@ -55,13 +58,39 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Equal("MYC", combined.GetReagentName(3, 4, "FAM-MGB"));
         }
 
+        // Job 8: a combined run combined again with one more run, on raw intensities: the description
+        // lists the three original runs, and each keeps the dose-meter readings it brought (ROX 1, FAM 2).
+        [Fact]
+        public void CombinedRunCombinesAgainOnRawIntensities()
+        {
+            string dir = DataModelChipRunSupport.NewTempDir();
+            string error;
+            ChipRun first = ChipRun.CreateCombinedChipRun(new[]
+            {
+                SaveRun(dir, "run0", "S1,S2,S3", "GAPDH,ACTB", true),
+                SaveRun(dir, "run1", "S1,S2,S3", "TP53,MYC", true),
+            }, out error, true);
+            Assert.True(first != null, error);
+            Directory.CreateDirectory(Path.Combine(dir, "combined"));
+            string firstFile = Path.Combine(dir, "combined", "ChipRun.bml");
+            Assert.True(ChipRun.SaveAs(first, firstFile));
+            first.CloseFile();
+
+            ChipRun combined = ChipRun.CreateCombinedChipRun(new[] { firstFile, SaveRun(dir, "run2", "S1,S2,S3", "TP53,MYC", true) }, out error, true);
+            Assert.True(combined != null, error);
+            Assert.Matches(@"runs: DEMO-\w+, DEMO-\w+, DEMO-\w+\.$", combined.Description);
+            Assert.Equal(new[] { 1.0, 2.0 }, combined.GetCombinedChipRunAverageDoseMeterReading());
+        }
+
         // Job 9: a run whose assays carry tags (GAPDH<T1>, GAPDH<T2>) and whose samples pool one
         // sample per tag (A<T1>;B<T2>) is re-laid as a "-CMS" run of one sample per tag and one assay.
+        // The camera sees the chip turned by 90 degrees, so the chip's sample rows run backwards along the image.
         [Fact]
         public void MoreSampleLayoutRelaysTaggedRun()
         {
             string dir = DataModelChipRunSupport.NewTempDir();
             ChipRun run = DataModelChipRunSupport.NewRun(VelnoRiaApplications.GeneExpression, "FAM-MGB");
+            run.CCDCamera.ImageRotationRelatedToChipDefinition = 90;
             Assert.True(run.LoadSampleContainerFromCSV(DataModelChipRunSupport.SampleCsv(dir, "1,A<T1>;B<T2>,1,Unknown", "2,C<T1>;D<T2>,1,Unknown", "3,NTC,1,NTC")));
             Assert.True(run.LoadReagentContainerFromCSV(DataModelChipRunSupport.DetectorCsv(dir, "FAM-MGB", "1,GAPDH<T1>,Test", "2,GAPDH<T2>,Test")));
             int numTags = 0;
@@ -81,15 +110,15 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.False(run.IsConvertedMoreSampleChipRun());
             int columns, rows;
             copy.GetImageMatrixSize(out columns, out rows);
-            Assert.Equal(1, columns);
-            Assert.Equal(6, rows);
-            string[] names = { "B", "A", "D", "C", "NTC", "NTC" };
-            for (int y = 0; y < rows; y++)
+            Assert.Equal(6, columns);
+            Assert.Equal(1, rows);
+            string[] names = { "NTC", "NTC", "D", "C", "B", "A" };
+            for (int x = 0; x < columns; x++)
             {
-                Assert.Equal(names[y], copy.GetSampleName(0, y));
+                Assert.Equal(names[x], copy.GetSampleName(x, 0));
             }
-            Assert.Equal("NTC", copy.GetSampleTypeName(0, 5));
-            Assert.Equal("GAPDH", copy.GetReagentName(0, 5, "FAM-MGB"));
+            Assert.Equal("NTC", copy.GetSampleTypeName(0, 0));
+            Assert.Equal("GAPDH", copy.GetReagentName(5, 0, "FAM-MGB"));
         }
 
         // Job 9: an SNP run read as gene expression names each allele's detector after its assay;
@@ -120,7 +149,8 @@ namespace Pelmemex.Tests.DataModelChipRun
         }
 
         // A saved, annotated gene-expression run with one cycle of images in <dir>/<name>/ChipRun.bml.
-        private static string SaveRun(string dir, string name, string samples, string assays)
+        // endPoint: a one-capture protocol, and dose-meter readings 1, 2, ... over the images.
+        private static string SaveRun(string dir, string name, string samples, string assays, bool endPoint = false)
         {
             string runDir = Path.Combine(dir, name);
             Directory.CreateDirectory(runDir);
@@ -131,6 +161,19 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.True(run.LoadSampleContainerFromCSV(DataModelChipRunSupport.SampleCsv(runDir, "1," + s[0] + ",1,Unknown", "2," + s[1] + ",1,Unknown", "3," + s[2] + ",1,Unknown")));
             Assert.True(run.LoadReagentContainerFromCSV(DataModelChipRunSupport.DetectorCsv(runDir, "FAM-MGB", "1," + a[0] + ",Test", "2," + a[1] + ",Test")));
             DataModelChipRunSupport.AddImages(run, 1);
+            if (endPoint)
+            {
+                ProtocolSliceTemplate capture = new ProtocolSliceTemplate();
+                capture.ImageCaptureMode = eCaptureMode.EXPERT_TIME;
+                ProtocolSegmentTemplate segment = new ProtocolSegmentTemplate();
+                segment.Slices.Add(capture);
+                run.ModelProtocol = new ProtocolModelTemplate();
+                run.ModelProtocol.Segments.Add(segment);
+                for (int i = 0; i < run.iNumOfImageData; i++)
+                {
+                    ((BMImage)run.ImageDataArrayList[i]).DoseMeterReading = i + 1;
+                }
+            }
             string file = Path.Combine(runDir, "ChipRun.bml");
             Assert.True(ChipRun.SaveAs(run, file));
             run.CloseFile();

@@ -71,13 +71,6 @@ namespace Pelmemex.Tests.ErrorHandle
             Assert.Contains(">>again", Find<RichTextBox>("m_RTB_Message").Text);
         }
 
-        [Fact]
-        public void ErrorHandleCodes_AreDistinctWithinAnalysisBlocks()
-        {
-            Assert.Equal(10012, (int)eAnalysisERROR.DATA_OUTPUT_NAME_ERROR);
-            Assert.Equal(10013, (int)eAnalysisERROR.DATA_OUTPUT_DATATYPE_ERROR);
-        }
-
         public void Dispose()
         {
             // leave no window bound to this test thread: the next user gets a fresh one

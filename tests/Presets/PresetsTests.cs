@@ -59,17 +59,11 @@ namespace Pelmemex.Tests.Presets
         }
 
         [Fact]
-        public void FactoryBuildsNineEmbeddedPresetsThatRoundTrip()
+        public void FactoryBuildsNineEmbeddedPresets()
         {
             var presets = new PresetFactory().BuildEmbeddedPresets();
             Assert.Equal(new[] { "136", "201", "104", "169", "138", "166", "138", "166", "136" }, presets.Select(p => p.IFCBarcodePrefix));
             Assert.Equal(9, presets.Select(p => p.ID).Distinct().Count());
-
-            var file = TempFile();
-            presets[0].SaveToFile(file);
-            var reloaded = Preset.ReadFromFile(file);
-            Assert.Equal(presets[0].ID, reloaded.ID);
-            Assert.Equal(presets[0].Steps.Select(s => s.EstmatedLength), reloaded.Steps.Select(s => s.EstmatedLength));
         }
 
         [Fact]

@@ -3,13 +3,10 @@ using System;
 namespace Pelmemex.VelnoRia.Common.ImagingProcessing.ClusteringMixtureModel
 {
 	/// <summary>
-	/// One point of a mixture-model clustering: its coordinates and the label of the cluster it
-	/// belongs to (the per-point form of MixtureModelProxy.DataPoints / DataPointLabels).
+	/// One point of a mixture-model clustering, the element type of C1DDataPoints' arrays.
 	/// </summary>
 	[Serializable]
 	public class DataPoint
 	{
-		public double[] Coordinates;
-		public int Label;
 	}
 }
