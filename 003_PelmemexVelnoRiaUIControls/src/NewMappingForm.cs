@@ -1,7 +1,7 @@
 /*
  * The dialog behind RecordMappingUI.CreateNew: asks for the name, description, source plate,
- * target chip, mapping type, pipette orientation and tips of a new dispense map. The choices are
- * those the editor's own lists offer. OK copies them into the public fields the caller reads.
+ * target chip, mapping type, pipette orientation and tips of a new dispense map. The plate, chip
+ * and tip lists are filled by the editor's own loaders. OK copies them into the public fields the caller reads.
  */
 using System;
 using System.Drawing;
@@ -64,38 +64,18 @@ namespace Pelmemex.VelnoRia.UIControls
             AcceptButton = buttonOK;
             CancelButton = buttonCancel;
 
-            cbSourcePlate.Items.Add(eContainerFormat.SBS96);
-            cbSourcePlate.Items.Add(eContainerFormat.SBS384);
+            RecordMappingUI.LoadComboBoxWithSBSPlates(cbSourcePlate);
             cbSourcePlate.SelectedIndex = 0;
             cbOrientation.Items.Add(DispensingOrientation.Vertical);
             cbOrientation.Items.Add(DispensingOrientation.Horizontal);
             cbOrientation.SelectedIndex = 0;
-            LoadChipDefinitions();
+            RecordMappingUI.LoadComboBoxWithChipDefs(cbTargetPlate);
             cbTargetPlate.SelectedIndexChanged += new EventHandler(cbTargetPlate_SelectedIndexChanged);
             cbSourcePlate.SelectedIndexChanged += new EventHandler(cbSourcePlate_SelectedIndexChanged);
             if (cbTargetPlate.Items.Count > 0)
                 cbTargetPlate.SelectedIndex = 0;
             LoadDispensings();
-            LoadTips();
-        }
-
-        /// <summary>
-        /// The chip definitions of the configured chip-definition folder, as the editor lists them.
-        /// </summary>
-        private void LoadChipDefinitions()
-        {
-            DataModel.AcquisitionDataType.VelnoRiaChip chip = new DataModel.AcquisitionDataType.VelnoRiaChip();
-            Common.DATA_FILE_PATH.InitAppDirectories();
-            chip.ChipDefinitionPath = Common.DATA_FILE_PATH.ChipDefinitionDirectory;
-            if (!chip.RetrieveChipDefinitions())
-                return;
-            for (int i = 0; i < DataModel.AcquisitionDataType.VelnoRiaChip.NumOfChips; i++)
-            {
-                DataModel.AcquisitionDataType.VelnoRiaChip.CurrentSelectedChipIndex = i;
-                ChipDefinition c = DataModel.AcquisitionDataType.VelnoRiaChip.CurrestSelectedChip;
-                if (c != null)
-                    cbTargetPlate.Items.Add(c);
-            }
+            RecordMappingUI.LoadTips(cbTips, cbSourcePlate);
         }
 
         /// <summary>
@@ -117,27 +97,6 @@ namespace Pelmemex.VelnoRia.UIControls
             cbMappingType.SelectedIndex = 0;
         }
 
-        /// <summary>
-        /// One to eight tips; the 16-tip pipette only for the 384 source plate.
-        /// </summary>
-        private void LoadTips()
-        {
-            object item = cbTips.SelectedItem;
-            cbTips.Items.Clear();
-            cbTips.Items.Add(DispensingPipette.Eight);
-            cbTips.Items.Add(DispensingPipette.Six);
-            cbTips.Items.Add(DispensingPipette.Four);
-            cbTips.Items.Add(DispensingPipette.Three);
-            cbTips.Items.Add(DispensingPipette.Two);
-            cbTips.Items.Add(DispensingPipette.One);
-            if ((eContainerFormat)cbSourcePlate.SelectedItem == eContainerFormat.SBS384)
-                cbTips.Items.Add(DispensingPipette.Any);
-            if (item != null && cbTips.Items.Contains(item))
-                cbTips.SelectedItem = item;
-            if (cbTips.SelectedItem == null)
-                cbTips.SelectedIndex = cbTips.Items.Count - 1;
-        }
-
         private void cbTargetPlate_SelectedIndexChanged(object sender, EventArgs e)
         {
             LoadDispensings();
@@ -145,7 +104,7 @@ namespace Pelmemex.VelnoRia.UIControls
 
         private void cbSourcePlate_SelectedIndexChanged(object sender, EventArgs e)
         {
-            LoadTips();
+            RecordMappingUI.LoadTips(cbTips, cbSourcePlate);
         }
 
         private void buttonOK_Click(object sender, EventArgs e)

@@ -142,7 +142,7 @@ namespace Pelmemex.VelnoRia.UIControls
                 cbMappingType.SelectedItem = AnyAlias;
             // Runs after the source plate is selected, because LoadTips offers the Any option only
             // for the 384_70 format.
-            LoadTips();
+            LoadTips( cbTips, cbSourcePlate );
             cbTips.SelectedItem = chipMappingUI.Pipette;
             isModified = false;
             loading = false;
@@ -151,7 +151,7 @@ namespace Pelmemex.VelnoRia.UIControls
         /// <summary>
         /// After this call the plate combo's SelectedItem values are eContainerFormat values.
         /// </summary>
-        private void LoadComboBoxWithSBSPlates( System.Windows.Forms.ComboBox box )
+        internal static void LoadComboBoxWithSBSPlates( System.Windows.Forms.ComboBox box )
         {
             box.Items.Clear();
             box.Items.Add( eContainerFormat.SBS96 );
@@ -163,7 +163,7 @@ namespace Pelmemex.VelnoRia.UIControls
         /// non-null one. It walks them by setting the static CurrentSelectedChipIndex and reading
         /// CurrestSelectedChip, so it changes that shared static selection as a side effect.
         /// </summary>
-        private void LoadComboBoxWithChipDefs( ComboBox box )
+        internal static void LoadComboBoxWithChipDefs( ComboBox box )
         {
             /* for now, just load the chip definitions into the combo box */
 
@@ -422,7 +422,7 @@ namespace Pelmemex.VelnoRia.UIControls
                 SetSourcePlateType( c );
                 chipMappingUI.Reset();
             }
-            LoadTips();
+            LoadTips( cbTips, cbSourcePlate );
             isModified = true;
         }
 
@@ -463,7 +463,7 @@ namespace Pelmemex.VelnoRia.UIControls
         /// example, with Any selected and the source switched from 384_70 to 96_200, Any is not
         /// re-added, Contains fails, and the selection falls to the last item, One.
         /// </summary>
-        private void LoadTips()
+        internal static void LoadTips( ComboBox cbTips, ComboBox cbSourcePlate )
         {
             object item = cbTips.SelectedItem;
             cbTips.Items.Clear();
