@@ -523,7 +523,7 @@ namespace Pelmemex.VelnoRia.DataModel
         {
             arStandardNames = new System.Collections.Generic.List<string>();
             arStandardConc = new System.Collections.Generic.List<double>();
-            foreach (IEnumerable<Point> sampleChambersIt in this.ChipSamplesIterator)
+            foreach (SampleChambersIterator sampleChambersIt in this.ChipSamplesIterator)
             {
                 Point sampleFirstChamber = ((SampleChambersIterator)sampleChambersIt)[0];
                 // Use sample at (x, y)= first chamber position in [SampleChambersIterator].

@@ -534,7 +534,7 @@ namespace Pelmemex.VelnoRia.UIControls
         }
 
         /// <summary>
-        /// Moves the selection one well with the arrow keys or jumps to row 0, column 0 with Home,
+        /// Moves the selection one well with the arrow keys or jumps to the plate's first well with Home,
         /// starting from the last selected well. With Ctrl held the target is added rather than
         /// replacing the selection.
         /// </summary>
@@ -582,8 +582,8 @@ namespace Pelmemex.VelnoRia.UIControls
                 }
                 if (e.KeyCode == System.Windows.Forms.Keys.Home)
                 {
-                    prev = microplateWidget1.Plate.GetWell(0,
-                        0);
+                    prev = microplateWidget1.Plate.GetWell(1,
+                        microplateWidget1.Plate.numColumnStart);
                 }
 
                 // The private overload skips the group check, so it is made here.

@@ -141,7 +141,7 @@ namespace Pelmemex.VelnoRia.Common
 						for (int col = 0; col < numberHeaderColumns;++col)
 						{
 							string szCell = "";
-							if (szLine != String.Empty)
+							if (col > 0)
 								szCell = cSeperator.ToString();
 
 							szCell += Utilities.DelimitForCSV(header[row, col],cSeperator.ToString());
@@ -158,7 +158,7 @@ namespace Pelmemex.VelnoRia.Common
 						for (int col = 0; col < numberColumns;++col)
 						{
 							string szCell = "";
-							if (szLine != String.Empty)
+							if (col > 0)
 								szCell = cSeperator.ToString();
 							szCell += Utilities.DelimitForCSV(data[row,col],cSeperator.ToString());
 
@@ -176,7 +176,7 @@ namespace Pelmemex.VelnoRia.Common
 						for (int col = 0; col < numberHeaderColumns;++col)
 						{
 							string szCell = "";
-							if (szLine != String.Empty)
+							if (col > 0)
 								szCell = cSeperator.ToString();
 							szCell += Utilities.DelimitForCSV(header[row,col],cSeperator.ToString());
 
@@ -185,7 +185,7 @@ namespace Pelmemex.VelnoRia.Common
 						for (int col = 0; col < numberColumns;++col)
 						{
 							string szCell = "";
-							if (szLine != String.Empty)
+							if (col > 0 || numberHeaderColumns > 0)
 								szCell = cSeperator.ToString();
 							szCell += Utilities.DelimitForCSV(data[row,col],cSeperator.ToString());
 

@@ -45,6 +45,26 @@ namespace Pelmemex.Tests.Common
             }
         }
 
+        // A block written back keeps a row's empty first cell, in the row layout and, behind a
+        // header column, in the column layout.
+        [Fact]
+        public void CommonCsv_EmptyFirstCellsKeepTheirColumns()
+        {
+            using (var tmp = new CommonTempDir())
+            {
+                const string grid = ",c1,c2\nr1,1,2\nr2,,4\n";
+                foreach (var layout in new[] { CSVReaderWriter.Layout.eRows, CSVReaderWriter.Layout.eColumns })
+                {
+                    var csv = new CSVReaderWriter();
+                    csv.ReadFile(tmp.File("grid.csv", grid), true);
+                    csv.Blocks[0].DataLayout = layout;
+                    csv.Blocks[0].NumberOfHeaders = 1;
+                    Assert.True(csv.WriteFile(tmp.File("out.csv")));
+                    Assert.Equal(grid, File.ReadAllText(tmp.File("out.csv")).TrimEnd('\n') + "\n");
+                }
+            }
+        }
+
         [Fact]
         public void CommonCsv_QuotedCellsRaggedRowsAndColumnLayoutWrite()
         {

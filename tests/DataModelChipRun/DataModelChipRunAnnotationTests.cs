@@ -33,6 +33,20 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Equal("FAM-MGB", run.GetProbeTypeDyeName("FAM-MGB"));
         }
 
+        // The run's standards are listed once per name and concentration, over its sample chambers.
+        [Fact]
+        public void StandardNamesAndConcentrationsListedOnce()
+        {
+            string dir = DataModelChipRunSupport.NewTempDir();
+            ChipRun run = DataModelChipRunSupport.NewRun(VelnoRiaApplications.GeneExpression, "FAM-MGB");
+            Assert.True(run.LoadSampleContainerFromCSV(DataModelChipRunSupport.SampleCsv(dir, "1,StdA,10,Standard", "2,StdB,1,Standard", "3,StdA,10,Standard")));
+            List<string> names;
+            List<double> concentrations;
+            Assert.Equal(2, run.GetStandardSampleNamesAndConcentrations(out names, out concentrations));
+            Assert.Equal(new List<string> { "StdA", "StdB" }, names);
+            Assert.Equal(new List<double> { 10, 1 }, concentrations);
+        }
+
         // The chip-index name of an assay takes its width from the assay inlets, not the sample inlets.
         [Fact]
         public void AssayIndexNameWidthFollowsAssayInlets()

@@ -139,6 +139,28 @@ namespace Pelmemex.Tests.UIControls
             }
         }
 
+        // U2: Home moves the selection to the plate's first well.
+        [Fact]
+        public void PlateDialogHomeSelectsFirstWell()
+        {
+            MicroPlateWidgetDlg d = new MicroPlateWidgetDlg { Location = new Point(0, 0), Size = new Size(500, 360) };
+            d.SetPlateType(MicroplateFormatTypes.SBS96);
+            d.Show();
+            try
+            {
+                Pump();
+                MicroplateWidget map = Field<MicroplateWidget>(d, "microplateWidget1");
+                Assert.True(d.SelectWell("C5"));
+                KeyUp(map, Keys.Home);
+                Assert.Equal(new object[] { map.Plate.GetWell("A1") }, d.GetCurrentSelection().ToArray());
+            }
+            finally
+            {
+                d.Close();
+                d.Dispose();
+            }
+        }
+
         // U3: a chip as blocks; clicking a block raises its click event, the re-scan box reports
         // its clicks.
         [Fact]
