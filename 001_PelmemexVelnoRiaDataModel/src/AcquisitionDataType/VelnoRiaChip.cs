@@ -263,6 +263,10 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
                 //
                 // Second, load all valid Chip Definition files
                 //
+                if (m_iCurrentSelectChipIdx >= m_iNumOfChips)
+                {
+                    m_iCurrentSelectChipIdx = 0;
+                }
                 ChipDefinitionArray = new ChipDefinition[m_iNumOfChips];
                 for (int i = 0; i < m_iNumOfChips; i++)
                 {
@@ -279,13 +283,16 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
                             // Report ERROR: Failed to load valid ChipDefinition file
                             string str = @"Failed to load " + m_ValidChipDefinitionFileList[i].FileName;
                             ErrorHandlingManager.ErrorLog(eAcqERROR.Chip_NotFound_CHIPDEFINITION, str);
+                            m_iNumOfChips = 0;
                             return false;
                         }
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                m_iNumOfChips = 0;
+                ErrorHandlingManager.ErrorLog(eAcqERROR.Chip_Incorrect_CHIPDEFINITION, "Failed to load Chip Definition files in " + m_ChipDefinitionPath + ": " + ex.Message);
                 return false;
             }
 
@@ -498,8 +505,8 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
                         if (chipDef.stripeInformation.UnitCellTemplates[i] == null)
                             chipDef.stripeInformation.UnitCellTemplates[i] = new ChipDefinition.UnitCellTemplate();
                         // If the shape is not recognized, we'll default to the ellipse condition.
-                        object parsedEnum = Enum.Parse(typeof(ChipDefinition.ChamberShape), strTemp);
-                        if (Enum.IsDefined(typeof(ChipDefinition.ChamberShape), parsedEnum))
+                        object parsedEnum = ParseShapeOrNull(strTemp);
+                        if (parsedEnum != null && Enum.IsDefined(typeof(ChipDefinition.ChamberShape), parsedEnum))
                             chipDef.stripeInformation.UnitCellTemplates[i].FiducialShape = (ChipDefinition.ChamberShape)parsedEnum;
                         else
                             chipDef.stripeInformation.UnitCellTemplates[i].FiducialShape = ChipDefinition.ChamberShape.Ellipse;
@@ -527,8 +534,8 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
                         if (chipDef.stripeInformation.UnitCellTemplates[i] == null)
                             chipDef.stripeInformation.UnitCellTemplates[i] = new ChipDefinition.UnitCellTemplate();
                         // If the shape is not recognized, we'll default to the rectangle condition.
-                        object parsedEnum = Enum.Parse(typeof(ChipDefinition.ChamberShape), strTemp);
-                        if (Enum.IsDefined(typeof(ChipDefinition.ChamberShape), parsedEnum))
+                        object parsedEnum = ParseShapeOrNull(strTemp);
+                        if (parsedEnum != null && Enum.IsDefined(typeof(ChipDefinition.ChamberShape), parsedEnum))
                             chipDef.stripeInformation.UnitCellTemplates[i].SiteShape = (ChipDefinition.ChamberShape)parsedEnum;
                         else
                             chipDef.stripeInformation.UnitCellTemplates[i].SiteShape = ChipDefinition.ChamberShape.Rectangle;
@@ -556,8 +563,8 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
                         if (chipDef.stripeInformation.UnitCellTemplates[i] == null)
                             chipDef.stripeInformation.UnitCellTemplates[i] = new ChipDefinition.UnitCellTemplate();
                         // If the shape is not recognized, we'll default to the rectangle condition.
-                        object parsedEnum = Enum.Parse(typeof(ChipDefinition.ChamberShape), strTemp);
-                        if (Enum.IsDefined(typeof(ChipDefinition.ChamberShape), parsedEnum))
+                        object parsedEnum = ParseShapeOrNull(strTemp);
+                        if (parsedEnum != null && Enum.IsDefined(typeof(ChipDefinition.ChamberShape), parsedEnum))
                             chipDef.stripeInformation.UnitCellTemplates[i].FocusRegionShape = (ChipDefinition.ChamberShape)parsedEnum;
                         else
                             chipDef.stripeInformation.UnitCellTemplates[i].FocusRegionShape = ChipDefinition.ChamberShape.Rectangle;
@@ -1675,6 +1682,23 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
                 return Point.Empty;
             }
             return new Point(valueX, valueY);
+        }
+
+        // Parse a shape name; returns null if it is not recognized
+        private static object ParseShapeOrNull(string value)
+        {
+            try
+            {
+                return Enum.Parse(typeof(ChipDefinition.ChamberShape), value);
+            }
+            catch (ArgumentException)
+            {
+                return null;
+            }
+            catch (OverflowException)
+            {
+                return null;
+            }
         }
 
         // Parse string like "(XX,XX)"
