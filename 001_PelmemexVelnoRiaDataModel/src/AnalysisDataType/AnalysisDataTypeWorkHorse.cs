@@ -169,6 +169,7 @@ namespace Pelmemex.VelnoRia.DataModel.AnalysisDataType
 
         public void ScaleIntensity(double dScaler)
         {
+            ave = (ushort)(dScaler * ave);
             median = (ushort)(dScaler * median);
             stderrWell = (ushort)(dScaler * stderrWell);
             aveBg = (ushort)(dScaler * aveBg);
