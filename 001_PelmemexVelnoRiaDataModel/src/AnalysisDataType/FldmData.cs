@@ -79,7 +79,7 @@ namespace Pelmemex.VelnoRia.DataModel.AnalysisDataType
             }
             catch (FileNotFoundException)
             {
-                return eAnalysisERROR.DATA_WRITE_FILE_ERROR;
+                return eAnalysisERROR.FILE_NOT_FOUND;
             }
 
             try
