@@ -194,6 +194,7 @@ namespace Pelmemex.VelnoRia.DataModel.AppDataXMLWrapper
 			}
 			catch
 			{
+				throw new GXDException("Failed to read configuration file");
 			}
 		}
 
@@ -213,7 +214,7 @@ namespace Pelmemex.VelnoRia.DataModel.AppDataXMLWrapper
 					throw new GXDException("Invalid configuration file");
 
 				GXDElement elem = root.GetElement("Quenchers",false);
-				if (quenchers==null)
+				if (elem==null)
 					throw new GXDException("Invalid configuration file");
 				
 				int value = elem.GetAttributeValueAsInt("iNumOfQuenchers");
@@ -250,6 +251,7 @@ namespace Pelmemex.VelnoRia.DataModel.AppDataXMLWrapper
 			}
 			catch
 			{
+				throw new GXDException("Failed to read configuration file");
 			}
 		}
 
@@ -268,7 +270,7 @@ namespace Pelmemex.VelnoRia.DataModel.AppDataXMLWrapper
 					throw new GXDException("Invalid configuration file");
 
 				GXDElement elem = root.GetElement("Dyes",false);
-				if (dyes==null)
+				if (elem==null)
 					throw new GXDException("Invalid configuration file");
 
 				GXDElement elem1 = elem.GetElement("DefaultAutoExposure",false);
@@ -334,6 +336,7 @@ namespace Pelmemex.VelnoRia.DataModel.AppDataXMLWrapper
 			}
 			catch
 			{
+				throw new GXDException("Failed to read configuration file");
 			}
 		}
 
