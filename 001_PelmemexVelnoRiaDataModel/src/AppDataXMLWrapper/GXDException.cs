@@ -5,7 +5,7 @@ namespace Pelmemex.VelnoRia.DataModel.AppDataXMLWrapper
 	public class GXDException : Exception
 	{
 		public string message = "";
-		public GXDException (string msg)
+		public GXDException (string msg) : base (msg)
 		{
 			message = msg;
 		}
