@@ -24,10 +24,11 @@ namespace Pelmemex.VelnoRia.DataModel.AppDataXMLWrapper
 #region WriteFile
 		public void WriteFile (string filepath)
 		{
+			XmlTextWriter xml = null;
 			try
 			{
 				// write out
-				XmlTextWriter xml = new XmlTextWriter (filepath, System.Text.Encoding.UTF8);
+				xml = new XmlTextWriter (filepath, System.Text.Encoding.UTF8);
 				XmlDocument xmldoc = new XmlDocument ();
 				for (int i=0;i<rootElement.Elements.Length;i++)
 				{
@@ -40,6 +41,11 @@ namespace Pelmemex.VelnoRia.DataModel.AppDataXMLWrapper
 			catch
 			{
 				throw new GXDException ("Error writing file");
+			}
+			finally
+			{
+				if (xml != null)
+					xml.Close ();
 			}
 		}
 #endregion	
