@@ -33,6 +33,7 @@ namespace Pelmemex.VelnoRia.DataModel
             }
             else
                 clone.assayName = string.Empty;
+            clone.AnalysisCompatibility = this.AnalysisCompatibility;
             clone.NTC = this.NTC.Clone();
             clone.A1A1 = this.A1A1.Clone();
             clone.A1A2 = this.A1A2.Clone();
