@@ -78,16 +78,16 @@ namespace Pelmemex.VelnoRia.DataModel
         protected override int ImageToBlockIndex(int i)
         {
             int blkIdx = i / blockChamberSize;
+            int numBlocks = chipChamberSize / blockChamberSize;
 
             // A reversed block run along the other axis takes priority; the chamber-axis reversal
             // is applied only when that first reversal is off.
             if (alternateDirectionBlockSize > 1 && alternateDirectionBlockReverseOrder)
             {
-                blkIdx = alternateDirectionBlockSize - blkIdx - 1;
+                blkIdx = numBlocks - blkIdx - 1;
             }
             else
             {
-                int numBlocks = chipChamberSize / blockChamberSize;
                 if (numBlocks > 1 && chamberReverseOrder)
                 {
                     blkIdx = numBlocks - blkIdx - 1;
