@@ -738,8 +738,7 @@ namespace Pelmemex.VelnoRia.DataModel
 					int num = blockInfo.ReagentToChamberMapping[m] - 1;
 					if (actualInletLocations[num] == strLoc)
 					{
-						nIndex = k;
-						break;
+						return k;
 					}
 				}
 			}
@@ -760,8 +759,7 @@ namespace Pelmemex.VelnoRia.DataModel
 					int num = blockInfo.SampeToChamberMapping[m] - 1;
 					if (actualInletLocations[num] == strLoc)
 					{
-						nIndex = k;
-						break;
+						return k;
 					}
 				}
 			}
@@ -884,7 +882,7 @@ namespace Pelmemex.VelnoRia.DataModel
 
 			for (int i=0; i< ManufactureIDArray.Length; i++)
 			{
-				if (szBarcode.IndexOf(ManufactureIDArray[i]) == 0)
+				if (ManufactureIDArray[i].Length > 0 && szBarcode.IndexOf(ManufactureIDArray[i]) == 0)
 					return true;
 			}
 			return false;
