@@ -29,7 +29,7 @@ namespace Pelmemex.VelnoRia.DataModel
 
                 if (chipRun0ReagentMix.ReagentArray == null && chipRun1ReagentMix.ReagentArray == null)
                 {
-                    return;
+                    continue;
                 }
 
                 if ((chipRun0ReagentMix.ReagentArray == null && chipRun1ReagentMix.ReagentArray != null)
