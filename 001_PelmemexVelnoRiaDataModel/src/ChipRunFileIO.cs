@@ -51,6 +51,8 @@ namespace Pelmemex.VelnoRia.DataModel
             string systemID = objChipRun.SystemID;
             DateTime startTime = objChipRun.StartTime;
             DateTime endTime = objChipRun.EndTime;
+            string fileName = objChipRun.Filename;
+            bool bHadFileStream = objChipRun.m_fileStream != null;
 
             objChipRun.iNumOfImageData = 0;
             objChipRun.ImageDataArrayList = null;
@@ -59,13 +61,27 @@ namespace Pelmemex.VelnoRia.DataModel
             objChipRun.StartTime = DateTime.Now;
             objChipRun.EndTime = DateTime.Now;
 
-            ChipRun.SaveAs(objChipRun, szFileName);
-            objChipRun.iNumOfImageData = numOfImageData;
-            objChipRun.ImageDataArrayList = imageDataArrayList;
+            try
+            {
+                ChipRun.SaveAs(objChipRun, szFileName);
+            }
+            finally
+            {
+                objChipRun.iNumOfImageData = numOfImageData;
+                objChipRun.ImageDataArrayList = imageDataArrayList;
 
-            objChipRun.SystemID = systemID;
-            objChipRun.StartTime = startTime;
-            objChipRun.EndTime = endTime;
+                objChipRun.SystemID = systemID;
+                objChipRun.StartTime = startTime;
+                objChipRun.EndTime = endTime;
+
+                objChipRun.CloseFile();
+                objChipRun.m_fileStream = null;
+                objChipRun.Filename = fileName;
+                if (bHadFileStream && !string.IsNullOrEmpty(fileName))
+                {
+                    objChipRun.m_fileStream = new FileStream(fileName, FileMode.Open, FileAccess.ReadWrite);
+                }
+            }
             return true;
         }
 
@@ -146,6 +162,10 @@ namespace Pelmemex.VelnoRia.DataModel
                     objChipRun.UniformityNormalization = OpticalUniformityCorrection.GetMySystemDB(Path.GetDirectoryName(strFileName), objChipRun.SystemID);
                     objChipRun.m_fileStream = objStream;
                 }
+                else
+                {
+                    bSuccess = false;
+                }
             }
             catch (Exception)
             {
@@ -217,7 +237,7 @@ namespace Pelmemex.VelnoRia.DataModel
             }
 
             // Retrieve workload analysis parameters into the ChipRun
-            if (bSuccess)
+            if (bSuccess && objChipRun != null)
             {
                 try
                 {
