@@ -48,6 +48,11 @@ namespace Pelmemex.VelnoRia.DataModel
                 }
             }
 
+            if (storeToCopyTo.Params == null)
+            {
+                return;
+            }
+
             Parameter sourceParam = storeToHarvestFrom.Params[BaseParameters.Dye];
             Parameter destParam = storeToCopyTo.Params[BaseParameters.Dye];
             if (sourceParam != null && destParam != null)
