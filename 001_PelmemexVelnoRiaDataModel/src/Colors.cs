@@ -306,10 +306,12 @@ namespace Pelmemex.VelnoRia.DataModel
             ColorLookupScheme scheme = null;
             try
             {
-                FileStream File = new FileStream(strXMLFile, FileMode.Open, FileAccess.Read);
-                XmlSerializer x = new XmlSerializer(typeof(ColorLookupScheme));
-                scheme = (ColorLookupScheme)x.Deserialize(File);
-                File.Close();
+                using (FileStream File = new FileStream(strXMLFile, FileMode.Open, FileAccess.Read))
+                {
+                    XmlSerializer x = new XmlSerializer(typeof(ColorLookupScheme));
+                    scheme = (ColorLookupScheme)x.Deserialize(File);
+                    File.Close();
+                }
             }
             catch
             {
@@ -322,14 +324,17 @@ namespace Pelmemex.VelnoRia.DataModel
         {
             try
             {
-                TextWriter write = new StreamWriter(strXMLFile);
-                XmlSerializer x = new XmlSerializer(typeof(ColorLookupScheme));
-                x.Serialize(write, this);
-                write.Close();
+                using (TextWriter write = new StreamWriter(strXMLFile))
+                {
+                    XmlSerializer x = new XmlSerializer(typeof(ColorLookupScheme));
+                    x.Serialize(write, this);
+                    write.Close();
+                }
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, "File Save", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                return false;
             }
             return true;
         }
