@@ -103,7 +103,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 CompositeChipRunData originalChipRunData = GetCompositeChipRunData(chipRuns[i]);
                 if (originalChipRunData != null)
                 {
-                    totalNumberOfOriginalChipRuns+= originalChipRunData.ChipRunNames.Length;
+                    totalNumberOfOriginalChipRuns+= originalChipRunData.ChipRunFileNames.Length;
                 }
                 else
                 {

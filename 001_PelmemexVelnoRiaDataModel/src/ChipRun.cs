@@ -252,7 +252,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 return null;
 
             int numOfProbes = this.probeTypeArray.Length + 1;
-            int numOfChipRuns = pairedChipRun.ChipRunNames.Length;
+            int numOfChipRuns = pairedChipRun.ChipRunFileNames.Length;
             int numOfCycles = this.ImageDataArrayList.Count / numOfProbes;
             double[] edgeRatios = new double[numOfProbes];
 
@@ -297,7 +297,7 @@ namespace Pelmemex.VelnoRia.DataModel
             if (spGenoTypeAppData != null)
             {
                 if (spGenoTypeAppData.CompositeChipRun == null ||
-                    spGenoTypeAppData.CompositeChipRun.ChipRunNames.Length <= 1)
+                    spGenoTypeAppData.CompositeChipRun.ChipRunFileNames.Length <= 1)
                     return null;
                 else
                     pairedChipRun = spGenoTypeAppData.CompositeChipRun;
@@ -307,7 +307,7 @@ namespace Pelmemex.VelnoRia.DataModel
             if (spRealTimeAppData != null)
             {
                 if (spRealTimeAppData.CompositeChipRun == null ||
-                    spRealTimeAppData.CompositeChipRun.ChipRunNames.Length <= 1)
+                    spRealTimeAppData.CompositeChipRun.ChipRunFileNames.Length <= 1)
                     return null;
                 else
                     pairedChipRun = spRealTimeAppData.CompositeChipRun;
@@ -317,7 +317,7 @@ namespace Pelmemex.VelnoRia.DataModel
             if (app != null)
             {
                 if (app.CompositeChipRun == null ||
-                    app.CompositeChipRun.ChipRunNames.Length <= 1)
+                    app.CompositeChipRun.ChipRunFileNames.Length <= 1)
                     return null;
                 else
                     pairedChipRun = app.CompositeChipRun;

@@ -75,7 +75,7 @@ namespace Pelmemex.VelnoRia.DataModel
             if (ChipRunLocs != null)
                 return;
 
-            int numberOfFiles = ChipRunNames.Length;
+            int numberOfFiles = ChipRunFileNames.Length;
 
             ChipRunLocs = new Point[numberOfFiles];
 
@@ -98,7 +98,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 // This would be added start with ReagentModel Versions 0.1
                 // so composite are created with earlier versions needs to be covered
                 nAssayChipRuns = 1;
-                nSampleChipRuns = ChipRunNames.Length;
+                nSampleChipRuns = ChipRunFileNames.Length;
             }
         }
     }
@@ -117,7 +117,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 // This would be added start with ReagentModel Versions 0.1
                 // so composite are created with earlier versions needs to be covered
                 nAssayChipRuns = 1;
-                nSampleChipRuns = ChipRunNames.Length;
+                nSampleChipRuns = ChipRunFileNames.Length;
             }
         }
     }
@@ -368,12 +368,14 @@ namespace Pelmemex.VelnoRia.DataModel
 
             try
             {
-                stream = new System.IO.FileStream(fileName, System.IO.FileMode.Create);
+                System.IO.MemoryStream ms = new System.IO.MemoryStream();
 
                 System.Runtime.Serialization.Formatters.Soap.SoapFormatter formatter =
                     new System.Runtime.Serialization.Formatters.Soap.SoapFormatter();
 
-                formatter.Serialize(stream, chipRunCommentsAcceleratorKeys);
+                formatter.Serialize(ms, chipRunCommentsAcceleratorKeys);
+                stream = new System.IO.FileStream(fileName, System.IO.FileMode.Create);
+                ms.WriteTo(stream);
             }
             catch (Exception ex)
             {
