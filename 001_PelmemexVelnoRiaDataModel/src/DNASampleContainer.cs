@@ -161,7 +161,7 @@ namespace Pelmemex.VelnoRia.DataModel
                     }
                 }
 
-                returnValue = true;
+                returnValue = false;
 
                 foreach (DNASampleContainer sCont in sampleContainers)
                 {
@@ -173,7 +173,7 @@ namespace Pelmemex.VelnoRia.DataModel
                         break;
                     }
 
-                    returnValue = AddOrRemoveReferences(newReferences, activeContents, sCont);
+                    returnValue |= AddOrRemoveReferences(newReferences, activeContents, sCont);
                 }
             }
 
@@ -212,7 +212,7 @@ namespace Pelmemex.VelnoRia.DataModel
         /// <param name="sampleContainer"></param>
         private bool AddOrRemoveReferences(ArrayList referenceNames, DNASampleContents sampleContents, DNASampleContainer sampleContainer)
         {
-            bool invalidate = true;
+            bool invalidate = false;
 
             if (sampleContents.References == null)
             {
@@ -278,7 +278,7 @@ namespace Pelmemex.VelnoRia.DataModel
                     {
                         DNASample curSample = this.GetSample(col + 1, row + 1) as DNASample;
 
-                        if (dataType == (int)curSample.SampleType)
+                        if (curSample != null && dataType == (int)curSample.SampleType)
                         {
                             defined = true;
                         }
