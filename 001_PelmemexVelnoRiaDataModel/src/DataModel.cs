@@ -778,14 +778,17 @@ namespace Pelmemex.VelnoRia.DataModel
 		{
 			try
 			{
-				TextWriter writer = new StreamWriter( strXMLFile );
-				XmlSerializer Serializer = new XmlSerializer( typeof( ChipUIRenderingDefinition ) );
-				Serializer.Serialize( writer, this );
-				writer.Close();
+				using ( TextWriter writer = new StreamWriter( strXMLFile ) )
+				{
+					XmlSerializer Serializer = new XmlSerializer( typeof( ChipUIRenderingDefinition ) );
+					Serializer.Serialize( writer, this );
+					writer.Close();
+				}
 			}
 			catch ( Exception ex )
 			{
 				System.Windows.Forms.MessageBox.Show( ex.Message, "File Save", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error );
+				return false;
 			}
 
 			return true;
