@@ -378,6 +378,7 @@ namespace Pelmemex.VelnoRia.DataModel.Dispensing
 	        catch (Exception ex)
 	        {
 	            MessageBox.Show(ex.Message, "File Save", MessageBoxButtons.OK, MessageBoxIcon.Error);
+	            return false;
 	        }
 	        finally
 	        {
