@@ -258,63 +258,63 @@ namespace Pelmemex.VelnoRia.DataModel
             {
                 double d1 = (eta_2 - eta) / 2.0;
                 double d2 = (zai_2 - zai) / 2.0;
-                double d3 = 0.0;
+                double d3 = (2.0 * zai - 1.0) * (2.0 * eta - 1.0) / 4.0;
                 return (d1, d2, d3);
             }
             else if (nodeIndex == 1)
             {
                 double d1 = (eta_2 - eta) / 2.0;
                 double d2 = (zai_2 + zai) / 2.0;
-                double d3 = 0.0;
+                double d3 = (2.0 * zai + 1.0) * (2.0 * eta - 1.0) / 4.0;
                 return (d1, d2, d3);
             }
             else if (nodeIndex == 2)
             {
                 double d1 = (eta_2 + eta) / 2.0;
                 double d2 = (zai_2 + zai) / 2.0;
-                double d3 = 0.0;
+                double d3 = (2.0 * zai + 1.0) * (2.0 * eta + 1.0) / 4.0;
                 return (d1, d2, d3);
             }
             else if (nodeIndex == 3)
             {
                 double d1 = (eta_2 + eta) / 2.0;
                 double d2 = (zai_2 - zai) / 2.0;
-                double d3 = 0.0;
+                double d3 = (2.0 * zai - 1.0) * (2.0 * eta + 1.0) / 4.0;
                 return (d1, d2, d3);
             }
             else if (nodeIndex == 4)
             {
                 double d1 = -(eta_2 - eta);
                 double d2 = 1.0 - zai_2;
-                double d3 = 0.0;
+                double d3 = -zai * (2.0 * eta - 1.0);
                 return (d1, d2, d3);
             }
             else if (nodeIndex == 5)
             {
                 double d1 = 1.0 - eta_2;
                 double d2 = -(zai_2 + zai);
-                double d3 = 0.0;
+                double d3 = -(2.0 * zai + 1.0) * eta;
                 return (d1, d2, d3);
             }
             else if (nodeIndex == 6)
             {
                 double d1 = -(eta_2 + eta);
                 double d2 = 1.0 - zai_2;
-                double d3 = 0.0;
+                double d3 = -zai * (2.0 * eta + 1.0);
                 return (d1, d2, d3);
             }
             else if (nodeIndex == 7)
             {
                 double d1 = 1.0 - eta_2;
                 double d2 = -(zai_2 - zai);
-                double d3 = 0.0;
+                double d3 = -(2.0 * zai - 1.0) * eta;
                 return (d1, d2, d3);
             }
             else if (nodeIndex == 8)
             {
                 double d1 = -2.0 * (1.0 - eta_2);
                 double d2 = -2.0 * (1.0 - zai_2);
-                double d3 = 0.0;
+                double d3 = 4.0 * zai * eta;
                 return (d1, d2, d3);
             }
 
