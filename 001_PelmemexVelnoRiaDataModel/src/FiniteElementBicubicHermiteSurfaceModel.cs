@@ -461,7 +461,7 @@ namespace Pelmemex.VelnoRia.DataModel
 
             if (elementRowIndex < n - 1 && elementColumnIndex > 0)
             {
-                this.SetShapeMatrix(validDataPointsCount, e - 1 - m, 1.0, -1.0, boundaryTypeFactor);
+                this.SetShapeMatrix(validDataPointsCount, e - 1 + m, 1.0, -1.0, boundaryTypeFactor);
             }
         }
 
@@ -518,11 +518,14 @@ namespace Pelmemex.VelnoRia.DataModel
 
                     residuals[i, j] = residual;
 
-                    sumOfResiduals += residual;
+                    if (this.IsGoodData(this.roxIntensity[i, j].invalid, centroidIntensity))
+                    {
+                        sumOfResiduals += residual;
 
-                    sumOfSquaresOfResiduals += Math.Pow(residual, 2);
+                        sumOfSquaresOfResiduals += Math.Pow(residual, 2);
 
-                    count++;
+                        count++;
+                    }
                 }
             }
 
