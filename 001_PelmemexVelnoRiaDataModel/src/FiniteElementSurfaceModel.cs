@@ -824,7 +824,7 @@ namespace Pelmemex.VelnoRia.DataModel
 
             if (hasElementsAbove && hasElementsLeft)
             {
-                SetShapeMatrix(validDataPointsCount, e - 1 - m, zai: 1.0, eta: -1.0, factorUpperLeft);
+                SetShapeMatrix(validDataPointsCount, e - 1 + m, zai: 1.0, eta: -1.0, factorUpperLeft);
             }
         }
 
