@@ -565,8 +565,8 @@ namespace Pelmemex.VelnoRia.DataModel
 
         private void drawCross(Bitmap bitmap, Color callColor)
         {
-            Graphics g = Graphics.FromImage(bitmap);
             int thickness = 3;
+            using (Graphics g = Graphics.FromImage(bitmap))
             using (Pen aPen = new Pen(callColor, thickness))
             {
                 g.FillRectangle(Brushes.White, new Rectangle(0, 0, 16, 16));
@@ -616,9 +616,9 @@ namespace Pelmemex.VelnoRia.DataModel
                 }
             }
 
-            Graphics g = Graphics.FromImage(bitmapWithCall);
-            Font font = new Font("Veranda", 8);
-            TextRenderer.DrawText(g, callLabel, font, new Point(callBitmap.Width + 3, 1), Color.Black, Color.White);
+            using (Graphics g = Graphics.FromImage(bitmapWithCall))
+            using (Font font = new Font("Veranda", 8))
+                TextRenderer.DrawText(g, callLabel, font, new Point(callBitmap.Width + 3, 1), Color.Black, Color.White);
             bitmapWithCall.Tag = callLabel;
         }
 
@@ -644,15 +644,18 @@ namespace Pelmemex.VelnoRia.DataModel
 
             try
             {
-                fs = new FileStream(strFileName, FileMode.Create);
+                MemoryStream ms = new MemoryStream();
                 SoapFormatter formatter = new SoapFormatter();
 
-                formatter.Serialize(fs, objLabelSetup);
+                formatter.Serialize(ms, objLabelSetup);
+                fs = new FileStream(strFileName, FileMode.Create);
+                ms.WriteTo(fs);
 
             }
             catch (Exception e)
             {
                 string sz = "Error to serialize " + strFileName + " " + "\nException: " + e.Message;
+                MessageBox.Show(sz);
                 bRet = false;
             }
             finally
