@@ -521,23 +521,27 @@ namespace Pelmemex.VelnoRia.DataModel
         {
             string UNCPath = string.Empty;
 
-            RegistryKey subKey = Registry.CurrentUser.OpenSubKey("network");
-            if (subKey == null)
-                return UNCPath;
-
-            string[] stringArray = subKey.GetSubKeyNames();
-            if (stringArray == null || stringArray.Length < 1)
-                return UNCPath;
-
-            foreach (string drive in subKey.GetSubKeyNames())
+            using (RegistryKey subKey = Registry.CurrentUser.OpenSubKey("network"))
             {
-                if (drive.ToUpperInvariant() == driveLetter.ToUpperInvariant())
-                {
-                    RegistryKey remotePath = subKey.OpenSubKey(drive);
-                    if (remotePath == null)
-                        return UNCPath;
-                    UNCPath = (string)remotePath.GetValue("RemotePath", "");
+                if (subKey == null)
                     return UNCPath;
+
+                string[] stringArray = subKey.GetSubKeyNames();
+                if (stringArray == null || stringArray.Length < 1)
+                    return UNCPath;
+
+                foreach (string drive in subKey.GetSubKeyNames())
+                {
+                    if (drive.ToUpperInvariant() == driveLetter.ToUpperInvariant())
+                    {
+                        using (RegistryKey remotePath = subKey.OpenSubKey(drive))
+                        {
+                            if (remotePath == null)
+                                return UNCPath;
+                            UNCPath = (string)remotePath.GetValue("RemotePath", "");
+                            return UNCPath;
+                        }
+                    }
                 }
             }
             return UNCPath;
