@@ -99,6 +99,12 @@ namespace Pelmemex.VelnoRia.DataModel
             retInfo.ntcSumA1A1 = this.ntcSumA1A1;
             retInfo.ntcSumA2A2 = this.ntcSumA2A2;
             retInfo.ntcSumA1A2 = this.ntcSumA1A2;
+            retInfo.drawColor = this.drawColor;
+            retInfo.sumA1Norm = this.sumA1Norm;
+            retInfo.sumA2Norm = this.sumA2Norm;
+            retInfo.sumA1A1Norm = this.sumA1A1Norm;
+            retInfo.sumA2A2Norm = this.sumA2A2Norm;
+            retInfo.sumA1A2Norm = this.sumA1A2Norm;
             Array.Copy(this.center, retInfo.center, this.center.Length);
             Array.Copy(this.poolCovariance, retInfo.poolCovariance, this.poolCovariance.Length); 
             Array.Copy(this.majorAxis, retInfo.majorAxis, this.majorAxis.Length);
