@@ -69,7 +69,7 @@ namespace Pelmemex.VelnoRia.DataModel
         public static bool SaveAs(MeltingCurveAnalysis mcaAnalysis, string strFileName)
         {
             string strDir = Path.GetDirectoryName(strFileName);
-            if (!Directory.Exists(strDir))
+            if (!string.IsNullOrEmpty(strDir) && !Directory.Exists(strDir))
             {
                 Directory.CreateDirectory(strDir);
             }
@@ -78,14 +78,17 @@ namespace Pelmemex.VelnoRia.DataModel
             bool bReturn = true;
             try
             {
-                fs = new FileStream(strFileName, FileMode.Create);                
+                MemoryStream ms = new MemoryStream();
                 SoapFormatter bfFormater = new SoapFormatter();
-                bfFormater.Serialize(fs, mcaAnalysis);
+                bfFormater.Serialize(ms, mcaAnalysis);
+                fs = new FileStream(strFileName, FileMode.Create);                
+                ms.WriteTo(fs);
 
             }
             catch(Exception ex)
             {
                 string str = "Error to serialize "+strFileName+" \nException: "+ex.Message;
+                MessageBox.Show(str);
                 bReturn = false;
             }
             finally
@@ -139,10 +142,12 @@ namespace Pelmemex.VelnoRia.DataModel
             catch(SerializationException ex)
             {
                 string str =  "Error to deserialize "+strFileName+" \nException: "+ex.Message;                
+                MessageBox.Show(str);
             }
             catch(Exception ex)
             {
                 string str = "Error to open "+strFileName+" \nException: "+ex.Message;
+                MessageBox.Show(str);
             }
             finally
             {
