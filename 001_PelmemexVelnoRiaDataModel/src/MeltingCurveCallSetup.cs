@@ -370,11 +370,13 @@ namespace Pelmemex.VelnoRia.DataModel
                     }
                 }
             }
-            Graphics graphic = Graphics.FromImage(bitmapWithCall);
-            Font legendfont = new Font("Veranda", 8);
-            TextRenderer.DrawText(graphic, callLabel, legendfont,
-                                new System.Drawing.Point(callBitmap.Width + 3, 1),
-                                Color.Black, Color.White);
+            using (Graphics graphic = Graphics.FromImage(bitmapWithCall))
+            using (Font legendfont = new Font("Veranda", 8))
+            {
+                TextRenderer.DrawText(graphic, callLabel, legendfont,
+                                    new System.Drawing.Point(callBitmap.Width + 3, 1),
+                                    Color.Black, Color.White);
+            }
             bitmapWithCall.Tag = callLabel;
         }
 
