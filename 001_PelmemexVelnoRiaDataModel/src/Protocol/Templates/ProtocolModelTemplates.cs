@@ -150,7 +150,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
 				int nNumberOfRampRates = 0;
 				if (!XmlParser.GetAttributeValue(XMLAtrrib.nNumberOfRampRates.ToString(), ref nNumberOfRampRates))
 				{
-					ReportXMLParseError(XMLElements.DefaultRampRates.ToString(), XMLAtrrib.nNumberOfRampRates.ToString(), XML_FILE_PATH.ThermoProtocolModelTemplatesXmlFile);
+					ReportXMLParseError(XMLElements.DefaultRampRates.ToString(), XMLAtrrib.nNumberOfRampRates.ToString(), strPath);
 					return false;
 				}
 
@@ -195,7 +195,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
 			int nNumberOfModels = 0;
 			if (!XmlParser.GetAttributeValue(XMLAtrrib.NumOfModels.ToString(), ref nNumberOfModels))
 			{
-				ReportXMLParseError(XMLElements.Models.ToString(), XMLAtrrib.NumOfModels.ToString(), XML_FILE_PATH.ThermoProtocolModelTemplatesXmlFile);
+				ReportXMLParseError(XMLElements.Models.ToString(), XMLAtrrib.NumOfModels.ToString(), strPath);
 				return false;
 			}
 
