@@ -176,8 +176,8 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
 								newSlice3.Temperature = dTemperature;
 
 								newSlice3.ProtocolLocation.OriginalProtocolSegmentIndex = i;
-								newSlice3.ProtocolLocation.OriginalProtocolSliceIndex = 0;
-								newSlice3.ProtocolLocation.OriginalProtocolRepeat = 0;
+								newSlice3.ProtocolLocation.OriginalProtocolSliceIndex = j;
+								newSlice3.ProtocolLocation.OriginalProtocolRepeat = b;
 
 								if (newSegment.PCRCycle)
 								{
@@ -295,8 +295,8 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
 								newSlice3.Temperature = dTemperature;
 
 								newSlice3.ProtocolLocation.OriginalProtocolSegmentIndex = i;
-								newSlice3.ProtocolLocation.OriginalProtocolSliceIndex = 0;
-								newSlice3.ProtocolLocation.OriginalProtocolRepeat = 0;
+								newSlice3.ProtocolLocation.OriginalProtocolSliceIndex = j;
+								newSlice3.ProtocolLocation.OriginalProtocolRepeat = b;
 
 								if (newSegment.PCRCycle)
 								{
