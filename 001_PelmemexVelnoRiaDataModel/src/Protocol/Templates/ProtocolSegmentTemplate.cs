@@ -164,7 +164,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
         {
             if (this.segmentType == SegmentTypeEnum.Unspecified)
             {
-                ProtocolSliceTemplate slice = this.arSlices[0] as ProtocolSliceTemplate;
+                ProtocolSliceTemplate slice = (this.arSlices.Count > 0) ? this.arSlices[0] as ProtocolSliceTemplate : null;
                 if ((null != slice) && (null != slice.TempIncrementEndSlice))
                 {
                     this.segmentType = SegmentTypeEnum.MeltingCurve;
@@ -318,6 +318,10 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
                 if (newSlice.ParseSlice(XmlParser, strSliceLabel))
                 {
                     this.arSlices.Add(newSlice);
+                }
+                else
+                {
+                    bValidXML = false;
                 }
             }
             XmlParser.StepOut();  // out if segment name
