@@ -105,6 +105,8 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
             this.UpperDuration = slice.UpperDuration;
             this.LowerDuration = slice.LowerDuration;
             this.RampRate = slice.RampRate;
+            this.ProtocolRampRateType = slice.ProtocolRampRateType;
+            this.PCRCycleIndex = slice.PCRCycleIndex;
             this.CaptureImage = slice.CaptureImage;
             this.ImageCaptureMode = slice.ImageCaptureMode;
             this.CaptureImageType = slice.CaptureImageType;
