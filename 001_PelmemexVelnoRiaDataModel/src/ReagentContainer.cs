@@ -217,7 +217,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 {
                     foreach (ReagentContainer plate2 in SourcePlates)
                     {
-                        if (plate1 != plate2)
+                        if (plate1 != plate2 && plate1.ToChipContainerMapping != null && plate2.ToChipContainerMapping != null)
                         {
                             for (int indexI = 1; indexI <= plate1.iNumberOfWells; indexI++)
                             {
@@ -273,7 +273,7 @@ namespace Pelmemex.VelnoRia.DataModel
             {
                 for (int c = 1; c <= this.iNumberOfColumns; c++)
                 {
-                    if (this.GetReagent(c, r, probeTypeName).GetTypeName() == szReagentType)
+                    if (this.GetReagent(c, r, probeTypeName) != null && this.GetReagent(c, r, probeTypeName).GetTypeName() == szReagentType)
                     {
                         return true;
                     }
@@ -307,6 +307,11 @@ namespace Pelmemex.VelnoRia.DataModel
                     if (IsWellUsed(c, r))
                     {
                         Pelmemex.VelnoRia.DataModel.ReagentMix rmx = this.GetReagentMix(c, r);
+                        if (rmx == null)
+                        {
+                            bVal = false;
+                            continue;
+                        }
                         for (int j = 0; j < rmx.ReagentArray.Length; j++)
                         {
                             if (!rmx.IsReagentMixDefined())
