@@ -264,10 +264,11 @@ namespace Pelmemex.VelnoRia.DataModel
                 }
             }
 
-            Graphics nvG = Graphics.FromImage(bitmapWithCall);
-            Font nvFont = new Font("Veranda", 8.0f);
-
-            System.Windows.Forms.TextRenderer.DrawText(nvG, callLabel, nvFont, new Point(callShapeBitmap.Width + 3, 1), Color.Black, Color.White);
+            using (Graphics nvG = Graphics.FromImage(bitmapWithCall))
+            using (Font nvFont = new Font("Veranda", 8.0f))
+            {
+                System.Windows.Forms.TextRenderer.DrawText(nvG, callLabel, nvFont, new Point(callShapeBitmap.Width + 3, 1), Color.Black, Color.White);
+            }
 
             bitmapWithCall.Tag = callLabel;
         }
