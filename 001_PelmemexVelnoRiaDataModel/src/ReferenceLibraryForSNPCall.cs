@@ -60,6 +60,10 @@ namespace Pelmemex.VelnoRia.DataModel
 
         public BindingListView<GenotypingAssay> entireAssayList = new BindingListView<GenotypingAssay>();
 
+        public GenotypingAssayDatabase()
+        {
+        }
+
         public GenotypingAssayDatabase(FileStream fileStream, bool readOnly)
         {
             this.fileStream = fileStream;
@@ -436,11 +440,11 @@ namespace Pelmemex.VelnoRia.DataModel
                     }
                     catch (System.IO.IOException)
                     {
-                        return;
+                        throw;
                     }
                     catch (Exception )
                     {
-                        return;
+                        throw;
                     }
                 }
             }
@@ -529,6 +533,7 @@ namespace Pelmemex.VelnoRia.DataModel
             {
                 try
                 {
+                    fileStream.Position = 0;
                     readDatabase = XmlDeserialize<GenotypingAssayDatabase>(fileStream, callback, backgroundWorker);
                 }
                 catch (Exception)
