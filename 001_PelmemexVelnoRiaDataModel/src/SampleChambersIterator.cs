@@ -86,8 +86,8 @@ namespace Pelmemex.VelnoRia.DataModel
     /// </summary>
     public class ChipSamplesIterator : ChipIteratorBase
     {
-        private List<SampleChambersIterator> sampleChambersIterators;
-        private List<SampleChambersIterator> sampleChambersIteratorsByInletOrder;
+        private List<SampleChambersIterator> sampleChambersIterators = new List<SampleChambersIterator>();
+        private List<SampleChambersIterator> sampleChambersIteratorsByInletOrder = new List<SampleChambersIterator>();
 
         /// <summary>
         /// Number of samples counted by inlets on x axis.
