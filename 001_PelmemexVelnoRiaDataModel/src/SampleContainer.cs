@@ -137,7 +137,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 {
                     foreach (SampleContainer sc2 in this.SourcePlates)
                     {
-                        if (object.ReferenceEquals(sc1, sc2) == false)
+                        if (object.ReferenceEquals(sc1, sc2) == false && sc1.ToChipContainerMapping != null && sc2.ToChipContainerMapping != null)
                         {
                             for (int i = 1; i <= sc1.iNumberOfWells; i++)
                             {
@@ -292,7 +292,8 @@ namespace Pelmemex.VelnoRia.DataModel
                 {
                     if (IsWellUsed(i, j))
                     {
-                        if (GetSample(i, j).IsSampleDefined() == false)
+                        Sample sample = GetSample(i, j);
+                        if (sample == null || sample.IsSampleDefined() == false)
                         {
                             res = false;
                         }
@@ -315,7 +316,8 @@ namespace Pelmemex.VelnoRia.DataModel
             {
                 for (int i = 1; i <= this.iNumberOfColumns; i++)
                 {
-                    if (GetSample(i, j).GetTypeName() == szSampleType)
+                    Sample sample = GetSample(i, j);
+                    if (sample != null && sample.GetTypeName() == szSampleType)
                     {
                         bFound = true;
                         return true;
