@@ -324,12 +324,14 @@ namespace Pelmemex.VelnoRia.ErrorHandle
             // Append mode creates the file if it is missing and writes at its end. The file is
             // opened and closed for each message, so no handle stays open between calls. The text
             // is written unchanged because it already ends in \r\n from ErrorLog.
-            FileStream fs = new FileStream(m_StrLogFileName, FileMode.Append);
-            StreamWriter sw = new StreamWriter(fs);
-            sw.Write(StrMsg);
-            // Closing the writer flushes its buffered text before the underlying stream is closed.
-            sw.Close();
-            fs.Close();
+            using (FileStream fs = new FileStream(m_StrLogFileName, FileMode.Append))
+            using (StreamWriter sw = new StreamWriter(fs))
+            {
+                sw.Write(StrMsg);
+                // Closing the writer flushes its buffered text before the underlying stream is closed.
+                sw.Close();
+                fs.Close();
+            }
         }
 
         /// <summary>
@@ -342,12 +344,14 @@ namespace Pelmemex.VelnoRia.ErrorHandle
             // This is the dialog's FileOk handler, so it runs after OK from both the Save and the
             // Browse buttons. Create overwrites any existing file with the whole kept message
             // text.
-            FileStream fs = new FileStream(m_saveFileDialog.FileName, FileMode.Create);
-            StreamWriter sw = new StreamWriter(fs);
-            // WriteLine adds one more line break after the last message's own \r\n.
-            sw.WriteLine(ErrorHandlingManager.ErrorLogMessage);
-            sw.Close();
-            fs.Close();
+            using (FileStream fs = new FileStream(m_saveFileDialog.FileName, FileMode.Create))
+            using (StreamWriter sw = new StreamWriter(fs))
+            {
+                // WriteLine adds one more line break after the last message's own \r\n.
+                sw.WriteLine(ErrorHandlingManager.ErrorLogMessage);
+                sw.Close();
+                fs.Close();
+            }
         }
 
         /// <summary>
@@ -461,6 +465,7 @@ namespace Pelmemex.VelnoRia.ErrorHandle
         /// writes exactly this text.
         /// </summary>
         static private string m_strErrorLogMessage = "";
+        static private readonly object m_MessageLock = new object();
         /// <summary>
         /// Holds only the most recent code; each ErrorLog call overwrites it.
         /// </summary>
@@ -500,7 +505,10 @@ namespace Pelmemex.VelnoRia.ErrorHandle
             }
             set 
             { 
-                m_strErrorLogMessage = value; 
+                lock (m_MessageLock)
+                {
+                    m_strErrorLogMessage = value; 
+                }
             }
         }
 
@@ -544,11 +552,14 @@ namespace Pelmemex.VelnoRia.ErrorHandle
             // For eErr = GRIPPER_INIT_ERROR and strMsg "timeout", the line is "[" + GetDateTime()
             // + "]<<GRIPPER_INIT_ERROR>>timeout\r\n". Enum ToString gives the member name, or the
             // number if the value has no name.
-            strBuffer += "<<" + ErrorID.ToString() + ">>" + strMsg + "\r\n";
+            strBuffer += "<<" + eErr.ToString() + ">>" + strMsg + "\r\n";
 
             // The message is kept before it is displayed, so Save still has it when the window is
             // hidden or the display call fails.
-            ErrorLogMessage += strBuffer;           //keep a copy no matter what
+            lock (m_MessageLock)
+            {
+                m_strErrorLogMessage += strBuffer;           //keep a copy no matter what
+            }
             // Display and file logging run on the UI thread, and a call from a worker thread waits
             // until they finish.
             Form_ErrorHandlingManager.AppendMessage(strBuffer);
