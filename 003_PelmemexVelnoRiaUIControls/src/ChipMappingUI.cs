@@ -543,10 +543,13 @@ namespace Pelmemex.VelnoRia.UIControls
                 maxWidth = bitmapBottom.Width;
             
             Bitmap bitmapComposite = new Bitmap(maxWidth, bitmapTop.Height + bitmapBottom.Height);
-            Graphics g = Graphics.FromImage(bitmapComposite);
-
-            g.DrawImage(bitmapTop, new Point(0, 0));
-            g.DrawImage(bitmapBottom, new Point(0, bitmapTop.Height));
+            using (Graphics g = Graphics.FromImage(bitmapComposite))
+            {
+                g.DrawImage(bitmapTop, new Point(0, 0));
+                g.DrawImage(bitmapBottom, new Point(0, bitmapTop.Height));
+            }
+            bitmapTop.Dispose();
+            bitmapBottom.Dispose();
 
             return bitmapComposite;
 
