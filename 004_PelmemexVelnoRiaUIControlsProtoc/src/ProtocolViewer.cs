@@ -96,6 +96,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
             {
                 this.panelName.Height = sizeName.Height + 10;
             }
+            gc.Dispose();
 
         }
 
@@ -112,7 +113,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
         /// </summary>
         private void panelTime_Paint(object sender, PaintEventArgs e)
         {
-            Graphics gc = this.panelTime.CreateGraphics();
+            Graphics gc = e.Graphics;
             gc.SmoothingMode = SmoothingMode.HighQuality;
             gc.TextRenderingHint = System.Drawing.Text.TextRenderingHint.ClearTypeGridFit;
 
@@ -129,7 +130,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
         /// </summary>
         private void panelTemp_Paint(object sender, PaintEventArgs e)
         {
-            Graphics gc = this.panelTemp.CreateGraphics();
+            Graphics gc = e.Graphics;
             gc.SmoothingMode = SmoothingMode.HighQuality;
             gc.TextRenderingHint = System.Drawing.Text.TextRenderingHint.ClearTypeGridFit;
 
@@ -142,6 +143,8 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
             gc.FillRectangle(brushBackground, textRect);
 
             gc.DrawString(this.AxisLabelY, this.AxisLabelFont, brushFont, textRect, orientation);
+            brush.Dispose();
+            orientation.Dispose();
 
         }
 
@@ -163,7 +166,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
             if (this.ViewControl.ProtocolModel != null)
                 protocolText = this.ViewControl.ProtocolModel.Name;
 
-            Graphics gc = this.panelName.CreateGraphics();
+            Graphics gc = e.Graphics;
             gc.SmoothingMode = SmoothingMode.HighQuality;
             gc.TextRenderingHint = System.Drawing.Text.TextRenderingHint.ClearTypeGridFit;
 
@@ -274,6 +277,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
 					drawFormat.LineAlignment = StringAlignment.Center;
 
 					gc.DrawString(protocolRampRateTypeText, smallFont, Brushes.Black, brect, drawFormat);
+					drawFormat.Dispose();
 
 				}
 			}
@@ -445,12 +449,14 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                 return;
             if (!this.protocolView.AllowEdit)
                 return;
-            RampRateEditor frm = new RampRateEditor(this.protocolView.ProtocolModel);
-            // save the changes
-            if (frm.ShowDialog(this) == DialogResult.OK)
+            using (RampRateEditor frm = new RampRateEditor(this.protocolView.ProtocolModel))
             {
-                this.panelName.Refresh();
-                OnProtocolModified();
+                // save the changes
+                if (frm.ShowDialog(this) == DialogResult.OK)
+                {
+                    this.panelName.Refresh();
+                    OnProtocolModified();
+                }
             }
         }
 
@@ -483,7 +489,9 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
 
         private void CancelNameChanges()
         {
+            this.textBoxEditName.Leave -= textBoxEditName_Leave;
             this.tableLayoutPanelEditName.Visible = false;
+            this.textBoxEditName.Leave += textBoxEditName_Leave;
         }
 
         private void textBoxEditName_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
