@@ -29,10 +29,10 @@ namespace Pelmemex.VelnoRia.UIControls
                 return mPath;
             }
 
-            // Each corner arc sits in a radius-by-radius square, added clockwise from the top
-            // left. Example: a 20x10 rect with radius 2 gets 2x2 corner arcs, while radius 5
+            // Each corner arc sits in a diameter-by-diameter square, added clockwise from the top
+            // left. Example: a 20x10 rect with radius 2 gets 4x4 corner arcs, while radius 5
             // returns the plain rect.
-            float diameter = radius;
+            float diameter = radius * 2.0F;
 
             GraphicsPath path = new GraphicsPath();
             path.StartFigure();
