@@ -23,6 +23,7 @@ namespace Pelmemex.VelnoRia.UIControls
         /// cleared when the fade ends.
         /// </summary>
         TextOverlay textOverlay;
+        private Font messageFont = new Font("Arial", 20);
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.Label label1;
         private System.Windows.Forms.CheckBox checkBox1;
@@ -48,6 +49,7 @@ namespace Pelmemex.VelnoRia.UIControls
             checkBox1.Visible = (flexMode == FlexMode.Block);
             VelnoRiaCustom plateFormat = CreateVelnoRiaCustomPlatFormat(chipUIRenderingDefinition, flexMode);
             PlateFormat = plateFormat;
+            Invalidate();
         }
 
         private VelnoRiaCustom CreateVelnoRiaCustomPlatFormat(DataModel.ChipUIRenderingDefinition chipUIRenderingDefinition, FlexMode flexMode)
@@ -237,14 +239,18 @@ namespace Pelmemex.VelnoRia.UIControls
             float plateWidth = zoom * (float)microPlate.SBSPlateSize.Width;
             float plateHeight = zoom * (float)microPlate.SBSPlateSize.Height;
 
+            Font oldLabelFont = label1.Font;
             label1.Font = new Font(FontFamily.GenericSansSerif, (float)fontSize, FontStyle.Regular);
+            if (oldLabelFont != Font) { oldLabelFont.Dispose(); }
             SizeF textSize = TextRenderer.MeasureText(label1.Text, label1.Font);
             // Centers the text across the drawn plate width, not the control width.
             int x = (int)((plateWidth - textSize.Width) / 2.0f);
             int y = (int)(plateHeight * labelRelativeCoordinates.Y);
             label1.Location = new Point(x, y);
 
+            Font oldCheckBoxFont = checkBox1.Font;
             checkBox1.Font = new Font(FontFamily.GenericSansSerif, (float)fontSize, FontStyle.Regular);
+            if (oldCheckBoxFont != Font) { oldCheckBoxFont.Dispose(); }
             textSize = TextRenderer.MeasureText(checkBox1.Text, checkBox1.Font);
             x = (int)((plateWidth - textSize.Width) / 2.0f - 10); // There's a bug for the checkbox's txt margine setting.
             y = (int)(plateHeight * checkBoxRelativeCoordinates.Y);
@@ -262,10 +268,11 @@ namespace Pelmemex.VelnoRia.UIControls
         public void ShowMessage(string strMsg, Color clr, int interval)
         {
             // A new overlay replaces any message still fading.
+            if (textOverlay != null) { this.Invalidate(textOverlay.InvalidateRect()); }
             textOverlay = new TextOverlay();
 
             textOverlay.Text = strMsg;
-            textOverlay.TextFont = new Font("Arial", 20);
+            textOverlay.TextFont = messageFont;
             // Alpha is forced to 255 whatever the given color's alpha, because the fade counts
             // down from full.
             textOverlay.TextColor = Color.FromArgb(255, (int)clr.R, (int)clr.G, (int)clr.B);
@@ -491,6 +498,10 @@ namespace Pelmemex.VelnoRia.UIControls
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                messageFont.Dispose();
             }
             base.Dispose(disposing);
         }
