@@ -260,6 +260,7 @@ namespace Pelmemex.VelnoRia.UIControls
                 GraphicsPath path = DrawingUtils.GetRoundedRect(rects[i], 2f * zoom);
                 graphics.FillPath(fillBrush, path);
                 fillBrush.Dispose();
+                path.Dispose();
             }
         }
 
@@ -281,6 +282,7 @@ namespace Pelmemex.VelnoRia.UIControls
 
                 GraphicsPath path = DrawingUtils.GetRoundedRect(rect2, 2f * zoom);
                 graphics.DrawPath(borderPen, path);
+                path.Dispose();
             }
 
             borderPen.Dispose();
@@ -378,7 +380,9 @@ namespace Pelmemex.VelnoRia.UIControls
             {
                 // The rounded outline's bounds equal the region rect, so the text is fitted to the
                 // whole block.
-                RectangleF layoutRect = DrawingUtils.GetRoundedRect(rects[j], 2f * zoom).GetBounds();
+                RectangleF layoutRect;
+                using (GraphicsPath rounded = DrawingUtils.GetRoundedRect(rects[j], 2f * zoom))
+                    layoutRect = rounded.GetBounds();
 
                 // Create drawing resources
                 GraphicsPath path = new GraphicsPath();
@@ -396,6 +400,8 @@ namespace Pelmemex.VelnoRia.UIControls
                 Brush brush = new SolidBrush(Color.Black);
                 graphics.FillPath(brush, path);
                 brush.Dispose();
+                path.Dispose();
+                format.Dispose();
             }
             }
 
@@ -435,7 +441,9 @@ namespace Pelmemex.VelnoRia.UIControls
 
             for (int j = 0; j < rects.Count; j++)
             {
-                RectangleF layoutRect = DrawingUtils.GetRoundedRect(rects[j], 2f * zoom).GetBounds();
+                RectangleF layoutRect;
+                using (GraphicsPath rounded = DrawingUtils.GetRoundedRect(rects[j], 2f * zoom))
+                    layoutRect = rounded.GetBounds();
 
                 // Create drawing resources
                 GraphicsPath path = new GraphicsPath();
@@ -450,6 +458,9 @@ namespace Pelmemex.VelnoRia.UIControls
                 path.AddString(value, Font.FontFamily, (int)Font.Style, Font.Size, layoutRect, format);
                 Brush brush = new SolidBrush(ForeColor);
                 graphics.FillPath(brush, path);
+                brush.Dispose();
+                path.Dispose();
+                format.Dispose();
             }
         }
     }
