@@ -159,6 +159,7 @@ namespace Pelmemex.VelnoRia.UIControls
                         {
                             System.Drawing.Drawing2D.GraphicsPath gp = DrawingUtils.GetRoundedRect(DrawRect, 5 * zoom);
                             gc.DrawPath(pen, gp);
+                            gp.Dispose();
                             break;
                         }
                     case OverlayType.Ellipse:
