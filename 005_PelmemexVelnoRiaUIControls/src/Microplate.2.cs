@@ -135,6 +135,7 @@ namespace Pelmemex.VelnoRia.UIControls
             // Draw the outline
             System.Drawing.Drawing2D.GraphicsPath gp = DrawingUtils.GetRoundedRect(drawRect, 5 * zoom);
             gc.DrawPath(penBlack, gp);
+            gp.Dispose();
 
             // We use the inset border as the cell size to emphasize the
             // outer boundary is controlled by the microplate pitch
@@ -142,6 +143,7 @@ namespace Pelmemex.VelnoRia.UIControls
             rfInner.Inflate(-zoom * 0.5f, -zoom * 0.5f);
             gp = DrawingUtils.GetRoundedRect(rfInner, 5 * zoom);
             gc.DrawPath(penBlack, gp);
+            gp.Dispose();
 
             gp = new System.Drawing.Drawing2D.GraphicsPath();
             PointF pt1 = new PointF(9.000f * zoom, 2.25f * zoom);
@@ -166,6 +168,7 @@ namespace Pelmemex.VelnoRia.UIControls
             b.Dispose();
 
             gc.DrawPath(penGray, gp);
+            gp.Dispose();
 
             //
             // Draw some center lines to help layout wells
