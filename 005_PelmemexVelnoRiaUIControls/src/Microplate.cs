@@ -484,6 +484,9 @@ namespace Pelmemex.VelnoRia.UIControls
                 Brush brush = new SolidBrush(Color.Black);
                 gc.FillPath(brush, path);
                 brush.Dispose();
+                path.Dispose();
+                format.Dispose();
+                font.Dispose();
             }
         }
 
