@@ -262,6 +262,7 @@ namespace Pelmemex.VelnoRia.UIControls
             Rectangle destRect = new Rectangle(0, 0, resizedBitmap.Width, resizedBitmap.Height);
 
             gc.DrawImage(bitmap, destRect, originalRect, GraphicsUnit.Pixel);
+            gc.Dispose();
             bitmap.Dispose();
 
             return resizedBitmap;
@@ -290,6 +291,7 @@ namespace Pelmemex.VelnoRia.UIControls
             {
                 textOverlay.Draw(gc, Zoom, true, e.ClipRectangle);
             }
+            gc.Dispose();
             return offScreenBitmap;
         }
 
@@ -444,11 +446,13 @@ namespace Pelmemex.VelnoRia.UIControls
         /// restarts the fade at full opacity.
         /// </summary>
         private TextOverlay textOverlay = null;
+        private Font messageFont = new Font("Arial", 20);
         public void ShowMessage(string strMsg, Color clr, int interval)
         {
+            if (textOverlay != null) { Invalidate(textOverlay.InvalidateRect()); }
             textOverlay = new TextOverlay();
             textOverlay.Text = strMsg;
-            textOverlay.TextFont = new Font("Arial", 20);
+            textOverlay.TextFont = messageFont;
 	 
             // Alpha is forced to 255 so the fade always starts from opaque, whatever alpha the
             // given color had.
@@ -487,6 +491,10 @@ namespace Pelmemex.VelnoRia.UIControls
                 if (components != null) 
                 {
                     components.Dispose();
+                }
+                if (messageFont != null)
+                {
+                    messageFont.Dispose();
                 }
             }
             base.Dispose( disposing );
