@@ -197,6 +197,7 @@ namespace Pelmemex.VelnoRia.UIControls
                     gc.DrawString(text, font, brush, new PointF(DrawRect.Left, DrawRect.Top), stringFormat);
                     // A new brush is created on every call, so it is released here.
                     brush.Dispose();
+                    stringFormat.Dispose();
                 }
             }
         }
