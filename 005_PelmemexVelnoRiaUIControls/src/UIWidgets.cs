@@ -1091,7 +1091,7 @@ namespace Pelmemex.VelnoRia.UIControls
             // Selected wells get a red outline; otherwise the ellipse colour is used.
             Pen pen = new Pen(colorEllipse);
             if (Selected)
-                pen = new Pen(Color.Red);
+                pen.Color = Color.Red;
 
             if (Visible)
             {
@@ -1155,6 +1155,7 @@ namespace Pelmemex.VelnoRia.UIControls
                 }
                 gc.DrawString(txt, fnt, Brushes.Black, DrawRect, sF);
                 fnt.Dispose();
+                sF.Dispose();
             }
 
             pen.Dispose();
@@ -1397,6 +1398,7 @@ namespace Pelmemex.VelnoRia.UIControls
                     System.Drawing.Drawing2D.GraphicsPath path
                         = DrawingUtils.GetRoundedRect(rects[i], 2f * zoom);
                     gc.DrawPath(pen, path);
+                    path.Dispose();
                 }
                 pen.Dispose();
             }
