@@ -253,18 +253,20 @@ namespace Pelmemex.VelnoRia.UIControls
         {
             var blockTitles = new List<string>();
 
-            int currentBlockIndex = 0;
             foreach (ChipUIRenderingDefinitionWell well in chipUIRenderingDefinition.Wells)
             {
-                if (well.blockIndex == currentBlockIndex)
+                if (well.blockIndex >= 0)
                 {
                     string title = well.blockTitle;
 
-                    if (!blockTitles.Contains(title))
+                    while (blockTitles.Count <= well.blockIndex)
                     {
-                        blockTitles.Add(title);
+                        blockTitles.Add(null);
                     }
-                    currentBlockIndex++;
+                    if (blockTitles[well.blockIndex] == null)
+                    {
+                        blockTitles[well.blockIndex] = title;
+                    }
                 }
             }
 
