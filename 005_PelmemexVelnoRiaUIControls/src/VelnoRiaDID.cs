@@ -42,6 +42,7 @@ namespace Pelmemex.VelnoRia.UIControls
                 PointF bottomRight = well2.GetAnchorPoint(AnchorPosition.Point.BottomRight);
                 GraphicsPath gp = DrawingUtils.GetRoundedRect(new RectangleF(topLeft.X * zoom, topLeft.Y * zoom, (bottomRight.X - topLeft.X) * zoom, (bottomRight.Y - topLeft.Y) * zoom), 2 * zoom);
                 gc.DrawPath(System.Drawing.Pens.DimGray, gp);
+                gp.Dispose();
             }
 
             // Sample registration zone
@@ -53,6 +54,7 @@ namespace Pelmemex.VelnoRia.UIControls
                 PointF bottomRight = well2.GetAnchorPoint(AnchorPosition.Point.BottomRight);
                 GraphicsPath gp = DrawingUtils.GetRoundedRect(new RectangleF(topLeft.X * zoom, topLeft.Y * zoom, (bottomRight.X - topLeft.X) * zoom, (bottomRight.Y - topLeft.Y) * zoom), 2 * zoom);
                 gc.DrawPath(System.Drawing.Pens.Gray, gp);
+                gp.Dispose();
             }
         }
 
