@@ -40,8 +40,8 @@ namespace Pelmemex.VelnoRia.UIControls
             {
                 PointF topLeft = well1.GetAnchorPoint(AnchorPosition.Point.TopLeft);
                 PointF bottomRight = well2.GetAnchorPoint(AnchorPosition.Point.BottomRight);
-                GraphicsPath gp = DrawingUtils.GetRoundedRect(new RectangleF(topLeft.X * zoom, topLeft.Y * zoom, (bottomRight.X - topLeft.X) * zoom, (bottomRight.Y - topLeft.Y) * zoom), 2 * zoom);
-                gc.DrawPath(System.Drawing.Pens.DimGray, gp);
+                using (GraphicsPath gp = DrawingUtils.GetRoundedRect(new RectangleF(topLeft.X * zoom, topLeft.Y * zoom, (bottomRight.X - topLeft.X) * zoom, (bottomRight.Y - topLeft.Y) * zoom), 2 * zoom))
+                    gc.DrawPath(System.Drawing.Pens.DimGray, gp);
             }
 
             // Sample registration zone
@@ -51,8 +51,8 @@ namespace Pelmemex.VelnoRia.UIControls
             {
                 PointF topLeft = well1.GetAnchorPoint(AnchorPosition.Point.TopLeft);
                 PointF bottomRight = well2.GetAnchorPoint(AnchorPosition.Point.BottomRight);
-                GraphicsPath gp = DrawingUtils.GetRoundedRect(new RectangleF(topLeft.X * zoom, topLeft.Y * zoom, (bottomRight.X - topLeft.X) * zoom, (bottomRight.Y - topLeft.Y) * zoom), 2 * zoom);
-                gc.DrawPath(System.Drawing.Pens.Gray, gp);
+                using (GraphicsPath gp = DrawingUtils.GetRoundedRect(new RectangleF(topLeft.X * zoom, topLeft.Y * zoom, (bottomRight.X - topLeft.X) * zoom, (bottomRight.Y - topLeft.Y) * zoom), 2 * zoom))
+                    gc.DrawPath(System.Drawing.Pens.Gray, gp);
             }
         }
 
