@@ -84,9 +84,15 @@ namespace Pelmemex.VelnoRia.Common
             m_Xtr.XmlResolver = null;
 
             m_RootNodes = new CXMLElement("Roots");
-            ReadXml(ref m_RootNodes);
-            CurrentRootNode = m_RootNodes;
-            m_Xtr.Close();
+            try
+            {
+                ReadXml(ref m_RootNodes);
+                CurrentRootNode = m_RootNodes;
+            }
+            finally
+            {
+                m_Xtr.Close();
+            }
 
             return true;
         }
@@ -129,21 +135,28 @@ namespace Pelmemex.VelnoRia.Common
                 m_Xtr = new XmlTextReader(FileName);
             m_Xtr.XmlResolver = null;
             m_RootNodes = new CXMLElement(RootName);
-            bool bRetVal = ReadXml(ref m_RootNodes);
-            CurrentRootNode = m_RootNodes;
-            if (RootName != "")
+            bool bRetVal;
+            try
             {
-                if (HasChildNode(RootName))
+                bRetVal = ReadXml(ref m_RootNodes);
+                CurrentRootNode = m_RootNodes;
+                if (RootName != "")
                 {
-                    m_RootNodes = FindChildNode(RootName);
-                    CurrentRootNode = m_RootNodes;
-                }
-                else
-                {
-                    bRetVal = false;
+                    if (HasChildNode(RootName))
+                    {
+                        m_RootNodes = FindChildNode(RootName);
+                        CurrentRootNode = m_RootNodes;
+                    }
+                    else
+                    {
+                        bRetVal = false;
+                    }
                 }
             }
-            m_Xtr.Close();
+            finally
+            {
+                m_Xtr.Close();
+            }
             return bRetVal;
         }
 
@@ -268,7 +281,7 @@ namespace Pelmemex.VelnoRia.Common
             {
                 CurrentRootNode = element;
             }
-            return null;
+            return CurrentRootNode;
         }
 
         public bool StepIntoChild(string strChildElem)
