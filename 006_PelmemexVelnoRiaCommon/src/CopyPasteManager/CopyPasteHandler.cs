@@ -167,8 +167,10 @@ namespace Pelmemex.VelnoRia.Common.CopyPasteManager
 						}
 						else if (dr == System.Windows.Forms.DialogResult.Abort)
 						{
+							dlg.Dispose();
 							return System.Windows.Forms.DialogResult.Abort;
 						}
+						dlg.Dispose();
 					}
 				}
 			}
@@ -321,7 +323,7 @@ namespace Pelmemex.VelnoRia.Common.CopyPasteManager
 
 							DataBlock datablock = new DataBlock();
 							datablock.szLabel = headerText;
-							datablock.nHeight = block.NumberDataRows / block.NumberOfHeaders;
+							datablock.nHeight = (block.NumberDataRows - h + block.NumberOfHeaders - 1) / block.NumberOfHeaders;
 							datablock.nWidth = block.NumberDataColumns;
 
 							datablock.arData = new String[datablock.nHeight, datablock.nWidth];
@@ -471,6 +473,11 @@ namespace Pelmemex.VelnoRia.Common.CopyPasteManager
             }
             catch
             {
+                if (!this.bSilent)
+                {
+                    MessageBox.Show("The data could not be copied to the clipboard.",
+                                    "Copy Data to Clipboard");
+                }
             }
         }
 		public PasteHandlerResult ProcessClipboard()
