@@ -20,14 +20,14 @@ namespace Pelmemex.VelnoRia.Common.CopyPasteManager
 		public override string ToString()
 		{
             StringBuilder sb = new StringBuilder();
-			if (this.arData.Length > 0)
+			if (this.arData != null && this.arData.Length > 0)
 			{
 				for (int y = 0; y < this.nHeight; y++)
 				{
 					string sDataRow = "";
 					for (int x = 0; x < this.nWidth; x++)
 					{
-						if (sDataRow != string.Empty)
+						if (x > 0)
 						{
 							sDataRow += "\t";
 						}
