@@ -138,7 +138,7 @@ namespace Pelmemex.VelnoRia.Common
 
 		public DataTree FindSingleNode(object find)
 		{
-			if (nodeData.Equals(find) == true)
+			if (object.Equals(nodeData, find) == true)
 			{
 				return this;
 			}
@@ -154,7 +154,7 @@ namespace Pelmemex.VelnoRia.Common
 
 		public void FindNodes(object find,List<DataTree> foundNodes)
 		{
-			if (nodeData.Equals(find) == true)
+			if (object.Equals(nodeData, find) == true)
 			{
 				foundNodes.Add(this);
 			}
