@@ -16,7 +16,7 @@ namespace Pelmemex.VelnoRia.Common
             {
                 foreach (Parameter parameter in this.List)
                 {
-                    if (parameter.Name.ToUpper() == name.ToUpper())
+                    if ((parameter.Name == null && name == null) || (parameter.Name != null && name != null && parameter.Name.ToUpper() == name.ToUpper()))
                     {
                         return parameter;
                     }
@@ -34,7 +34,7 @@ namespace Pelmemex.VelnoRia.Common
                             {
                                 return parameter;
                             }
-                            if (parameter.Name != null && parameter.Name.ToUpper() == name.ToUpper())
+                            if (parameter.Name != null && name != null && parameter.Name.ToUpper() == name.ToUpper())
                             {
                                 return parameter;
                             }
@@ -68,7 +68,7 @@ namespace Pelmemex.VelnoRia.Common
                     {
                         return true;
                     }
-                    if (parameter.Name != null && parameter.Name.ToUpper() == name.ToUpper())
+                    if (parameter.Name != null && name != null && parameter.Name.ToUpper() == name.ToUpper())
                     {
                         return true;
                     }
