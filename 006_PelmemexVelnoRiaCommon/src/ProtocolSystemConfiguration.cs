@@ -259,7 +259,7 @@ namespace Pelmemex.VelnoRia.Common
             }
             else // try the xmx file
             {
-                rampRateConfigFileName = rampRateConfigFileName.ToUpper().Replace("XML", "XMX");
+                rampRateConfigFileName = Path.ChangeExtension(rampRateConfigFileName.ToUpper(), ".XMX");
                 if (!File.Exists(rampRateConfigFileName))
                     throw new Exception("Could not locate system ramp rate file");
                 string strXml = string.Empty;
@@ -277,6 +277,9 @@ namespace Pelmemex.VelnoRia.Common
             RampRates.Clear();
             foreach (XmlNode rateNode in ratesNode.ChildNodes)
             {
+                if (rateNode.NodeType != XmlNodeType.Element)
+                    continue;
+
                 // create new rate definition
                 RampRateDefinition rampDef = new RampRateDefinition();
 
