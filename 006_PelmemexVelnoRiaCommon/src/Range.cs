@@ -139,10 +139,10 @@ namespace Pelmemex.VelnoRia.Common
             XmlElement node = doc.CreateElement(name);
 
             XmlAttribute mint = doc.CreateAttribute("Min");
-            mint.Value = this.min.ToString();
+            mint.Value = this.min.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(mint);
             XmlAttribute maxt = doc.CreateAttribute("Max");
-            maxt.Value = this.max.ToString();
+            maxt.Value = this.max.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(maxt);
             return node;
         }
@@ -152,21 +152,21 @@ namespace Pelmemex.VelnoRia.Common
             double dmin = Double.MinValue;
             try
             {
-                dmin = Convert.ToDouble(node.Attributes["Min"].Value);
+                dmin = Double.Parse(node.Attributes["Min"].Value, NumberStyles.Float, CultureInfo.InvariantCulture);
             }
             catch
             {
-                dmin = Convert.ToDouble(node.Attributes["Min"].Value, CultureInfo.GetCultureInfo("en-US"));
+                dmin = Convert.ToDouble(node.Attributes["Min"].Value);
             }
 
             double dmax = Double.MaxValue;
             try
             {
-                dmax = Convert.ToDouble(node.Attributes["Max"].Value);
+                dmax = Double.Parse(node.Attributes["Max"].Value, NumberStyles.Float, CultureInfo.InvariantCulture);
             }
             catch
             {
-                dmax = Convert.ToDouble(node.Attributes["Max"].Value, CultureInfo.GetCultureInfo("en-US"));
+                dmax = Convert.ToDouble(node.Attributes["Max"].Value);
             }
 
             return new Range(dmin, dmax);
