@@ -199,8 +199,10 @@ namespace Pelmemex.VelnoRia.Common
             {
                 string packageName = @"SOFTWARE\Pelmemex\VelnoRia\" + ApplicationKey;
                 //open the desired key, set writable param to true
-                Microsoft.Win32.RegistryKey appNameKey = Registry.CurrentUser.OpenSubKey(packageName, true);
-                appNameKey.DeleteValue(strValueName);
+                using (Microsoft.Win32.RegistryKey appNameKey = Registry.CurrentUser.OpenSubKey(packageName, true))
+                {
+                    appNameKey.DeleteValue(strValueName);
+                }
             }
             catch
             {
