@@ -17,9 +17,11 @@ namespace Pelmemex.Core.Utilities
             {
 
                 RegistryKey rk = Registry.CurrentUser;
-                RegistryKey subKey = rk.CreateSubKey(@"SOFTWARE\Pelmemex\Velnoria\VelnoRia Real-Time PCR Analysis");
-                // Enables the export of SR inlet-to-plate mappings. The value is the string True.
-                subKey.SetValue("ExportSRInletToPlateMappings", "True");
+                using (RegistryKey subKey = rk.CreateSubKey(@"SOFTWARE\Pelmemex\Velnoria\VelnoRia Real-Time PCR Analysis"))
+                {
+                    // Enables the export of SR inlet-to-plate mappings. The value is the string True.
+                    subKey.SetValue("ExportSRInletToPlateMappings", "True");
+                }
 
             }
             catch (System.Exception ex)
@@ -34,10 +36,12 @@ namespace Pelmemex.Core.Utilities
             {
 
                 RegistryKey rk = Registry.CurrentUser;
-                RegistryKey subKey = rk.CreateSubKey(@"SOFTWARE\Pelmemex\Velnoria\VelnoRia Real-Time PCR Analysis");
-                // The value name is spelled ExportSRPlateInfor, exactly as the analysis tool reads
-                // it.
-                subKey.SetValue("ExportSRPlateInfor", "True");
+                using (RegistryKey subKey = rk.CreateSubKey(@"SOFTWARE\Pelmemex\Velnoria\VelnoRia Real-Time PCR Analysis"))
+                {
+                    // The value name is spelled ExportSRPlateInfor, exactly as the analysis tool reads
+                    // it.
+                    subKey.SetValue("ExportSRPlateInfor", "True");
+                }
 
             }
             catch (System.Exception ex)
