@@ -15,9 +15,11 @@ namespace Pelmemex.Core.Utilities
             try
             {
                 RegistryKey rk = Registry.CurrentUser;
-                RegistryKey subKey = rk.CreateSubKey(@"SOFTWARE\Pelmemex\Velnoria\VelnoRia Real-Time PCR Analysis");
-                // The flag is stored as the string True, not as a number.
-                subKey.SetValue("ExportRnDData", "True");
+                using (RegistryKey subKey = rk.CreateSubKey(@"SOFTWARE\Pelmemex\Velnoria\VelnoRia Real-Time PCR Analysis"))
+                {
+                    // The flag is stored as the string True, not as a number.
+                    subKey.SetValue("ExportRnDData", "True");
+                }
             }
             catch (System.Exception ex)
             {
