@@ -77,12 +77,13 @@ namespace Pelmemex.VelnoRia.DataModel
         protected override int ImageToBlockIndex(int i)
         {
             int blockIdx = (i / blockChamberSize);
+            int numBlocks = chipChamberSize / blockChamberSize;
 
             if (alternateDirectionBlockSize > 1 && alternateDirectionBlockReverseOrder)
             {
                 // Einstein2M images: blocks 0-3 on bottom, 4-7 on top
                 // test image image has 0-3 on top
-                blockIdx = alternateDirectionBlockSize - blockIdx - 1;
+                blockIdx = numBlocks - blockIdx - 1;
             }
 
             return blockIdx;
