@@ -674,13 +674,12 @@ namespace Pelmemex.VelnoRia.DataModel
 
             try
             {
-                FileStream tr = new FileStream(strXMLFile, FileMode.Open, FileAccess.Read);
+                using (FileStream tr = new FileStream(strXMLFile, FileMode.Open, FileAccess.Read))
+                {
+                    XmlSerializer deserializer = new XmlSerializer(typeof(ApplicationTemplate));
 
-                XmlSerializer deserializer = new XmlSerializer(typeof(ApplicationTemplate));
-
-                atTarget = (ApplicationTemplate)deserializer.Deserialize(tr);
-
-                tr.Close();
+                    atTarget = (ApplicationTemplate)deserializer.Deserialize(tr);
+                }
             }
             catch
             {
@@ -692,24 +691,24 @@ namespace Pelmemex.VelnoRia.DataModel
 
         /// <summary>
         /// Writes this template as XML, replacing the file if it exists. Errors are shown in a
-        /// message box instead of being thrown, and the method returns true on both paths.
+        /// message box instead of being thrown, and the method then returns false.
         /// </summary>
         public bool SaveToFile(string strXMLFile)
         {
             try
             {
-                TextWriter tw = new StreamWriter(strXMLFile);
+                using (TextWriter tw = new StreamWriter(strXMLFile))
+                {
+                    XmlSerializer serializer = new XmlSerializer(typeof(ApplicationTemplate));
 
-                XmlSerializer serializer = new XmlSerializer(typeof(ApplicationTemplate));
-
-                serializer.Serialize(tw, this);
-
-                tw.Close();
+                    serializer.Serialize(tw, this);
+                }
             }
             catch (Exception e)
             {
                 MessageBox.Show(e.Message, "File Save",
                                 MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
             }
 
             return true;
