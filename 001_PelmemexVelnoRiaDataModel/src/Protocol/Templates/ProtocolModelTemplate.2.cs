@@ -1110,14 +1110,16 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
 
                 strFilePath = strXMLFile; // Keep some record of this in the protocol overal
 
-                TextWriter textWriter = new StreamWriter(strXMLFile);
-                XmlSerializer serializer = new XmlSerializer(typeof(ProtocolModelTemplate));
-                serializer.Serialize(textWriter, this);
-                textWriter.Close();
+                using (TextWriter textWriter = new StreamWriter(strXMLFile))
+                {
+                    XmlSerializer serializer = new XmlSerializer(typeof(ProtocolModelTemplate));
+                    serializer.Serialize(textWriter, this);
+                }
             }
             catch (Exception except)
             {
                 MessageBox.Show(except.Message, "File Save", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
             }
 
             return true;
