@@ -86,8 +86,8 @@ namespace Pelmemex.VelnoRia.DataModel
     /// </summary>
     public class ChipAssaysIterator : ChipIteratorBase
     {
-        private List<AssayChambersIterator> assayChambersIterators;
-        private List<AssayChambersIterator> assayChambersIteratorsByInletOrder;
+        private List<AssayChambersIterator> assayChambersIterators = new List<AssayChambersIterator>();
+        private List<AssayChambersIterator> assayChambersIteratorsByInletOrder = new List<AssayChambersIterator>();
 
         /// <summary>
         /// Number of assays counted by inlets on x axis.
