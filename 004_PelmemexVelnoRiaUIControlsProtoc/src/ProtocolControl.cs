@@ -574,6 +574,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                     OnProtocolModified();
                     RefreshProtocol();
                 }
+                frm.Dispose();
             }
             else if (segmentHit != null)
             {
@@ -583,6 +584,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                     OnProtocolModified();
                     RefreshProtocol();
                 }
+                frm.Dispose();
             }
         }
 
