@@ -448,6 +448,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                             parentControl.OnProtocolModified();
                             parentControl.RefreshProtocol();
                         }
+                        dlg.Dispose();
                         break;
                     }
 
@@ -485,6 +486,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                             parentControl.OnProtocolModified();
                             parentControl.RefreshProtocol();
                         }
+                        dlg.Dispose();
                         break;
                     }
                 
@@ -501,6 +503,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                             parentControl.OnProtocolModified();
                             parentControl.RefreshProtocol();
                         }
+                        dlg.Dispose();
                         break;
                     }
                 }
