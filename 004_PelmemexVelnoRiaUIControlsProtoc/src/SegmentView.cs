@@ -169,6 +169,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                 parentControl.OnProtocolModified();
                 parentControl.RefreshProtocol();
             }
+            dlg.Dispose();
         }
     }
 }
