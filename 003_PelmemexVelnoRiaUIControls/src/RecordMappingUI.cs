@@ -328,9 +328,11 @@ namespace Pelmemex.VelnoRia.UIControls
                 // Must come after LoadSettingsFromRecording, which clears the flag, so the new,
                 // unsaved mapping still prompts in SaveIfModified.
                 isModified = true;
+                dlg.Dispose();
                 /* return okay */
                 return true;
             }
+            dlg.Dispose();
             return false;
         }
 
