@@ -753,6 +753,7 @@ namespace Pelmemex.VelnoRia.Common
                         selector.PasteText = list;
                         if (selector.ShowDialog() == DialogResult.Cancel)
                         {
+                            selector.Dispose();
                             return (false);
                         }
                         if (selector.SelectedDelimiter == SelectDelimiter.Delimiter.comma)
@@ -763,6 +764,7 @@ namespace Pelmemex.VelnoRia.Common
                         {
                             szSeparator = cstrTabSeparator;
                         }
+                        selector.Dispose();
                         return (true);
                     }
 				}
