@@ -454,7 +454,7 @@ namespace Pelmemex.VelnoRia.Common
 					{
 						return param;
 					}
-					else if (param.Name != null && param.Name.ToUpper() == name.ToUpper())
+					else if (param.Name != null && name != null && param.Name.ToUpper() == name.ToUpper())
 					{
 						return param;
 					}
@@ -491,7 +491,7 @@ namespace Pelmemex.VelnoRia.Common
 				{
 					return true;
 				}
-				else if (param.Name != null && param.Name.ToUpper() == name.ToUpper())
+				else if (param.Name != null && name != null && param.Name.ToUpper() == name.ToUpper())
 				{
 					return true;
 				}
@@ -858,7 +858,7 @@ namespace Pelmemex.VelnoRia.Common
 				{
 					try
 					{
-						att.Value = Convert.ToDouble(value).ToString();
+						att.Value = Convert.ToDouble(value).ToString(CultureInfo.InvariantCulture);
 					}
 					catch
 					{
@@ -879,7 +879,7 @@ namespace Pelmemex.VelnoRia.Common
 				{
 					try
 					{
-						att.Value = Convert.ToDouble(defaultValue).ToString();
+						att.Value = Convert.ToDouble(defaultValue).ToString(CultureInfo.InvariantCulture);
 					}
 					catch
 					{
@@ -907,7 +907,7 @@ namespace Pelmemex.VelnoRia.Common
 				{
 					try
 					{
-						att.Value = Convert.ToDouble(maxvalue).ToString();
+						att.Value = Convert.ToDouble(maxvalue).ToString(CultureInfo.InvariantCulture);
 					}
 					catch
 					{
@@ -928,7 +928,7 @@ namespace Pelmemex.VelnoRia.Common
 				{
 					try
 					{
-						att.Value = Convert.ToDouble(this.defaultMaxValue).ToString();
+						att.Value = Convert.ToDouble(this.defaultMaxValue).ToString(CultureInfo.InvariantCulture);
 					}
 					catch
 					{
@@ -949,7 +949,7 @@ namespace Pelmemex.VelnoRia.Common
 				{
 					try
 					{
-						att.Value = Convert.ToDouble(this.dividevalue).ToString();
+						att.Value = Convert.ToDouble(this.dividevalue).ToString(CultureInfo.InvariantCulture);
 					}
 					catch
 					{
@@ -1022,7 +1022,7 @@ namespace Pelmemex.VelnoRia.Common
 				{
 					Double tmp = -1;
 					//if its parsable with the default culture just leave that number
-					if (Double.TryParse(value, out tmp))
+					if (Double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out tmp) || Double.TryParse(value, out tmp))
 					{
 						returnValue = tmp;
 					}
@@ -1033,7 +1033,7 @@ namespace Pelmemex.VelnoRia.Common
 				{
 					float tmp = -1;
 					//if its parsable with the default culture just leave that number
-					if (float.TryParse(value, out tmp))
+					if (float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out tmp) || float.TryParse(value, out tmp))
 					{
 						returnValue = tmp;
 					}
