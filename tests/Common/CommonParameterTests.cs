@@ -53,5 +53,25 @@ namespace Pelmemex.Tests.Common
                 Assert.Equal(3.0, p.MaxDoubleValue);
             }
         }
+
+        [Fact]
+        public void CommonRange_BoundsSurviveACommaDecimalCulture()
+        {
+            var saved = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var doc = new System.Xml.XmlDocument();
+                doc.LoadXml("<ValidRange Min=\"0.5\" Max=\"1.5\"/>");
+                Range read = Range.ReadXmlNode(doc.DocumentElement);
+                Assert.Equal(0.5, read.Min);
+                Assert.Equal(1.5, read.Max);
+                Assert.Equal("1.5", new Range(0.5, 1.5).CreateXmlNode("ValidRange", doc).Attributes["Max"].Value);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = saved;
+            }
+        }
     }
 }

@@ -101,5 +101,15 @@ namespace Pelmemex.Tests.Common
             timer.Dispose();
             Assert.Equal(4.0, target.GetDataItem("Conc").DataArray[1, 1]);
         }
+
+        [Fact]
+        public void CommonCopyPaste_PastesInterleavedBlockWithOddRowCount()
+        {
+            CopyPasteHandler target = NewHandler();
+            Clipboard.SetText("Sample\nConc\nS1\tS2\n1\t2\nS3\tS4\n\n");
+            Assert.Equal(PasteHandlerResult.eSuccess, target.ProcessClipboard());
+            Assert.Equal("S3", target.GetDataItem("Sample").DataArray[1, 0]);
+            Assert.Equal(2.0, target.GetDataItem("Conc").DataArray[0, 1]);
+        }
     }
 }

@@ -87,6 +87,51 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Single(da.ChipPanels);
         }
 
+        // Three blocks along the assay columns and two block rows, camera at 180 degrees: every
+        // assay image index falls in a block of the chip.
+        [Fact]
+        public void AssayLocatorFindsEveryBlockAlongTheAssays()
+        {
+            ChipDefinition def = DataModelChipRunSupport.LoadDemoChip();
+            ChipDefinition.ChamberInfo info = def.CamberInformation;
+            info.NumOfBlocks.X = 3;
+            info.NumOfBlocks.Y = 2;
+            ChipDefinition.ChamberInfo.BlockInfo block = info.BlockInfoArray[0];
+            info.BlockInfoArray = new[] { block, block, block, block, block, block };
+            AssayLocator locator = new AssayLocator(def, 180);
+            for (int i = 0; i < 6; i++)
+            {
+                Assert.InRange(locator.ImageToInlet(i), 0, 1);
+            }
+        }
+
+        // Reloading from a folder with fewer chip definitions keeps a usable current chip.
+        [Fact]
+        public void CurrentChipSurvivesReloadWithFewerDefinitions()
+        {
+            string demo = Path.Combine(DATA_FILE_PATH.ChipDefinitionDirectory, DataModelChipRunSupport.DemoChipType + ".xml");
+            string two = DataModelChipRunSupport.NewTempDir();
+            File.Copy(demo, Path.Combine(two, "a.xml"));
+            File.Copy(demo, Path.Combine(two, "b.xml"));
+            string one = DataModelChipRunSupport.NewTempDir();
+            File.Copy(demo, Path.Combine(one, "a.xml"));
+            VelnoRiaChip chips = new VelnoRiaChip();
+            try
+            {
+                chips.ChipDefinitionPath = two;
+                Assert.True(chips.RetrieveChipDefinitions());
+                VelnoRiaChip.CurrentSelectedChipIndex = 1;
+                chips.ChipDefinitionPath = one;
+                Assert.True(chips.RetrieveChipDefinitions());
+                Assert.Equal(DataModelChipRunSupport.DemoChipType, VelnoRiaChip.CurrestSelectedChip.Type);
+            }
+            finally
+            {
+                chips.ChipDefinitionPath = DATA_FILE_PATH.ChipDefinitionDirectory;
+                chips.RetrieveChipDefinitions();
+            }
+        }
+
         // A block index that is not on the chip has no inlets.
         [Fact]
         public void BlockOffTheChipHasNoInlets()

@@ -57,6 +57,51 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.True(ChipRun.IsNewChipRun(fromTemplate));
         }
 
+        // SaveAsNewTemplate leaves the run on its own file: a later save of the run
+        // must not write the run's images into the template.
+        [Fact]
+        public void SaveAsNewTemplateKeepsRunOnItsOwnFile()
+        {
+            string dir = DataModelChipRunSupport.NewTempDir();
+            ChipRun run = DataModelChipRunSupport.NewRun(VelnoRiaApplications.GeneExpression, "FAM-MGB");
+            run.SystemID = "SYS1";
+            DataModelChipRunSupport.AddImages(run, 1);
+            string file = Path.Combine(dir, "ChipRun.bml");
+            Assert.True(ChipRun.SaveAs(run, file));
+
+            string template = Path.Combine(dir, "Template.bml");
+            Assert.True(ChipRun.SaveAsNewTemplate(run, template));
+            Assert.Equal(file, run.Filename);
+            Assert.True(ChipRun.SaveAs(run, run.Filename));
+            run.CloseFile();
+
+            ChipRun fromTemplate = ChipRun.Open(template);
+            Assert.NotNull(fromTemplate);
+            fromTemplate.CloseFile();
+            Assert.Equal(0, fromTemplate.iNumOfImageData);
+            Assert.Equal("", fromTemplate.SystemID);
+        }
+
+        // A run holding a composite written before ChipRunNames existed still opens.
+        [Fact]
+        public void RunWithOldCompositeOpens()
+        {
+            string dir = DataModelChipRunSupport.NewTempDir();
+            ChipRun run = DataModelChipRunSupport.NewRun(VelnoRiaApplications.GeneExpression, "FAM-MGB");
+            RealTimeAppData app = new RealTimeAppData();
+            app.CompositeChipRun = new CompositeChipRunData();
+            app.CompositeChipRun.ChipRunFileNames = new[] { "a.bml", "b.bml" };
+            run.ApplicationData = app;
+            string file = Path.Combine(dir, "ChipRun.bml");
+            Assert.True(ChipRun.SaveAs(run, file));
+            run.CloseFile();
+
+            ChipRun opened = ChipRun.Open(file);
+            Assert.NotNull(opened);
+            opened.CloseFile();
+            Assert.Equal(2, ((RealTimeAppData)opened.ApplicationData).CompositeChipRun.nSampleChipRuns);
+        }
+
         // ReleaseSingleton must leave a working lock: the next GetSingleton gives a new control.
         [Fact]
         public void ReleasedSingletonCanBeRecreated()

@@ -13,6 +13,19 @@ namespace Pelmemex.Tests.DataModelProtocol
     public class DataModelProtocolAnalysisTests
     {
         [Fact]
+        public void AssayReferenceLibraryInXmlFormOpens()
+        {
+            string file = Path.Combine(DataModelProtocolTestSupport.NewTempDir(), "library.xml");
+            File.WriteAllText(file, "<?xml version=\"1.0\"?><GenotypingAssayDatabase><PanelName>Panel A</PanelName></GenotypingAssayDatabase>");
+            using (FileStream fs = new FileStream(file, FileMode.Open, FileAccess.ReadWrite))
+            {
+                GenotypingAssayDatabase db = GenotypingAssayDatabase.ReadDatabase(file, fs, true, null, null);
+                Assert.NotNull(db);
+                Assert.Equal("Panel A", db.PanelName);
+            }
+        }
+
+        [Fact]
         public void AnalysisDataContainerWritesAndReadsBack()
         {
             string file = Path.Combine(DataModelProtocolTestSupport.NewTempDir(), "data.bin");

@@ -192,6 +192,20 @@ namespace Pelmemex.Tests.UIControls
             }
         }
 
+        // Wells listed with block 2 before block 1 still give each block its own title and wells.
+        [Fact]
+        public void FlexWidgetBlocksListedOutOfOrder()
+        {
+            ChipUIRenderingDefinition def = NewChip();
+            def.Wells.Reverse();
+            FlexMicroPlateWidget w = new FlexMicroPlateWidget();
+            w.InitializeFromChipUIRenderingDefinition(def, FlexMode.Block);
+            FlexWellContainer second = (FlexWellContainer)w.PlateFormat.GetWellContainer("Reagent-2");
+            Assert.Equal(Color.Green, second.BlockColor);
+            Assert.Equal(new object[] { w.PlateFormat.GetWell("A6"), w.PlateFormat.GetWell("A5") }, second.Wells.ToArray());
+            w.Dispose();
+        }
+
         // More block graphics than reagent blocks: the extra overlays keep their own colour.
         [Fact]
         public void FlexWidgetDrawsExtraOverlays()
