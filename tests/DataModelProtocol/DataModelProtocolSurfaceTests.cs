@@ -61,6 +61,21 @@ namespace Pelmemex.Tests.DataModelProtocol
         }
 
         [Fact]
+        public void ChamberOnAnUpperLeftCornerOfTheFirstElementRowIsFitted()
+        {
+            // chamber (4, 4) sits a hair above the element boundary: element 1 (row 0, column 1) at zai = -1, eta ~ +1
+            var data = BilinearChambers();
+            data[4, 4].Item3 = 4.001;
+            FiniteElementSurfaceModel q9 = new FiniteElementSurfaceModel(2, 2, 9, false, data);
+            q9.Run();
+            Assert.Equal(106000.5, q9.predictedROXIntensity[4, 4].intensity, 3);
+
+            FiniteElementBicubicHermiteSurfaceModel hermite = new FiniteElementBicubicHermiteSurfaceModel(2, 2, data);
+            hermite.Run();
+            Assert.Equal(106000.5, hermite.predictedROXIntensity[4, 4].predictedIntensity, 3);
+        }
+
+        [Fact]
         public void BicubicSurfaceOfUnitCoefficientsIsFlat()
         {
             double[] u = new double[16];
