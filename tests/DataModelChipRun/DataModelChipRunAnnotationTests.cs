@@ -13,7 +13,7 @@ namespace Pelmemex.Tests.DataModelChipRun
     [Collection("DataModelChipRun")]
     public class DataModelChipRunAnnotationTests
     {
-        // Job 4: sample and assay annotations per chamber (x = assay column, y = sample row) and per inlet.
+        // Sample and assay annotations per chamber (x = assay column, y = sample row) and per inlet.
         [Fact]
         public void AnnotationsPerChamberAndInlet()
         {
@@ -69,7 +69,7 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Equal(new List<Point> { new Point(0, 1), new Point(1, 1) }, replicates);
         }
 
-        // Job 5: plate annotations as CSV: sample and detector plates in, the digital-array plate out and in.
+        // Plate annotations as CSV: sample and detector plates in, the digital-array plate out and in.
         [Fact]
         public void PlatesImportAndExportAsCsv()
         {
@@ -109,7 +109,7 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Equal("Buffer", other.GetImmunoRowName(1, 2));
         }
 
-        // Job 5: the genotyping assay plate, one assay and its two allele names per assay inlet;
+        // The genotyping assay plate, one assay and its two allele names per assay inlet;
         // a plate without the first allele's column is refused.
         [Fact]
         public void GenotypingAssayPlateImported()
@@ -137,7 +137,7 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Equal("rs2", run.GetReagentMixName(1, 0));
         }
 
-        // Job 6: load saved sample and reagent containers into a run, with the compatibility checks.
+        // Load saved sample and reagent containers into a run, with the compatibility checks.
         [Fact]
         public void SavedContainersLoadIntoARun()
         {
@@ -178,7 +178,7 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.False(run.IsSampleContentModifiedForAnalysis);
         }
 
-        // Job 5: an immuno assay plate over the chip's assay inlets; its inlets are checked against
+        // An immuno assay plate over the chip's assay inlets; its inlets are checked against
         // the assay inlets, so a chip with fewer sample inlets takes every assay inlet.
         [Fact]
         public void ImmunoAssayPlateImportedOverAssayInlets()
@@ -195,7 +195,7 @@ namespace Pelmemex.Tests.DataModelChipRun
                 run.LoadImmunoReagentContainerFromCSV(DataModelChipRunSupport.WriteFile(dir, "ia3.csv", head + "3,Anti-C,c3\n")));
         }
 
-        // Job 7: record a dispense mapping, save and open it, load it into a run from one file
+        // Record a dispense mapping, save and open it, load it into a run from one file
         // and from a combined index file.
         [Fact]
         public void DispenseMappingRecordedAndLoaded()
@@ -247,7 +247,7 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Throws<PlateReaderException>(() => run.LoadReagentDispenseMapping(sampleFile));
         }
 
-        // Job 8: combine runs of the same chip and probes that share their samples into one run.
+        // Combine runs of the same chip and probes that share their samples into one run.
         [Fact]
         public void RunsCombineBySamples()
         {

@@ -13,7 +13,7 @@ namespace Pelmemex.Tests.DataModelChipRun
     [Collection("DataModelChipRun")]
     public class DataModelChipRunChipTests
     {
-        // Job 2: load the chip definitions from their folder, query the geometry, generate the
+        // Load the chip definitions from their folder, query the geometry, generate the
         // UI rendering definition and save it.
         [Fact]
         public void ChipDefinitionsLoadAndRender()
@@ -56,7 +56,7 @@ namespace Pelmemex.Tests.DataModelChipRun
             }
         }
 
-        // Job 3: image chambers to chip positions, blocks and inlets, with a rotated camera.
+        // Image chambers to chip positions, blocks and inlets, with a rotated camera.
         [Fact]
         public void ChambersMapToBlocksAndInlets()
         {
@@ -141,7 +141,7 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Null(locator.BlockToInlet(1, 0, 0, 0));
         }
 
-        // Job 12: blocks used per barcode and the chip's remaining days, from the usage database
+        // Blocks used per barcode and the chip's remaining days, from the usage database
         // whose path the registry gives. An expired chip has no days left.
         [Fact]
         public void ChipUsageIsTrackedAndExpires()

@@ -13,7 +13,7 @@ namespace Pelmemex.Tests.DataModelChipRun
     [Collection("DataModelChipRun")]
     public class DataModelChipRunDeriveTests
     {
-        // Job 8: runs that share their assays combine into one run holding every run's samples.
+        // Runs that share their assays combine into one run holding every run's samples.
         [Fact]
         public void RunsCombineByAssays()
         {
@@ -31,7 +31,7 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Equal(new List<string> { "GAPDH", "ACTB" }, combined.GetReagentNames("FAM-MGB"));
         }
 
-        // Job 8: four runs on a 2 x 2 lattice (two sample sets by two assay sets) combine into one
+        // Four runs on a 2 x 2 lattice (two sample sets by two assay sets) combine into one
         // run of every sample against every assay.
         [Fact]
         public void RunsCombineOnA2DGrid()
@@ -58,7 +58,7 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Equal("MYC", combined.GetReagentName(3, 4, "FAM-MGB"));
         }
 
-        // Job 8: a combined run combined again with one more run, on raw intensities: the description
+        // A combined run combined again with one more run, on raw intensities: the description
         // lists the three original runs, and each keeps the dose-meter readings it brought (ROX 1, FAM 2).
         [Fact]
         public void CombinedRunCombinesAgainOnRawIntensities()
@@ -82,7 +82,7 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Equal(new[] { 1.0, 2.0 }, combined.GetCombinedChipRunAverageDoseMeterReading());
         }
 
-        // Job 9: a run whose assays carry tags (GAPDH<T1>, GAPDH<T2>) and whose samples pool one
+        // A run whose assays carry tags (GAPDH<T1>, GAPDH<T2>) and whose samples pool one
         // sample per tag (A<T1>;B<T2>) is re-laid as a "-CMS" run of one sample per tag and one assay.
         // The camera sees the chip turned by 90 degrees, so the chip's sample rows run backwards along the image.
         [Fact]
@@ -121,7 +121,7 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Equal("GAPDH", copy.GetReagentName(5, 0, "FAM-MGB"));
         }
 
-        // Job 9: an SNP run read as gene expression names each allele's detector after its assay;
+        // An SNP run read as gene expression names each allele's detector after its assay;
         // the way back drops the run's analysis parameters.
         [Fact]
         public void SnpAndGeneExpressionConversions()

@@ -11,7 +11,7 @@ namespace Pelmemex.Tests.DataModelChipRun
     [Collection("DataModelChipRun")]
     public class DataModelChipRunFileTests
     {
-        // Job 1: create a run through ChipRunControl, save it, open it again with its lock file,
+        // Create a run through ChipRunControl, save it, open it again with its lock file,
         // save it as a new template.
         [Fact]
         public void CreateSaveOpenLockAndTemplate()
@@ -113,7 +113,7 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.NotSame(first, next);
         }
 
-        // Job 9: keep one cycle of a run in a new folder (ChipRun.bml and Data/ beside it).
+        // Keep one cycle of a run in a new folder (ChipRun.bml and Data/ beside it).
         [Fact]
         public void ConvertToEndPointKeepsOneCycle()
         {
@@ -145,7 +145,7 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Equal("FAM-MGB_1.tif", ((BMImage)endPoint.ImageDataArrayList[1]).FileName);
         }
 
-        // Job 9: a run rebuilt from image files keeps the images in acquisition order,
+        // A run rebuilt from image files keeps the images in acquisition order,
         // cycle by cycle (index = cycle * dyes + dye), as the rest of ChipRun reads them.
         [Fact]
         public void RunFromImagesIsOrderedCycleByCycle()
@@ -165,7 +165,7 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Equal(2, run.GetNumOfImageSets());
         }
 
-        // Job 10: save a 16-bit TIFF, load it back, crop it through crop.txt, find the run's image set.
+        // Save a 16-bit TIFF, load it back, crop it through crop.txt, find the run's image set.
         [Fact]
         public void ImagesLoadSaveCropAndImageSets()
         {
@@ -216,7 +216,7 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Equal(Path.Combine(dataDir, "FAM-MGB_0.tif"), set[1]);
         }
 
-        // Job 10: each image's dose-meter reading is divided by the average reading of its dye.
+        // Each image's dose-meter reading is divided by the average reading of its dye.
         [Fact]
         public void DoseMeterReadingsNormalisedPerDye()
         {
@@ -235,7 +235,7 @@ namespace Pelmemex.Tests.DataModelChipRun
             }
         }
 
-        // Job 13: per-chamber comments, the heat-map order and the default accelerator keys
+        // Per-chamber comments, the heat-map order and the default accelerator keys
         // travel with the run file; the defaults file sits in its defaults folder.
         [Fact]
         public void CommentsKeysAndHeatMapLayoutTravelWithTheRun()

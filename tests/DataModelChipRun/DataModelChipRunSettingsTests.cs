@@ -14,7 +14,7 @@ namespace Pelmemex.Tests.DataModelChipRun
     [Collection("DataModelChipRun")]
     public class DataModelChipRunSettingsTests
     {
-        // Job 11: the shipped app-data XML of dyes, quenchers and probe types, read, written back and
+        // The shipped app-data XML of dyes, quenchers and probe types, read, written back and
         // read again; the system filters; the GXD element tree.
         [Fact]
         public void AppDataXmlReadAndWritten()
@@ -67,7 +67,7 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.NotEmpty(appData.ExcitationFilters);
         }
 
-        // Job 11: a GXD element tree with attributes, a comment and element text is written, read
+        // A GXD element tree with attributes, a comment and element text is written, read
         // back and shown in a tree view.
         [Fact]
         public void GxdTreeWrittenReadAndShown()
@@ -101,7 +101,7 @@ namespace Pelmemex.Tests.DataModelChipRun
             }
         }
 
-        // Job 11: the process-wide chemistry registry; a dye of the same name but another setup is
+        // The process-wide chemistry registry; a dye of the same name but another setup is
         // added under a new name.
         [Fact]
         public void ChemistryRegistryFindsAndAdds()
@@ -145,7 +145,7 @@ namespace Pelmemex.Tests.DataModelChipRun
             }
         }
 
-        // Job 11: the run takes the component quantities of its reagent plate; the plate's
+        // The run takes the component quantities of its reagent plate; the plate's
         // parameters are saved to and read from a file.
         [Fact]
         public void RunParametersCopiedFromReagentPlate()
@@ -169,7 +169,7 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Equal(new ArrayList { 2, 3 }, run.Params[BaseParameters.ComponentQuantity].SelectionValues);
         }
 
-        // Job 13: a colour scheme with one- and two-variable lookup tables, saved and read back.
+        // A colour scheme with one- and two-variable lookup tables, saved and read back.
         [Fact]
         public void ColourSchemeSavedAndLoaded()
         {
@@ -208,7 +208,7 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Equal(Color.Red.ToArgb(), read.GetLookupTable("Call").GetLookupColor("XX", "Pass").ToArgb());
         }
 
-        // Job 13: the icons of sample types, detector types and calls.
+        // The icons of sample types, detector types and calls.
         [Fact]
         public void IconsForTypesAndCalls()
         {
@@ -229,7 +229,7 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Equal(-1, id);
         }
 
-        // Job 13: node numbering of finite-element grids, 4- and 9-node, on a grid that is not square.
+        // Node numbering of finite-element grids, 4- and 9-node, on a grid that is not square.
         [Fact]
         public void NodeMapNumbersNodes()
         {
@@ -246,7 +246,7 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Equal(new[] { 16, 18, 32, 30, 17, 25, 31, 23, 24 }, Row(nine.LocalToGlobal, 4, 9));
         }
 
-        // Job 13: genotype cluster statistics: centre and covariance from the sums, points removed again.
+        // Genotype cluster statistics: centre and covariance from the sums, points removed again.
         [Fact]
         public void ClusterStatisticsAccumulate()
         {

@@ -28,7 +28,7 @@ namespace Pelmemex.Tests.UIControls
             Click(plate, Center(plate.Plate.GetWell(well).DrawRect));
         }
 
-        // U5: a source click then a target click maps the eight tips of the pipette, raises
+        // A source click then a target click maps the eight tips of the pipette, raises
         // WellsMapped once and records the step; a mapped target refuses another mapping.
         [Fact]
         public void MappingEditorMapsPipetteTips()
@@ -74,7 +74,7 @@ namespace Pelmemex.Tests.UIControls
             }
         }
 
-        // U6: a loaded recording; a target click shows its source, all mappings can be shown, the
+        // A loaded recording; a target click shows its source, all mappings can be shown, the
         // steps played, and the plates exported.
         [Fact]
         public void MappingViewerShowsPartnersAndPlays()
@@ -139,7 +139,7 @@ namespace Pelmemex.Tests.UIControls
             Pump();
         }
 
-        // U7: the editor screen: name, plates (from the shipped chip-definition folder), type,
+        // The editor screen: name, plates (from the shipped chip-definition folder), type,
         // tips, begin and stop editing, save a .dsp file and open it again.
         [Fact]
         public void MappingEditorScreenRecordsSavesAndOpens()
@@ -196,7 +196,7 @@ namespace Pelmemex.Tests.UIControls
             }
         }
 
-        // U7: New asks for the settings of a new map and applies them.
+        // New asks for the settings of a new map and applies them.
         [Fact]
         public void MappingEditorScreenNewMap()
         {

@@ -15,7 +15,7 @@ namespace Pelmemex.Tests.UIControls
     [Collection("UIControls")]
     public class UIControlsPlateTests
     {
-        // U1: a plate as a map of wells; click a well, colour a row, export the picture.
+        // A plate as a map of wells; click a well, colour a row, export the picture.
         [Fact]
         public void PlateWidgetClicksColoursAndExports()
         {
@@ -50,7 +50,7 @@ namespace Pelmemex.Tests.UIControls
             }
         }
 
-        // U1: a chip rendering definition gives reagent and sample groups whose wells are drawn
+        // A chip rendering definition gives reagent and sample groups whose wells are drawn
         // one by one (FlexMode.Run is the default); the two kinds keep their own well types.
         [Fact]
         public void PlateWidgetDrawsChipDefinitionWells()
@@ -82,7 +82,7 @@ namespace Pelmemex.Tests.UIControls
             w.Dispose();
         }
 
-        // U2: pick wells of the reagent group by click, the row menu, the arrow keys, Ctrl-click
+        // Pick wells of the reagent group by click, the row menu, the arrow keys, Ctrl-click
         // and Shift-range; arrow keys and ranges stay inside the group.
         [Fact]
         public void PlateDialogPicksWellsOfOneGroup()
@@ -139,7 +139,7 @@ namespace Pelmemex.Tests.UIControls
             }
         }
 
-        // U2: Home moves the selection to the plate's first well.
+        // Home moves the selection to the plate's first well.
         [Fact]
         public void PlateDialogHomeSelectsFirstWell()
         {
@@ -161,7 +161,7 @@ namespace Pelmemex.Tests.UIControls
             }
         }
 
-        // U3: a chip as blocks; clicking a block raises its click event, the re-scan box reports
+        // A chip as blocks; clicking a block raises its click event, the re-scan box reports
         // its clicks.
         [Fact]
         public void FlexWidgetBlocksAndRescanBox()
@@ -220,7 +220,7 @@ namespace Pelmemex.Tests.UIControls
                 w.DrawToBitmap(bmp, new Rectangle(0, 0, 520, 404));
         }
 
-        // U4: choose the blocks to run, or the used blocks to re-scan; the choice is written into
+        // Choose the blocks to run, or the used blocks to re-scan; the choice is written into
         // the chip definition.
         [Fact]
         public void FlexControlWritesBlockChoice()

@@ -25,7 +25,7 @@ namespace Pelmemex.Tests.UIControlsProtoc
             return ctl;
         }
 
-        // Job 8: draw a protocol as temperature over time; in edit mode insert, remove and edit
+        // Draw a protocol as temperature over time; in edit mode insert, remove and edit
         // slices and segments, with SliceClicked, SegmentClicked and ProtocolModified.
         [Fact]
         public void ProtocolIsDrawnAndEditedInPlace()

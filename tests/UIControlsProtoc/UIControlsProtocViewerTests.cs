@@ -12,7 +12,7 @@ namespace Pelmemex.Tests.UIControlsProtoc
     [Collection("UIControlsProtoc")]
     public class UIControlsProtocViewerTests
     {
-        // Job 9: the framed viewer passes slice and segment clicks on as templates, renames the
+        // The framed viewer passes slice and segment clicks on as templates, renames the
         // protocol in place (pencil icon, Enter applies, an empty name is refused) and sets the
         // ramp rate of the whole protocol through the ramp-rate button.
         [Fact]
@@ -90,7 +90,7 @@ namespace Pelmemex.Tests.UIControlsProtoc
             return ok;
         }
 
-        // Job 10: a sound protocol passes silently; each broken rule is reported by its first violation.
+        // A sound protocol passes silently; each broken rule is reported by its first violation.
         [Fact]
         public void ValidatorReportsTheFirstBrokenRule()
         {
