@@ -525,7 +525,7 @@ namespace Pelmemex.VelnoRia.DataModel
             arStandardConc = new System.Collections.Generic.List<double>();
             foreach (SampleChambersIterator sampleChambersIt in this.ChipSamplesIterator)
             {
-                Point sampleFirstChamber = ((SampleChambersIterator)sampleChambersIt)[0];
+                Point sampleFirstChamber = sampleChambersIt[0];
                 // Use sample at (x, y)= first chamber position in [SampleChambersIterator].
                 int si_x = sampleFirstChamber.X;
                 int si_y = sampleFirstChamber.Y;
