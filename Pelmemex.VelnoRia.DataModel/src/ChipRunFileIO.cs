@@ -75,7 +75,6 @@ namespace Pelmemex.VelnoRia.DataModel
                 objChipRun.EndTime = endTime;
 
                 objChipRun.CloseFile();
-                objChipRun.m_fileStream = null;
                 objChipRun.Filename = fileName;
                 if (bHadFileStream && !string.IsNullOrEmpty(fileName))
                 {
