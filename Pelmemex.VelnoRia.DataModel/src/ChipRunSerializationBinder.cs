@@ -1,4 +1,7 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
 using System.Runtime.Serialization;
 
 using Pelmemex.VelnoRia.Common;
@@ -23,8 +26,36 @@ namespace Pelmemex.VelnoRia.DataModel
             }
             else
             {
-                return Type.GetType(String.Format("{0}, {1}", typeName, assemblyName));
+                Type type = Type.GetType(String.Format("{0}, {1}", typeName, assemblyName));
+                if (type == null || !IsDataType(type))
+                {
+                    throw new SerializationException("The file holds a type that is not data: " + typeName);
+                }
+                return type;
             }
         }
+
+        // The types that data files hold: the product's own types, values, and the collections,
+        // drawing structures and type references that their fields use. Any other type in a file is refused.
+        private static bool IsDataType(Type type)
+        {
+            if (type.IsArray)
+            {
+                return IsDataType(type.GetElementType());
+            }
+            if (type.IsGenericType && !type.IsGenericTypeDefinition)
+            {
+                return IsDataType(type.GetGenericTypeDefinition()) && Array.TrueForAll(type.GetGenericArguments(), IsDataType);
+            }
+            return type.IsPrimitive || type.IsEnum || type.Assembly.GetName().Name.StartsWith("Pelmemex.") || DataTypes.Contains(type);
+        }
+
+        private static readonly HashSet<Type> DataTypes = new HashSet<Type>
+        {
+            typeof(string), typeof(decimal), typeof(DateTime), typeof(TimeSpan), typeof(Guid),
+            typeof(ArrayList), typeof(Hashtable), typeof(List<>),
+            typeof(Color), typeof(Point), typeof(PointF), typeof(Size), typeof(SizeF), typeof(Rectangle), typeof(RectangleF),
+            Type.GetType("System.UnitySerializationHolder")
+        };
     }
 }

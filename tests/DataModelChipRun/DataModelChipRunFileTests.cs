@@ -102,6 +102,21 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Equal(2, ((RealTimeAppData)opened.ApplicationData).CompositeChipRun.nSampleChipRuns);
         }
 
+        // A run file that holds a type which is not run data is refused, not built.
+        [Fact]
+        public void RunHoldingAForeignTypeIsRefused()
+        {
+            string dir = DataModelChipRunSupport.NewTempDir();
+            ChipRun run = DataModelChipRunSupport.NewRun(VelnoRiaApplications.GeneExpression, "FAM-MGB");
+            run.Params = new ParameterCollection();
+            run.Params.Add(new Parameter("names", new System.Collections.Specialized.StringCollection()));
+            string file = Path.Combine(dir, "ChipRun.bml");
+            Assert.True(ChipRun.SaveAs(run, file));
+            run.CloseFile();
+
+            Assert.Null(ChipRun.Open(file));
+        }
+
         // ReleaseSingleton must leave a working lock: the next GetSingleton gives a new control.
         [Fact]
         public void ReleasedSingletonCanBeRecreated()
