@@ -134,6 +134,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 if (fs != null)
                 {   
                     SoapFormatter bfFormater = new SoapFormatter();
+                    bfFormater.Binder = new ChipRunSerializationBinder();
                     // Deserialize the analysis from the file and 
                     // assign the reference to the local variable.
                     MCA = bfFormater.Deserialize(fs) as MeltingCurveAnalysis;
