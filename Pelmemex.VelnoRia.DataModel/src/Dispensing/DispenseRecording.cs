@@ -398,6 +398,7 @@ namespace Pelmemex.VelnoRia.DataModel.Dispensing
 	        {
 	            fs             = new FileStream(strXMLFile, FileMode.Open, FileAccess.Read);
                 SoapFormatter format = new SoapFormatter();
+                format.Binder = new ChipRunSerializationBinder();
                 format.SurrogateSelector = SoapDateTimeSurrogate.CreateSelector();
                 recording = format.Deserialize(fs) as DispenseRecording;
 	        }
