@@ -571,6 +571,7 @@ namespace Pelmemex.VelnoRia.DataModel
                     try
                     {
                         var formatter = new BinaryFormatter();
+                        formatter.Binder = new ChipRunSerializationBinder();
                         dsObject = (T)formatter.Deserialize(bufferedStream);
                     }
                     catch (System.IO.IOException)
