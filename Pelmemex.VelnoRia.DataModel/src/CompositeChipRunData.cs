@@ -420,6 +420,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 {
                     System.Runtime.Serialization.Formatters.Soap.SoapFormatter formatter =
                         new System.Runtime.Serialization.Formatters.Soap.SoapFormatter();
+                    formatter.Binder = new ChipRunSerializationBinder();
 
                     chipRunCommentsAcceleratorKeys =
                         formatter.Deserialize(stream) as ChipRunCommentsAcceleratorKeys;

@@ -700,6 +700,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 if (fs != null)
                 {
                     SoapFormatter formatter = new SoapFormatter();
+                    formatter.Binder = new ChipRunSerializationBinder();
                     objLabelSetup = formatter.Deserialize(fs) as GenoTypeLabelingSetup;
                 }
             }
