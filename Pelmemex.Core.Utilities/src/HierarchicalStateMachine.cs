@@ -9,6 +9,7 @@
  * leave or join the ancestor chain.
  */
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
@@ -381,7 +382,7 @@ namespace Pelmemex.Core.Utilities
         /// </summary>
         public int QuerySpeedSeconds { get; set; } = 1;
         bool isRunning = false;
-        readonly Queue<HSMEvent> queue = new Queue<HSMEvent>();
+        readonly ConcurrentQueue<HSMEvent> queue = new ConcurrentQueue<HSMEvent>();
         readonly List<HierarchicalStateMachine> stateMachines = new List<HierarchicalStateMachine>();
 
         HSMQueue() {}
@@ -475,10 +476,8 @@ namespace Pelmemex.Core.Utilities
                     var queryTimer = DateTime.UtcNow;
                     while (isRunning)
                     {
-                        if (queue.Count > 0)
+                        if (queue.TryDequeue(out var eventObject))
                         {
-                            var eventObject = queue.Dequeue();
-
                             new SafeThread(() =>
                             {
                                 foreach (var stateMachine in stateMachines)

@@ -93,5 +93,33 @@ namespace Pelmemex.Tests.CoreUtilities
             }
             finally { queue.Stop(); }
         }
+
+        // Events queued from several threads at once are all kept, none lost and none throwing.
+        [Fact]
+        public void EventsQueuedFromSeveralThreadsAreAllKept()
+        {
+            var machine = new DemoMachine();
+            var queue = (HSMQueue)Activator.CreateInstance(typeof(HSMQueue), true);
+            queue.QuerySpeedSeconds = 0;
+            queue.RegisterHSM(machine);
+            queue.Start();
+            queue.Stop();
+            Thread.Sleep(300);
+
+            var errors = new List<Exception>();
+            var threads = new List<Thread>();
+            for (int t = 0; t < 8; t++)
+                threads.Add(new Thread(() =>
+                {
+                    try { for (int i = 0; i < 20000; i++) queue.QueueEvent(machine.PING); }
+                    catch (Exception ex) { lock (errors) errors.Add(ex); }
+                }));
+            threads.ForEach(t => t.Start());
+            threads.ForEach(t => t.Join());
+
+            Assert.Empty(errors);
+            object events = typeof(HSMQueue).GetField("queue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(queue);
+            Assert.Equal(8 * 20000, (int)events.GetType().GetProperty("Count").GetValue(events));
+        }
     }
 }
