@@ -44,6 +44,27 @@ namespace Pelmemex.Tests.DataModelProtocol
         }
 
         [Fact]
+        public void AnalysisDataAppendedToOneFileReadsBackFromOneStream()
+        {
+            string file = Path.Combine(DataModelProtocolTestSupport.NewTempDir(), "data.bin");
+            C2DDouble first = new C2DDouble(new ArrayList { 1, 1 });
+            first.MeasureName = "Ct";
+            C2DDouble second = new C2DDouble(new ArrayList { 1, 1 });
+            second.MeasureName = "N0";
+            Assert.Equal(eAnalysisERROR.NONE, FldmDataSrialization.Write(file, first, false));
+            Assert.Equal(eAnalysisERROR.NONE, FldmDataSrialization.Write(file, second, true));
+
+            using (FileStream fs = new FileStream(file, FileMode.Open, FileAccess.Read))
+            {
+                C2DDouble back = null;
+                Assert.Equal(eAnalysisERROR.NONE, FldmDataSrialization.ReadFromStream(fs, ref back));
+                Assert.Equal("Ct", back.MeasureName);
+                Assert.Equal(eAnalysisERROR.NONE, FldmDataSrialization.ReadFromStream(fs, ref back));
+                Assert.Equal("N0", back.MeasureName);
+            }
+        }
+
+        [Fact]
         public void ApplicationTemplateRoundTripsAndChecksARun()
         {
             ApplicationTemplate template = new ApplicationTemplate();

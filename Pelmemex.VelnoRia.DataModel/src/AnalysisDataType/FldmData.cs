@@ -63,10 +63,6 @@ namespace Pelmemex.VelnoRia.DataModel.AnalysisDataType
                 Console.WriteLine("Failed to deserialize. Reason: " + ex.Message);
                 return eAnalysisERROR.DATA_DESERIALIZATION_FAILED;
             }
-            finally
-            {
-                fs.Close();
-            }
             return eAnalysisERROR.NONE;
         }
 
