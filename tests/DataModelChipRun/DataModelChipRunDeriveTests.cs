@@ -148,6 +148,32 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Null(run.Params[BaseParameters.ComponentQuantity]);
         }
 
+        // Gain/bias correction of a 16-bit image: a pixel below the bias becomes 0, one that the
+        // gain lifts past the 16-bit range becomes 65535.
+        [Fact]
+        public void GainBiasCorrectionKeepsPixelsInRange()
+        {
+            CorrectedImage image = new CorrectedImage(new ushort[] { 5, 65535 }, 10, 0.5);
+            Assert.True(image.Correct());
+            Assert.Equal(new ushort[] { 0, 65535 }, (ushort[])image.PixelData);
+        }
+
+        private class CorrectedImage : ImageBase
+        {
+            public CorrectedImage(ushort[] pixels, double bias, double gain)
+            {
+                m_size = new System.Drawing.Size(pixels.Length, 1);
+                m_AmplifierParamsArray[0].dOffset = bias;
+                m_AmplifierParamsArray[0].dGain = gain;
+                PixelData = pixels;
+            }
+
+            public bool Correct()
+            {
+                return PerformGainBiasCorrection();
+            }
+        }
+
         // A saved, annotated gene-expression run with one cycle of images in <dir>/<name>/ChipRun.bml.
         // endPoint: a one-capture protocol, and dose-meter readings 1, 2, ... over the images.
         private static string SaveRun(string dir, string name, string samples, string assays, bool endPoint = false)

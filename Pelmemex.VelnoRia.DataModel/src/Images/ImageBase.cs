@@ -97,7 +97,7 @@ namespace Pelmemex.VelnoRia.DataModel.Images
 					{
 						for(int w=iStartWidth ; w<iStartWidth+iWidthRegionValue ; ++w)
 						{
-							ushortImageData[h * m_size.Width + w] = (ushort) ((ushortImageData[h * m_size.Width + w] - dCurrentBias) / dCurrentGain + .5);
+							ushortImageData[h * m_size.Width + w] = (ushort) Math.Min(ushort.MaxValue, Math.Max(0.0, (ushortImageData[h * m_size.Width + w] - dCurrentBias) / dCurrentGain + .5));
 						}
 					}
 				}
