@@ -441,8 +441,9 @@ namespace Pelmemex.VelnoRia.UIControls
         }
 
         /// <summary>
-        /// A target chip whose mix method is AnyPair offers only the mix alias. Any other chip
-        /// offers the reagent and sample aliases. With no target selected, the list is left empty.
+        /// A target chip whose mix method is AnyPair, or an SBS plate target, offers only the mix
+        /// alias. Any other chip offers the reagent and sample aliases. With no target selected,
+        /// the list is left empty.
         /// </summary>
         private void LoadDispensings()
         {
@@ -450,8 +451,8 @@ namespace Pelmemex.VelnoRia.UIControls
             object item = cbTargetPlate.SelectedItem;
             if ( item == null )
                 return;
-            DataModel.ChipDefinition def = (DataModel.ChipDefinition)item;
-            if ( def.Sample_Reagent_MixMethod == DataModel.ChipDefinition.eMixMethod.AnyPair )
+            DataModel.ChipDefinition def = item as DataModel.ChipDefinition;
+            if ( def == null || def.Sample_Reagent_MixMethod == DataModel.ChipDefinition.eMixMethod.AnyPair )
             {
                 cbMappingType.Items.Add( AnyAlias );
                 return;
@@ -492,22 +493,34 @@ namespace Pelmemex.VelnoRia.UIControls
             if ( loading )
                 return;
             if ( cbTargetPlate.SelectedItem == null ) return;
-            DataModel.ChipDefinition t = (DataModel.ChipDefinition)cbTargetPlate.SelectedItem;
+            object t = cbTargetPlate.SelectedItem;
             if ( chipMappingUI.Recording.Steps.Count > 0 )
             {
                 if ( MessageBox.Show( "Changing the plate type will clear all recorded data, do you wish to continue?", "Warning", MessageBoxButtons.YesNo, MessageBoxIcon.Question ) == DialogResult.Yes )
                 {
-                    chipMappingUI.SetTargetPlateType( t );
+                    SetTargetPlateType( t );
                     chipMappingUI.Reset();
                 }
             }
             else
             {
-                chipMappingUI.SetTargetPlateType( t );
+                SetTargetPlateType( t );
                 chipMappingUI.Reset();
             }
             LoadDispensings();
             isModified = true;
+        }
+
+        /// <summary>
+        /// The target list holds chip definitions, or SBS formats when a loaded recording's target
+        /// is an SBS plate.
+        /// </summary>
+        private void SetTargetPlateType( object item )
+        {
+            if ( item is DataModel.ChipDefinition )
+                chipMappingUI.SetTargetPlateType( (DataModel.ChipDefinition)item );
+            else
+                chipMappingUI.SetTargetPlateType( (eContainerFormat)item );
         }
 
         private void chipMappingUI_WellsMapped( object sender, WellMappingEventArgs e )

@@ -248,6 +248,32 @@ namespace Pelmemex.Tests.UIControls
             }
         }
 
+        // A recording whose target is an SBS plate loads with the mix type offered, and another
+        // plate can then be picked as target.
+        [Fact]
+        public void MappingEditorScreenPlateTarget()
+        {
+            string file = Path.Combine(NewTempDir(), "plate.dsp");
+            DispenseRecording rec = new DispenseRecording
+            {
+                Name = "ToPlate", MappingType = DispenseRecording.DispensingType.Any, Pipette = DispensingPipette.One,
+                SourcePlateContainerType = eContainerType.PlateFormat, SourcePlateContainerFormat = eContainerFormat.SBS96,
+                TargetPlateContainerType = eContainerType.PlateFormat, TargetPlateContainerFormat = eContainerFormat.SBS384
+            };
+            rec.RecordStep(new ContainerWell("A", 1), new ContainerWell("A", 2), true);
+            Assert.True(rec.SaveToFile(file));
+            RecordMappingUI ui = new RecordMappingUI();
+            using (Form f = Host(ui, 900, 650))
+            {
+                Invoke(ui, "LoadDispensingRecordingFromFile", file);
+                Assert.Equal("ToPlate", Field<TextBox>(ui, "textName").Text);
+                Assert.Equal("Mix Inlets", Field<ComboBox>(ui, "cbMappingType").SelectedItem?.ToString());
+                Field<ChipMappingUI>(ui, "chipMappingUI").Reset();    // no recorded steps: no question
+                Select(ui, "cbTargetPlate", eContainerFormat.SBS96);
+                Assert.Equal(eContainerFormat.SBS96, Field<ChipMappingUI>(ui, "chipMappingUI").Recording.TargetPlateContainerFormat);
+            }
+        }
+
         // A recording whose source is a chip lists chips as sources; picking one applies it.
         [Fact]
         public void MappingEditorScreenChipSource()
