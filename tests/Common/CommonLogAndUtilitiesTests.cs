@@ -65,6 +65,22 @@ namespace Pelmemex.Tests.Common
             }
         }
 
+        // A configuration file that another reader holds open, sharing it for reading only, still loads.
+        [Fact]
+        public void CommonLog_ConfigurationLoadsFromFileOpenForReading()
+        {
+            using (var tmp = new CommonTempDir())
+            {
+                string path = tmp.File("log.config", Config("run.log"));
+                using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+                {
+                    var log = new Log();
+                    log.LoadConfiguration(path);
+                    Assert.Equal("run.log", Assert.Single(log.Writers).Configurations["Path"]);
+                }
+            }
+        }
+
         [Fact]
         public void CommonUtilities_TimeStampsInterpolationPositionsAndContainers()
         {

@@ -110,7 +110,7 @@ namespace Logger
 		public void LoadConfiguration(string path)
 		{
 			
-			using (FileStream fs = new FileStream (path, FileMode.Open))
+			using (FileStream fs = new FileStream (path, FileMode.Open, FileAccess.Read))
 			{
 				try
 				{
