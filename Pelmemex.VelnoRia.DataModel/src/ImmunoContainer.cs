@@ -87,7 +87,7 @@ namespace Pelmemex.VelnoRia.DataModel
         {
             foreach(ImmunoComponentSolutionMix m in m_solutionMix)
             {
-                if (string.IsNullOrEmpty(m.Name) && m.ImmunoSolutionMixType != eImmunoComponentType.MBA_MIX &&  m.Solutions.Count > 0)
+                if (m.ImmunoSolutionMixType != eImmunoComponentType.MBA_MIX &&  m.Solutions.Count > 0)
                 {
                     foreach (ImmunoComponentSolution s in m.Solutions)
                     {

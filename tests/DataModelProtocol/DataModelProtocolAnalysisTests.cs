@@ -251,5 +251,17 @@ namespace Pelmemex.Tests.DataModelProtocol
             plate[0].Solutions.Add(solution);
             Assert.True(plate.IsThereSolutionAnnotatedWithConcentration());
         }
+
+        [Fact]
+        public void NamedImmunoMixWithConcentrationCounts()
+        {
+            ImmunoRowsContainer plate = new ImmunoRowsContainer(eContainerType.Plate, eContainerFormat.SBS96, null);
+            plate[0].SolutionMixName = "Sample 1";
+            ImmunoComponentSolution solution = new ImmunoComponentSolution();
+            solution.Concentration = 2.0;
+            plate[0].Solutions.Add(solution);
+
+            Assert.True(plate.IsThereSolutionAnnotatedWithConcentration());
+        }
     }
 }
