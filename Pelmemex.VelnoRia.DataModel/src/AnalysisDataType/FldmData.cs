@@ -56,6 +56,7 @@ namespace Pelmemex.VelnoRia.DataModel.AnalysisDataType
             try
             {
                 BinaryFormatter bf = new BinaryFormatter();
+                bf.Binder = new ChipRunSerializationBinder();
                 data = (T)bf.Deserialize(fs);
             }
             catch (SerializationException ex)
@@ -81,6 +82,7 @@ namespace Pelmemex.VelnoRia.DataModel.AnalysisDataType
             try
             {
                 BinaryFormatter bf = new BinaryFormatter();
+                bf.Binder = new ChipRunSerializationBinder();
                 data = (T)bf.Deserialize(fs);
             }
             catch (SerializationException ex)
