@@ -414,6 +414,7 @@ namespace Pelmemex.VelnoRia.DataModel
 				bSecondaryAnalysisSucceeded = false;
 			}
 			string szTempDataDirectory = Path.Combine(szOutputDirectory, "Data");
+			bool bWritesOutput = bSecondaryAnalysisSucceeded;
 
 			if (bSecondaryAnalysisSucceeded)
 			{
@@ -456,7 +457,7 @@ namespace Pelmemex.VelnoRia.DataModel
 				bSecondaryAnalysisSucceeded = SaveAs(this, szTempFullPathDirectory);
 			}
 
-			if (!bSecondaryAnalysisSucceeded)
+			if (!bSecondaryAnalysisSucceeded && bWritesOutput)
 			{
 				CleanOutputDirectory(szOutputDirectory, szTempDataDirectory);
 			}

@@ -160,6 +160,25 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Equal("FAM-MGB_1.tif", ((BMImage)endPoint.ImageDataArrayList[1]).FileName);
         }
 
+        // A conversion refused at once (the output folder already holds a run) leaves that
+        // folder's run file and images as they were.
+        [Fact]
+        public void ConvertToEndPointRefusedLeavesOutputFolder()
+        {
+            ChipRun run = DataModelChipRunSupport.NewRun(VelnoRiaApplications.GeneExpression, "FAM-MGB");
+            DataModelChipRunSupport.AddImages(run, 2);
+            string outDir = DataModelChipRunSupport.NewTempDir();
+            string existing = DataModelChipRunSupport.WriteFile(outDir, "ChipRun.bml", "run");
+            Directory.CreateDirectory(Path.Combine(outDir, "Data"));
+            string image = DataModelChipRunSupport.WriteFile(Path.Combine(outDir, "Data"), "ROX_0.tif", "image");
+
+            string error = "";
+            Assert.False(run.ConvertToEndPoint(outDir, ref error));
+            Assert.Contains("already exists", error);
+            Assert.True(File.Exists(existing));
+            Assert.True(File.Exists(image));
+        }
+
         // A run rebuilt from image files keeps the images in acquisition order,
         // cycle by cycle (index = cycle * dyes + dye), as the rest of ChipRun reads them.
         [Fact]
