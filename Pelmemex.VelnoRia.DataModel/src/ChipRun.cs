@@ -1182,7 +1182,6 @@ namespace Pelmemex.VelnoRia.DataModel
                     if (string.IsNullOrEmpty(szError))
                     {
                         annotationMatchType = AnnotationMatchType.Reagent;
-                        break;	//match found
                     }
                     else // Try to match Sample Annotation
                     {
@@ -1193,10 +1192,9 @@ namespace Pelmemex.VelnoRia.DataModel
                         if (string.IsNullOrEmpty(szError))
                         {
                             annotationMatchType = AnnotationMatchType.Sample;
-                            break;	//match found
                         }
-
-                        szError = szErrorOfReagent + " " + szError;
+                        else
+                            szError = szErrorOfReagent + " " + szError;
                     }
                 }
 

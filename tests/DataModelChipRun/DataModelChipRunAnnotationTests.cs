@@ -277,6 +277,34 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Equal("S3", combined.GetSampleName(3));
         }
 
+        // Every run is checked against the first: runs with the same assays combine by their
+        // assays, and a third run whose assay mix is named otherwise and whose samples differ
+        // is refused, though the second run matches.
+        [Fact]
+        public void ThirdRunMatchingNeitherSideDoesNotCombine()
+        {
+            string dir = DataModelChipRunSupport.NewTempDir();
+            string[] files = new string[3];
+            for (int i = 0; i < 3; i++)
+            {
+                string runDir = Path.Combine(dir, "run" + i);
+                Directory.CreateDirectory(runDir);
+                ChipRun run = DataModelChipRunSupport.NewRun(VelnoRiaApplications.GeneExpression, "FAM-MGB");
+                run.SystemID = "SYS1";
+                Assert.True(run.LoadSampleContainerFromCSV(DataModelChipRunSupport.SampleCsv(runDir, "1,S" + i + "a,1,Unknown", "2,S" + i + "b,1,Unknown", "3,S" + i + "c,1,Unknown")));
+                Assert.True(run.LoadReagentContainerFromCSV(DataModelChipRunSupport.DetectorCsv(runDir, "FAM-MGB", "1,GAPDH,Test", "2,ACTB,Test")));
+                run.GetReagentMixByInlet(1).Name = i == 2 ? "Mix B" : "Mix A";
+                DataModelChipRunSupport.AddImages(run, 1);
+                files[i] = Path.Combine(runDir, "ChipRun.bml");
+                Assert.True(ChipRun.SaveAs(run, files[i]));
+                run.CloseFile();
+            }
+
+            string error;
+            Assert.Null(ChipRun.CreateCombinedChipRun(files, out error));
+            Assert.Equal("Inconsistant Reagent Mix Names. Inconsistant Sample Annotation.", error);
+        }
+
         // Every run must be annotated on the side the combination uses: a run with only its samples
         // named and another with only its assays named cannot be combined.
         [Fact]
