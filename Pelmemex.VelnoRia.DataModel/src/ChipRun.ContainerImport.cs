@@ -271,6 +271,7 @@ namespace Pelmemex.VelnoRia.DataModel
 		{
 			int row = 0, column = 0;
 			bool bValid = false;
+			ImmunoColumnsContainer oldReagentContainer = this.ImmunoColumnsContainer;
 
 			try
 			{
@@ -288,8 +289,6 @@ namespace Pelmemex.VelnoRia.DataModel
 				PlateInfo plateInfo = PlateReader.GetPlateInfo();
 
 				bValid = true;
-
-				ImmunoColumnsContainer oldReagentContainer = this.ImmunoColumnsContainer;
 
 				if (plateInfo.PlateType == "SBS96")
 				{
@@ -359,6 +358,7 @@ namespace Pelmemex.VelnoRia.DataModel
 			}
 			catch (Exception e)
 			{
+				this.ImmunoColumnsContainer = oldReagentContainer;
 				throw new PlateReaderException("Error in reading the selected file: " + e.Message);
 			}
 
@@ -369,6 +369,7 @@ namespace Pelmemex.VelnoRia.DataModel
 		{
 			int row = 0, column = 0;
 			bool bValid = false;
+			ImmunoRowsContainer oldReagentContainer = this.ImmunoRowsContainer;
 
 			try
 			{
@@ -386,8 +387,6 @@ namespace Pelmemex.VelnoRia.DataModel
 				PlateInfo plateInfo = PlateReader.GetPlateInfo();
 
 				bValid = true;
-
-				ImmunoRowsContainer oldReagentContainer = this.ImmunoRowsContainer;
 
 				if (plateInfo.PlateType == "SBS96")
 				{
@@ -457,6 +456,7 @@ namespace Pelmemex.VelnoRia.DataModel
 			}
 			catch (Exception e)
 			{
+				this.ImmunoRowsContainer = oldReagentContainer;
 				throw new PlateReaderException("Error in reading the selected file: " + e.Message);
 			}
 
@@ -470,6 +470,7 @@ namespace Pelmemex.VelnoRia.DataModel
 		{
 			int row = 0, column = 0;
 			bool bValid = false;
+			SampleContainer oldSampleContainer = this.sampleContainer;
 
 			try
 			{
@@ -488,8 +489,6 @@ namespace Pelmemex.VelnoRia.DataModel
 				PlateInfo plateInfo = PlateReader.GetPlateInfo();
 
 				bValid = true;
-
-				SampleContainer oldSampleContainer = this.sampleContainer;
 
 				if (String.Compare(plateInfo.PlateType, "SBS96", true) == 0 || String.Compare(plateInfo.PlateType, "SBS384", true) == 0)
 				{
@@ -644,6 +643,7 @@ namespace Pelmemex.VelnoRia.DataModel
 			}
 			catch (Exception e)
 			{
+				this.sampleContainer = oldSampleContainer;
 				throw new PlateReaderException("Error in reading the selected file: " + e.Message);
 			}
 
@@ -653,6 +653,7 @@ namespace Pelmemex.VelnoRia.DataModel
 		public bool LoadReagentContainerFromCSV(string fileName)
 		{
 			bool bFix = false;
+			ReagentContainer oldReagentContainer = this.reagentContainer;
 			try
 			{
 				PlateReader.ClearPlateReader();
@@ -672,7 +673,6 @@ namespace Pelmemex.VelnoRia.DataModel
 					return bFix;
 				}
 
-				ReagentContainer oldReagentContainer = this.reagentContainer;
 				eContainerType plateType = CreateNewReagentContainer(plateInfo, listProbeName);
 
 				List<PlateReader.PlateReaderPlate> detectorPlates = Pelmemex.VelnoRia.Common.PlateReader.ParseDetectorPlateDefinitionFile(fileName);
@@ -699,6 +699,7 @@ namespace Pelmemex.VelnoRia.DataModel
 			}
 			catch (Exception e)
 			{
+				this.reagentContainer = oldReagentContainer;
 				throw new PlateReaderException("Error in reading the selected file: " + e.Message);
 			}
 

@@ -109,6 +109,46 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Equal("Buffer", other.GetImmunoRowName(1, 2));
         }
 
+        // A sample or detector plate CSV with a well off the chip is refused and the run keeps
+        // the plates it had.
+        [Fact]
+        public void PlateCsvWithBadWellKeepsThePlates()
+        {
+            string dir = DataModelChipRunSupport.NewTempDir();
+            ChipRun run = DataModelChipRunSupport.NewAnnotatedRun(dir);
+            SampleContainer samples = run.sampleContainer;
+            ReagentContainer assays = run.reagentContainer;
+
+            Assert.Throws<PlateReaderException>(() =>
+                run.LoadSampleContainerFromCSV(DataModelChipRunSupport.SampleCsv(dir, "1,X1,1,Unknown", "4,X4,1,Unknown")));
+            Assert.Same(samples, run.sampleContainer);
+            Assert.Equal("S1", run.GetSampleName(1));
+            Assert.Throws<PlateReaderException>(() =>
+                run.LoadReagentContainerFromCSV(DataModelChipRunSupport.DetectorCsv(dir, "FAM-MGB", "1,TP53,Test", "3,MYC,Test")));
+            Assert.Same(assays, run.reagentContainer);
+            Assert.Equal("GAPDH", run.GetReagentName(0, 0, "FAM-MGB"));
+        }
+
+        // An immuno plate CSV with a well off the chip is refused and the run keeps the
+        // immuno plates it had.
+        [Fact]
+        public void ImmunoCsvWithBadWellKeepsThePlates()
+        {
+            string dir = DataModelChipRunSupport.NewTempDir();
+            ChipRun run = DataModelChipRunSupport.NewRun(VelnoRiaApplications.GeneExpression, "FAM-MGB");
+            string head = "File Format,Immuno Format V1.0\nPlate Name,IP\nBarcode ID,IPB\nDescription,d\nPlate Type,Inlets\n\nWell Location,Name,Comment\n";
+            Assert.True(run.LoadImmunoSampleContainerFromCSV(DataModelChipRunSupport.WriteFile(dir, "is.csv", head + "1,Serum A,c1\n")));
+            Assert.True(run.LoadImmunoReagentContainerFromCSV(DataModelChipRunSupport.WriteFile(dir, "ia.csv", head + "1,Anti-A,c1\n")));
+            ImmunoRowsContainer rows = run.ImmunoRowsContainer;
+            ImmunoColumnsContainer columns = run.ImmunoColumnsContainer;
+
+            string bad = DataModelChipRunSupport.WriteFile(dir, "bad.csv", head + "1,X,c\n4,Y,c\n");
+            Assert.Throws<PlateReaderException>(() => run.LoadImmunoSampleContainerFromCSV(bad));
+            Assert.Same(rows, run.ImmunoRowsContainer);
+            Assert.Throws<PlateReaderException>(() => run.LoadImmunoReagentContainerFromCSV(bad));
+            Assert.Same(columns, run.ImmunoColumnsContainer);
+        }
+
         // The genotyping assay plate, one assay and its two allele names per assay inlet;
         // a plate without the first allele's column is refused.
         [Fact]
