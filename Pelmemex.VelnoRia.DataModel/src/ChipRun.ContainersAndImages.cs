@@ -140,7 +140,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 {
                     blRet = false;
                 }
-                if (Reagent is MultiSBS96DetectorContainer)
+                else if (Reagent is MultiSBS96DetectorContainer)
                 {
                     foreach (DetectorContainer detectorContainer in Reagent.SourcePlates)
                     {

@@ -200,6 +200,18 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Throws<PlateReaderException>(() => run.LoadSampleContainer(Path.Combine(dir, "missing.plt")));
         }
 
+        // A saved reagent plate that holds no detectors is refused as not compatible with a
+        // gene expression run.
+        [Fact]
+        public void ReagentPlateWithoutDetectorsRefused()
+        {
+            string dir = DataModelChipRunSupport.NewTempDir();
+            string file = Save(dir, "reagents.plt", new ReagentContainer());
+            ChipRun run = DataModelChipRunSupport.NewRun(VelnoRiaApplications.GeneExpression, "FAM-MGB");
+            PlateReaderException e = Assert.Throws<PlateReaderException>(() => run.LoadReagentContainer(file));
+            Assert.Equal("Reagent Plate file is not compatible with this run.", e.Message);
+        }
+
         // An immuno assay plate over the chip's assay inlets is checked against those inlets and
         // marks the assays, not the samples, as changed.
         [Fact]
