@@ -56,6 +56,20 @@ namespace Pelmemex.Tests.DataModelChipRun
             }
         }
 
+        // The image and stripe regions of a chip file are read as left, top, right, bottom.
+        [Fact]
+        public void StripeRegionsReadAsEdges()
+        {
+            string demo = File.ReadAllText(Path.Combine(DATA_FILE_PATH.ChipDefinitionDirectory, DataModelChipRunSupport.DemoChipType + ".xml"));
+            string file = Path.Combine(DataModelChipRunSupport.NewTempDir(), "stripes.xml");
+            File.WriteAllText(file, demo.Replace("</ChipDefinition_XML>",
+                "  <StripeInformation NumberOfStripes=\"2\" ImageRoi=\"(10,20,110,220)\" StripeRois=\"(10,20,60,220);(60,20,110,220)\" />\n</ChipDefinition_XML>"));
+            ChipDefinition def = null;
+            Assert.True(VelnoRiaChip.LoadChipDefinition(file, ref def));
+            Assert.Equal(new Rectangle(10, 20, 100, 200), def.stripeInformation.ImageRoi);
+            Assert.Equal(new[] { new Rectangle(10, 20, 50, 200), new Rectangle(60, 20, 50, 200) }, def.stripeInformation.StripeRois);
+        }
+
         // Image chambers to chip positions, blocks and inlets, with a rotated camera.
         [Fact]
         public void ChambersMapToBlocksAndInlets()

@@ -1790,7 +1790,7 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
             {
                 return Rectangle.Empty;
             }
-            return new Rectangle(valueLeft, valueTop, valueRight, valueBottom);
+            return Rectangle.FromLTRB(valueLeft, valueTop, valueRight, valueBottom);
         }
 
         // Parse string like "(XX,XX,XX,XX);(XX,XX,XX,XX);(XX,XX,XX,XX): ... " to an array
