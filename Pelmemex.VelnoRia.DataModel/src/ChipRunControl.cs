@@ -288,7 +288,7 @@ namespace Pelmemex.VelnoRia.DataModel
         public bool WriteSerialization(string strFileName)
         {
             bool bSuccess = ChipRun.SaveAs(m_ObjCurrentChipRun,strFileName);
-            m_bIsCurrentChipRunSaved  = true;
+            m_bIsCurrentChipRunSaved  = bSuccess;
             return (bSuccess);
         }
         public bool LoadSerialization(string strFileName )
