@@ -469,8 +469,8 @@ namespace Pelmemex.Core.Utilities
             }
 
             // The background loop takes at most one event per 100 ms pass. Each event is handed to
-            // its own SafeThread so a slow handler does not hold up the loop, which also means the
-            // handling of consecutive events can overlap.
+            // its own SafeThread so a slow handler does not hold up the loop. Each machine is locked
+            // while it handles an event, so one machine handles one event or query at a time.
             new SafeThread(() =>
                 {
                     var queryTimer = DateTime.UtcNow;
@@ -489,7 +489,8 @@ namespace Pelmemex.Core.Utilities
                                     {
                                         try
                                         {
-                                            stateMachine.HandleEvent(eventObject);
+                                            lock (stateMachine)
+                                                stateMachine.HandleEvent(eventObject);
                                         }
                                         catch (Exception ex)
                                         {
@@ -514,7 +515,8 @@ namespace Pelmemex.Core.Utilities
 
                                     try
                                     {
-                                        stateMachine.HandleEvent(querySignalEvent);
+                                        lock (stateMachine)
+                                            stateMachine.HandleEvent(querySignalEvent);
                                     }
                                     catch (Exception ex)
                                     {

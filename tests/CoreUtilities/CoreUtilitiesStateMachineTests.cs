@@ -16,6 +16,8 @@ namespace Pelmemex.Tests.CoreUtilities
             public readonly HSMSignal GO = new HSMSignal("GO");
             public readonly HSMSignal PING = new HSMSignal("PING");
             public readonly HSMSignal BACK = new HSMSignal("BACK");
+            public readonly HSMSignal SLOW = new HSMSignal("SLOW");
+            public int Busy, MostBusy;
             public readonly List<string> Trace = new List<string>();
             public HSMState A, B, C, D;
 
@@ -37,6 +39,12 @@ namespace Pelmemex.Tests.CoreUtilities
             protected override void RegisterSignals()
             {
                 A.RegisterSiqnal(PING).Run(e => { lock (Trace) Trace.Add("ping at A"); });
+                A.RegisterSiqnal(SLOW).Run(e =>
+                {
+                    MostBusy = Math.Max(MostBusy, Interlocked.Increment(ref Busy));
+                    Thread.Sleep(400);
+                    Interlocked.Decrement(ref Busy);
+                });
             }
 
             protected override void RegisterTransitions()
@@ -120,6 +128,27 @@ namespace Pelmemex.Tests.CoreUtilities
             Assert.Empty(errors);
             object events = typeof(HSMQueue).GetField("queue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(queue);
             Assert.Equal(8 * 20000, (int)events.GetType().GetProperty("Count").GetValue(events));
+        }
+
+        // One machine handles one event at a time, even when the next event is taken off the
+        // queue while the previous one is still being handled.
+        [Fact]
+        public void OneMachineHandlesItsEventsOneAtATime()
+        {
+            var machine = new DemoMachine();
+            var queue = (HSMQueue)Activator.CreateInstance(typeof(HSMQueue), true);
+            queue.QuerySpeedSeconds = 0;
+            queue.RegisterHSM(machine);
+            queue.Start();
+            try
+            {
+                queue.QueueEvent(machine.SLOW);
+                queue.QueueEvent(machine.SLOW);
+                WaitFor(() => machine.MostBusy > 0);
+                Thread.Sleep(1000);
+                Assert.Equal(1, machine.MostBusy);
+            }
+            finally { queue.Stop(); }
         }
     }
 }
