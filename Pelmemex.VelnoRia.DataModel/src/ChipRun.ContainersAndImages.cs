@@ -307,9 +307,9 @@ namespace Pelmemex.VelnoRia.DataModel
         {
             try
             {
-                StreamReader fileReader = new StreamReader(strFileName);
                 string strLine;
-                strLine = fileReader.ReadLine().ToUpper();
+                using (StreamReader fileReader = new StreamReader(strFileName))
+                    strLine = fileReader.ReadLine().ToUpper();
                 if (strLine.Contains("Combined Dispense Mapping File Format v1".ToUpper()) == true)
                 {
                     return true;
@@ -353,6 +353,11 @@ namespace Pelmemex.VelnoRia.DataModel
             catch
             {
                 arryLst = null;
+            }
+            finally
+            {
+                if (refFileReader != null)
+                    refFileReader.Close();
             }
             return arryLst;
         }

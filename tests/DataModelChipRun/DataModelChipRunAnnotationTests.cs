@@ -294,6 +294,9 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Equal("A5", ((DispenseStep)run.reagentContainer.ToChipContainerMapping.Steps[0]).SourceWell.Label);
             Assert.True(run.IsReagentContentModifiedForAnalysis);
             Assert.False(run.IsSampleContentModifiedForAnalysis);
+            // the mapping files are closed again once read
+            foreach (string file in new[] { sampleFile, index })
+                using (new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
 
             // a sample mapping is no reagent mapping
             Assert.Throws<PlateReaderException>(() => run.LoadReagentDispenseMapping(sampleFile));
