@@ -592,12 +592,16 @@ namespace Pelmemex.VelnoRia.DataModel
             if (dnaSampleOutput != null)
             {
                 DNASample s = ((dnaSampleOutput.GetSample(1, 1)) as DNASample);
-                conc = s.GetRelativeConcentration();
+                conc = s != null ? s.GetRelativeConcentration() : double.NaN;
                 for (int i = 0; i < dnaSampleOutput.iNumberOfColumns; i++)
                 {
                     for (int j = 0; j < dnaSampleOutput.iNumberOfRows; j++)
                     {
                         s = ((dnaSampleOutput.GetSample(i + 1, j + 1)) as DNASample);
+                        if (s == null)
+                            continue;
+                        if (double.IsNaN(conc))
+                            conc = s.GetRelativeConcentration();
                         if (conc != s.GetRelativeConcentration())
                         {
                             return true;

@@ -47,6 +47,18 @@ namespace Pelmemex.Tests.DataModelChipRun
             Assert.Equal(new List<double> { 10, 1 }, concentrations);
         }
 
+        // Sample concentrations are compared over the defined wells; an empty well is skipped.
+        [Fact]
+        public void MultipleSampleConcentrationsSkipEmptyWells()
+        {
+            ChipRun run = DataModelChipRunSupport.NewAnnotatedRun(DataModelChipRunSupport.NewTempDir());
+            Assert.True(run.ContainMultipleSampleConcentration());
+            run.sampleContainer.SampleArray[0] = null;
+            Assert.True(run.ContainMultipleSampleConcentration());
+            run.sampleContainer.SampleArray[1] = null;
+            Assert.False(run.ContainMultipleSampleConcentration());
+        }
+
         // The chip-index name of an assay takes its width from the assay inlets, not the sample inlets.
         [Fact]
         public void AssayIndexNameWidthFollowsAssayInlets()
