@@ -853,8 +853,8 @@ namespace Pelmemex.VelnoRia.DataModel
 			this.chipDefinition.sampleContainer.iNumberOfWells *= numTags;
 
 			//Create a new sample container
-			int orgNumChambersPerCol = orgChipRun.chipDefinition.CamberInformation.NumOfChambersPerBlock.X;
-			int orgNumberOfRowsPerBlock = number_of_image_per_col / orgNumChambersPerCol;
+			int orgNumOfBlocks = orgChipRun.chipDefinition.CamberInformation.NumOfBlocks.X;
+			int orgNumberOfRowsPerBlock = number_of_image_per_col / orgNumOfBlocks;
 			NewSampleContainer(eContainerType.FICC, eContainerFormat.SBS384);
 			for (int i = 0; i < numSamples; i++)
 			{
